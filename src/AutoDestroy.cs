@@ -1,0 +1,8 @@
+using UnityEngine;
+
+internal class AutoDestroy : KartMonoBehaviour {
+		public float time;
+		void Awake(){
+			Destroy(gameObject, time);
+		}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ButtonChests : ButtonNotification
+{
+	void Update () {
+		Count = PlayerProfile.gameData.slots.GetReadySlotChests();
+	}
+}

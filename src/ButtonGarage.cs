@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+public class ButtonGarage : ButtonNotification {
+    void Update()
+    {
+        Count = PlayerProfile.gameData.garage.GetTotalNewItemsCount();
+    }
+}

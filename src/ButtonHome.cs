@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ButtonHome : ButtonNotification {
+	void Update () {
+		Count = 0;
+	}
+}

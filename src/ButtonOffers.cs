@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ButtonOffers : ButtonNotification {
+	protected override void OnClick()
+	{
+		base.OnClick();
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+[Serializable]
+public class KartData
+{
+    public List<KartStatsBase> karts;
+    public List<KartColor> colors;
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+class PlayerTracks
+{
+    public List<TrackEntity> tracks;
+    public PlayerTracks()
+    {
+        tracks = new List<TrackEntity>();
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+class TrackPartExplorer : KartMonoBehaviour
+{
+    
+    public GameObject trackTiles;
+  
+}
