@@ -1,0 +1,25 @@
+// Stand-in for the engine's AudioClip: a name and a length; holds no sound.
+namespace UnityEngine
+{
+	public sealed class AudioClip : Object
+	{
+		public int samples { get; private set; }
+		public int channels { get; private set; } = 1;
+		public int frequency { get; private set; } = 44100;
+
+		public float length
+		{
+			get { return frequency > 0 ? (float)samples / frequency : 0f; }
+		}
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			AudioClip clip = new AudioClip();
+			clip.name = name;
+			clip.samples = lengthSamples;
+			clip.channels = channels;
+			clip.frequency = frequency;
+			return clip;
+		}
+	}
+}
