@@ -1,0 +1,27 @@
+// Stand-in for NGUI's TweenAlpha: tweens the alpha of the widget or panel on its object.
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+	[Range(0f, 1f)] public float from = 1f;
+	[Range(0f, 1f)] public float to = 1f;
+
+	public float value
+	{
+		get
+		{
+			UIRect rect = GetComponent<UIRect>();
+			return rect != null ? rect.alpha : 1f;
+		}
+		set
+		{
+			UIRect rect = GetComponent<UIRect>();
+			if (rect != null) rect.alpha = value;
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = Mathf.Lerp(from, to, factor);
+	}
+}
