@@ -8,19 +8,19 @@ using extend;
 
 public delegate void CreateNewPlayerOk(string playerId, string playerPasscode, string playerCreateToken);
 public delegate void SetPlayerInfoOk();
-public delegate void GetPlayerDataOk(string gameVars, string playerInfo, string pocket, string trophyRoom, string garage, string storyMode, string season, string tutorial,
-    string slots, string products, string chestsShop);
+public delegate void GetPlayerDataOk(GameVars gameVars, PlayerInfo playerInfo, Pocket pocket, TrophyRoom trophyRoom, Garage garage, StoryMode storyMode, Season season, Tutorial tutorial,
+    Slots slots, Products products, ChestsShop chestsShop);
 public delegate void SaveTrackOk(int trackId);
 public delegate void ListTracksOk(MsgReturnListTracks game);
 public delegate void GetTrackDataOk(int trackId, string trackData);
 public delegate void GetTrackScreenshotOk(Texture2D snapshot);
 public delegate void GetTopTracksOk(string[] trackList, string[] trackIdList);
 public delegate void SendRaceResultsOk(MsgReturnSendRaceResults ret);
-public delegate void RetrieveRaceResultsOk(string results, string payload);
+public delegate void RetrieveRaceResultsOk(List<RaceResults> results, string payload);
 public delegate void PlayerSaveGarageOk(MsgReturnPlayerSaveGarage ret);
 public delegate void PlayerOpenChestOk(MsgReturnPlayerOpenChest ret);
-public delegate void PlayerManageChestsOk(string slots);
-public delegate void PlayerLevelUpOk(string playerInfo);
+public delegate void PlayerManageChestsOk(Slots slots);
+public delegate void PlayerLevelUpOk(PlayerInfo playerInfo);
 public delegate void SeasonLeagueUpOk(MsgReturnSeasonLeagueUp ret);
 public delegate void PlayerUseCauldronOk(MsgReturnPlayerUseCauldron ret);
 public delegate void PlayerUnlockWorldOk();
@@ -33,7 +33,7 @@ public delegate void EndedSeasonDoneOk(MsgReturnEndedSeasonDone ret);
 public delegate void PlayerRefillLivesOk(MsgReturnPlayerRefillLives ret);
 public delegate void BuyChestOfferOk(MsgReturnBuyChestOffer ret);
 public delegate void ListAvailableProductsOk(MsgReturnListAvailableProducts ret);
-public delegate void ValidatePlayerPurchaseOk(string purchasedProducts, string pocket);
+public delegate void ValidatePlayerPurchaseOk(PurchasedProducts purchasedProducts, Pocket pocket);
 
 public class ClientPlayerProfile : MonoBehaviour {
 

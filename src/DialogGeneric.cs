@@ -28,7 +28,7 @@ public class DialogGeneric : ScreenBase
         instance.SetupDialogGeneric(type, title, desc, callbackOnButtonClicked);
     }
 
-    public void SetupDialogGeneric(DialogType type, string title, string desc, OnButtonClicked callbackOnButtonClicked)
+    public void SetupDialogGeneric(DialogType type, string title, string desc, OnButtonClicked callbackOnButtonClicked = null)
     {
         m_type = type;
         m_title.text = title;

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using ObjectType = ObjectBase.ObjectType;
 
 /// <summary>
 /// Base Entity of all modes (Story, Timetrial, etc...)

@@ -90,7 +90,7 @@ public class ItemGridElement : GridElementBase
 		SetEquipedItem(equiped);
 	}
 
-	public void SetupPartGridElement(KartPartStats kartPart, bool equiped, bool selected, OnSelectItem callbackSelect)
+	public void SetupPartGridElement(KartPartStats kartPart, bool equiped = false, bool selected = false, OnSelectItem callbackSelect = null)
 	{
 		m_itemType = ItemType.Part;
 		m_itemPartType = kartPart.part;
@@ -105,7 +105,7 @@ public class ItemGridElement : GridElementBase
 		SetupItemGridElement(equiped, selected, callbackSelect);
 	}
 	
-	public void SetupColorGridElement(KartColor kartColor, bool equiped, bool selected, OnSelectItem callbackSelect)
+	public void SetupColorGridElement(KartColor kartColor, bool equiped = false, bool selected = false, OnSelectItem callbackSelect = null)
 	{
 		m_itemType = ItemType.Color;
 		m_itemPartType = string.Empty;
@@ -395,7 +395,7 @@ public class ItemGridElement : GridElementBase
 		{
 			if(onSelectItem != null)
 			{
-				onSelectItem((GridElementBase)this);
+				onSelectItem(this);
 			}
 		}
 
@@ -437,7 +437,7 @@ public class ItemGridElement : GridElementBase
 	{
 		if(onSelectItem != null)
 		{
-			onSelectItem((GridElementBase)this);
+			onSelectItem(this);
 		}
 	}
 }

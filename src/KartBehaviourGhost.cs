@@ -1,4 +1,5 @@
 using UnityEngine;
+using ObjectType = ObjectBase.ObjectType;
 
 public class KartBehaviourGhost : KartBehaviour
 {

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-public abstract class ObjectBase : KartMonoBehaviour
+public abstract partial class ObjectBase : KartMonoBehaviour
 {
  		public const float START_RANGE = 1.5f;
  		private const float MIN_DIST = 0.1f;

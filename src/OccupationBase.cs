@@ -15,7 +15,7 @@ static class OccupationBase
         return (byte)(7 - b);
     }
 
-    internal static bool ByteContainBit(byte b, int p)
+    internal static bool ByteContainBit(this byte b, int p)
     {
         return ((b & (1 << p)) != 0);
     }

@@ -161,7 +161,7 @@ static class PlacementsController
 
     private static bool ValidProgressByCheckpoint(KartBehaviour kart, WaypointSegment segment)
     {
-        if (kart.entity.realCheckpoint == 0 || kart.behaviourType != KartBehaviour.BehaviourType.Local)
+        if (kart.entity.realCheckpoint == 0 || kart.behaviourType != KartBehaviourType.Player)
             return true;
 
         switch (kart.entity.realCheckpoint % CHECKPOINT_TOTAL)

@@ -42,7 +42,7 @@ internal class ScreenGameplayFade : ScreenBase
 		this.tgtPhase = toInvisible ? FadePhase.Invisible : FadePhase.Visible;
 	}
 	
-	public void FadeIn(float fadeTime, FadeComplete callback)
+	public void FadeIn(float fadeTime, FadeComplete callback = null)
 	{
 		EnterPhase(FadePhase.FadeIn);
 		this.fadeTime = fadeTime;

@@ -179,7 +179,7 @@ public class ScreenHUBTrackDetails : TrackDetailsBase
 				ScreenResults.SetupResults(fb);
 				StorageManager.SetTrackGhostsStr(m_trackSelected.id, fb, true);
 
-				ScreenLoadingModal.instance.HideLoadingModal(callbackClose: false);
+				ScreenLoadingModal.instance.HideLoadingModal(false);
 				
 				ManagerMusic.m_songType = SongType.None;
 				GameModeFactory.CreateRaceMode(m_trackSelected);
@@ -195,7 +195,7 @@ public class ScreenHUBTrackDetails : TrackDetailsBase
 			},
 			(er) => 
 			{
-				ScreenLoadingModal.instance.HideLoadingModal(callbackClose: false);
+				ScreenLoadingModal.instance.HideLoadingModal(false);
 				DialogGeneric.SetupDialogGenericStatic(DialogType.Information,
 				                                string.Empty,
 				                                "Conection Error! " + g_Misc.GetLastErrorMsg(),
@@ -236,7 +236,7 @@ public class ScreenHUBTrackDetails : TrackDetailsBase
 		Debug.Log("Open " + m_trackSelected.id);
 		GameModeFactory.CreateEditMode(m_trackSelected);
 
-		ScreenLoadingModal.instance.HideLoadingModal(callbackClose: false);
+		ScreenLoadingModal.instance.HideLoadingModal(false);
 		ScreenLoadingModal.instance.SetupScreenLoadingModal(3, null);
 	}
 	
@@ -328,7 +328,7 @@ public class ScreenHUBTrackDetails : TrackDetailsBase
 					NGUITools.SetActive(m_buttonEdit.gameObject, false);
 					NGUITools.SetActive(m_buttonDelete.gameObject, false);
 
-					ScreenLoadingModal.instance.HideLoadingModal(callbackClose: false);
+					ScreenLoadingModal.instance.HideLoadingModal(false);
 					ScreenMyTrackSelector.instance.CreateTracks(TabTrackFilter.Private);
 					ScreenManager.CloseScreen(typeof(ScreenHUBTrackDetails), true);
 
@@ -344,7 +344,7 @@ public class ScreenHUBTrackDetails : TrackDetailsBase
 				},
 				error =>
 				{
-					ScreenLoadingModal.instance.HideLoadingModal(callbackClose: false);
+					ScreenLoadingModal.instance.HideLoadingModal(false);
 					m_trackSelected.status = (int)TrackStatus.Private;
 				});
 			}

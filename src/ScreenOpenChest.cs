@@ -69,7 +69,7 @@ public class ScreenOpenChest : ScreenMain
 
     Chest m_chestInfo;
 
-    public void SetupOpenChest(Chest chest, int newTickets, List<NewItemData> newItems, string newCarId, bool askForEquip, KartStatsPlayer newCarStats)
+    public void SetupOpenChest(Chest chest, int newTickets, List<NewItemData> newItems, string newCarId, bool askForEquip, KartStatsPlayer newCarStats = null)
     {
         m_newCarId = newCarId;
         m_askForEquip = askForEquip;

@@ -89,7 +89,7 @@ public class ScreenRaceHUBBase : ScreenMain
 
 		ManagerTrack.m_lastSelectedTrack = entity;
 
-		if (entity.status == TrackEntity.Status.Unlocked)
+		if (entity.status == (int)TrackStatus.Story)
 		{
 			if (ScreenManager.instance.current is ScreenStory)
 			{

@@ -311,7 +311,7 @@ public class ScreenRoadEditor : ScreenTrackEditorBase
         numberLapsLabel.text = laps.ToString();
     }
 
-	internal void UpdateButtonsEnabled(bool isEdge, bool isStartLine, bool lockOptions, bool updateGrid) 
+	internal void UpdateButtonsEnabled(bool isEdge, bool isStartLine, bool lockOptions, bool updateGrid = false) 
 	{ 
 		bool oldButtonsEnabled = _buttonsEnabled;
 		_buttonsEnabled = isEdge && !lockOptions;

@@ -168,7 +168,7 @@ public class ScreenStart : ScreenMain
 			DialogGeneric.SetupDialogGenericStatic(DialogType.Information, string.Empty, "Conection Error! " + g_Misc.GetLastErrorMsg(),
 				delegate(bool op)
 				{
-					ManagerNetwork.instance.GetPlayerData(fetchOnLoading: true);
+					ManagerNetwork.instance.GetPlayerData(saveGame: true);
 					m_ignoreFrame = 5;
 					m_showError = false;
 				}

@@ -141,7 +141,7 @@ public class Slots
 		return null;
 	}
 
-    public void RefreshTimers(float dt)
+    public void RefreshTimers(float dt = 0f)
     {
         // slots
         foreach (Chest chest in this.chests)

@@ -238,7 +238,7 @@ public class StabilizerController : KartMonoBehaviour
     {
         if (wheel.type == KartPartType.RearWheel)
         {
-            if (wheel.wheelPosition == KartWheel.WheelPosition.LEFT)
+            if (wheel.wheelPosition == WheelPosition.Left)
             {
                 return m_casts[0];
             }
@@ -249,7 +249,7 @@ public class StabilizerController : KartMonoBehaviour
         }
         else
         {
-            if (wheel.wheelPosition == KartWheel.WheelPosition.LEFT)
+            if (wheel.wheelPosition == WheelPosition.Left)
             {
                 return m_casts[2];
             }

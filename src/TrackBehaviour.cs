@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using ObjectType = ObjectBase.ObjectType;
 
 internal class TrackBehaviour : KartMonoBehaviour
 {
@@ -59,9 +60,9 @@ internal class TrackBehaviour : KartMonoBehaviour
         {
             
             KartStatsGhost ghostStats =
-                entity.status != TrackStatus.ValidWithNoSave ? new KartStatsGhost((kart).entity.build.buildStats) : null;
+                entity.status != (int)TrackStatus.ValidWithNoSave ? new KartStatsGhost((kart).entity.build.buildStats) : null;
             KartStateRecorder rec
-                = entity.status != TrackStatus.ValidWithNoSave ? new KartStateRecorder(stateRecord) : null;
+                = entity.status != (int)TrackStatus.ValidWithNoSave ? new KartStateRecorder(stateRecord) : null;
 
             if (rec != null)
             {
@@ -69,20 +70,20 @@ internal class TrackBehaviour : KartMonoBehaviour
             }
             
 
-            if (entity.status == TrackStatus.New || entity.status == TrackStatus.ValidWithNoSave)
+            if (entity.status == (int)TrackStatus.New || entity.status == (int)TrackStatus.ValidWithNoSave)
             {
                 GhostRecord ghostRecord =
-                    entity.status == TrackStatus.New ? new GhostRecord(rec, ghostStats, null) : null;
+                    entity.status == (int)TrackStatus.New ? new GhostRecord(rec, ghostStats, null) : null;
                 ManagerNetwork.m_sendResultDataStack
                     = new SendResultData(entity.cupId, entity.id, ghostRecord);
             }
 
-            if (entity.status == TrackStatus.ValidWithNoSave)
+            if (entity.status == (int)TrackStatus.ValidWithNoSave)
             {
                 return true;
             }
 
-            if (entity.status == TrackStatus.Valid)
+            if (entity.status == (int)TrackStatus.Valid)
             {
                 entity.yourPlays++;
                 StorageManager.SavePlayerTracks(); // update yorPlays on tracks

@@ -184,7 +184,7 @@ public class TrackHUBSystem : MonoBehaviour {
     }
 
     public void GetTracksFromServer(TabTrackFilter tabFilter, ManagerNetwork.TracksOrder sortMode, string textSearch,
-        OnPressTrack callbackTrack, OnFinishedFirstCall callbackFinish, bool addTracks = false) {
+        OnPressTrack callbackTrack, OnFinishedFirstCall callbackFinish = null, bool addTracks = false) {
 
         TOTAL_TRACKS_PAGE = tabFilter == TabTrackFilter.Story ? (PlayerProfile.gameData.gameVars.lastStoryLevelNum + 1) : 14;
         ManagerNetwork.TracksFilter filter = ConvertTracksFilter(tabFilter);

@@ -232,7 +232,7 @@ internal static class TrackOccupation
 				if (!computeDetailed)
 					continue;
 
-				if (part.transform.position.y.AreEqual(0))
+				if (MathUtils.AreEqual(part.transform.position.y, 0))
 				{
 					relativePos = part.gridPosition + part.transform.rotation * (new UnityEngine.Vector3(x, 0, z) - TrackPartOccupation.localOccOffset);
 					AddDetailedOcc(Mathf.RoundToInt(relativePos.x), Mathf.RoundToInt(relativePos.z), x, z,
@@ -240,7 +240,7 @@ internal static class TrackOccupation
 				}
 				else if (part.Entity.type == TrackPartType.Height)
 				{
-					if (part.targets[0].transform.position.y.AreEqual(0))
+					if (MathUtils.AreEqual(part.targets[0].transform.position.y, 0))
 					{
 						if (part.Entity.id % 100 < 10)
 						{

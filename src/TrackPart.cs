@@ -29,6 +29,7 @@ public class TrackPart : KartMonoBehaviour
     internal bool canBeAdded { get; private set; }
     internal string collisionMessage { get; private set; }
     internal bool isPreview { get; private set; }
+    internal bool isAvailable => mesh != null && !isPreview;                  // a placed part whose mesh can lead a batch
 
     private Collider guardrailCol;
     private MeshRenderer guardrailMesh;

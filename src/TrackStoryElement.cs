@@ -544,7 +544,7 @@ public class TrackStoryElement : GridElementBase
             TrackStoryData d = updateData as TrackStoryData;
             switch (d.type)
             {
-                case GridElementType.Stage:
+                case StoryElementType.Track:
                     SetupStoryTrackElement(d.track, d.levelIndex, d.callback);
                     break;
             }

@@ -67,7 +67,7 @@ internal static partial class TrackWallsManager {
         PopulateWalls();
         Build();
 
-        if (track.entity.status == TrackStatus.draft && TrackBuilderBehaviour.Instance != null) {
+        if (track.entity.status == (int)TrackStatus.draft && TrackBuilderBehaviour.Instance != null) {
             TrackSaver.IsWallsDirty = true;
         }
     }

@@ -107,7 +107,7 @@ class Trackable : KartMonoBehaviour
         m_currPositionOffset = m_initialSettings.m_currPositionOffset;
     }
 
-    public void SetInitialOffset(bool isReverse, float offset)
+    public void SetInitialOffset(bool isReverse, float offset = 0f)
     {
         m_currWaypointSegment = TrackBehaviour.GetRoutePointInMainCircuit(base.transform.position, null);
         UpdateWaypoint(0f, 0, true, ref m_currWaypointDist, ref m_currWaypointSegment, ref m_waypointPos, ref m_currPosition, ref m_currPositionOffset);

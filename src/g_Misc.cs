@@ -33,7 +33,7 @@ public static class g_Misc
     /// so the approach ends after a finite number of calls instead of creeping toward the target
     /// forever.
     /// </summary>
-    public static float InterpolPoints(float cur, float tgt, float speed, float dt, float minPoints)
+    public static float InterpolPoints(float cur, float tgt, float speed, float dt, float minPoints = 1.0f)
     {
         cur += (tgt - cur) * Mathf.Min(1.0f, Mathf.Min(dt, 1.0f / 30.0f) * speed);
 

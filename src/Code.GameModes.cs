@@ -1,0 +1,4 @@
+// Namespace the project's files import; none of its types is used any more.
+namespace Code.GameModes
+{
+}

@@ -1,0 +1,8 @@
+// Direction a conveyor pushes, relative to its transform.
+public enum ConveyorDirection
+{
+	Forward,
+	Backwards,
+	Right,
+	Left,
+}

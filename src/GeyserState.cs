@@ -1,0 +1,6 @@
+// Phase of a geyser.
+public enum GeyserState
+{
+	Waiting,
+	Attacking,
+}

@@ -1,0 +1,8 @@
+// Strength of a haptic pulse.
+public enum HapticFeedbackType
+{
+	Tiny,
+	Light,
+	Medium,
+	Strong,
+}

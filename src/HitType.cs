@@ -1,0 +1,6 @@
+// What a linear enemy last hit.
+public enum HitType
+{
+	WallHit,
+	OutOfBoundHit,
+}

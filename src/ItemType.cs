@@ -1,0 +1,6 @@
+// Kind of garage item: a kart part or a colour.
+public enum ItemType
+{
+	Part,
+	Color,
+}

@@ -1,0 +1,7 @@
+// Mode of the track navigation editor.
+public enum NavEditorMode
+{
+	Null,
+	Theme,
+	Picture,
+}

@@ -1,0 +1,6 @@
+// What a linear enemy does when it hits an obstacle.
+public enum ObstacleHitReaction
+{
+	Reflect,
+	Rotate180,
+}

@@ -1,0 +1,2 @@
+// Called when a league badge becomes the centred one.
+public delegate void OnCenterBadgeLeague(int league);

@@ -1,0 +1,2 @@
+// Called when a help page becomes the centred one.
+public delegate void OnChangeHelpPage(int pageIndex);

@@ -1,0 +1,2 @@
+// Called when a chest animation has finished.
+public delegate void OnChestAnimFinish();

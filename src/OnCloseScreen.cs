@@ -1,0 +1,2 @@
+// Called when a screen has closed.
+public delegate void OnCloseScreen();

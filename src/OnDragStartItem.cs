@@ -1,0 +1,2 @@
+// Called when a drag of an item starts.
+public delegate void OnDragStartItem();

@@ -1,0 +1,2 @@
+// Called when a championship (or trophy) coat is pressed.
+public delegate void OnPressChampionship(CoatChampionshipElement coat);

@@ -1,0 +1,2 @@
+// Called when the next-page button of a track list is pressed.
+public delegate void OnPressNextButton();

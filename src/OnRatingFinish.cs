@@ -1,0 +1,2 @@
+// Called when the track rating widget is done.
+public delegate void OnRatingFinish();

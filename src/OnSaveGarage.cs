@@ -1,0 +1,2 @@
+// Called when the garage has been saved.
+public delegate void OnSaveGarage();

@@ -1,0 +1,11 @@
+// Phase of the open-chest screen.
+public enum OpenChestState
+{
+	Null,
+	EnterChest,
+	TapToOpen,
+	ChestAnim,
+	ScrollSnap,
+	ShowItem,
+	TapToContinue,
+}

@@ -1,0 +1,7 @@
+// Phase of the rewards screens.
+public enum RewardsState
+{
+	Tokens,
+	Trophies,
+	Chests,
+}

@@ -1,0 +1,6 @@
+// Layers the shadow projector draws on.
+public enum ShadowControllerMask
+{
+	groundAndTrack,
+	UI,
+}

@@ -1,0 +1,6 @@
+// Camera projection of the shadow controller.
+public enum ShadowControllerProjection
+{
+	perspective,
+	orthographic,
+}

@@ -1,0 +1,7 @@
+// Music set played by ManagerMusic.
+public enum SongType
+{
+	None,
+	MainMenu,
+	Gameplay,
+}

@@ -1,0 +1,10 @@
+// State of a story map element.
+public enum StoryElementState
+{
+	Locked,
+	UnlockedNew,
+	Unlocked,
+	Completed,
+	Collectable,
+	Collected,
+}

@@ -1,0 +1,6 @@
+// Kind of story map element: a track stage or a collectable.
+public enum StoryElementType
+{
+	Track,
+	Collect,
+}

@@ -1,0 +1,7 @@
+// How many editor mode buttons are shown.
+public enum SwitchEditorModeState
+{
+	NoButtons,
+	OneButton,
+	AllButtons,
+}

@@ -1,0 +1,7 @@
+// Sprite side of a tab in a tab bar.
+public enum TabFilterSide
+{
+	Left,
+	Center,
+	Right,
+}

@@ -1,0 +1,7 @@
+// Which buttons the top bar shows.
+public enum TopBarMode
+{
+	AllButtons,
+	OnlyCurrency,
+	OnlyProfile,
+}

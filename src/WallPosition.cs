@@ -1,0 +1,6 @@
+// Position of a vertical wall enemy.
+public enum WallPosition
+{
+	UP,
+	DOWN,
+}
