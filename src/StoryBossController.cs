@@ -1,9 +1,8 @@
 /*
  * The story race at the end of a world, against that world's boss: the first AI kart of the race.
  * It runs as a story race (the AI karts kept near the player, results and ghost sent at the end),
- * with two differences: while the race is Playing the boss fires its own item every few seconds
- * (each world's boss, BossFightW1..W4, says which and how often), and the player wins only by
- * finishing ahead of the boss.
+ * with one difference: the boss is always in first mode, and the player wins only by finishing
+ * ahead of the boss.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,16 +10,6 @@ using UnityEngine.SceneManagement;
 
 abstract class StoryBossController : GameModeBase
 {
-	/// <summary>
-	/// The item the boss fires.
-	/// </summary>
-	protected abstract ItemsEnum BossItem { get; }
-
-	/// <summary>
-	/// Seconds between two shots of the boss.
-	/// </summary>
-	protected abstract float BossItemInterval { get; }
-
 	internal KartBehaviourAI Boss { get; private set; }
 
 	/// <summary>
@@ -59,22 +48,6 @@ abstract class StoryBossController : GameModeBase
 		}
 
 		ManagerAnalytics.LogStoryLevelStarted(BuildLevelData(0, 0, null));
-
-		if (Boss != null && BossItem != ItemsEnum.none && BossItemInterval > 0f)
-		{
-			InvokeRepeating(UseBossItem, BossItemInterval, BossItemInterval);
-		}
-	}
-
-	private void UseBossItem()
-	{
-		if (GameModeStatus != GameModeState.Playing || Boss == null || Boss.entity == null || Boss.entity.hasFinished)
-		{
-			return;
-		}
-
-		Boss.SetNewItem(BossItem);
-		Boss.UseItem();
 	}
 
 	protected virtual void FixedUpdate()
@@ -129,7 +102,6 @@ abstract class StoryBossController : GameModeBase
 	public override void EndRace(bool isPortal)
 	{
 		base.EndRace(isPortal);
-		CancelInvoke();
 		Invoke(ShowResults, 5);
 		ScreenManager.CloseScreen(typeof(ScreenRaceHUD));
 	}
