@@ -250,7 +250,9 @@ namespace UnityEngine
 			if (!type.IsSerializable)
 #pragma warning restore SYSLIB0050
 			{
-				return value;
+				// The engine copies serialized data only: a game class without [Serializable] is not copied, the
+				// clone keeps what its constructor made (no state shared between clones).
+				return type.Assembly == typeof(ObjectCloner).Assembly ? value : Skip;
 			}
 			object copy;
 			try
