@@ -107,9 +107,4 @@ class AStarVoxelNode
 		}
 		return axis.z > 0 ? 4 : 5;
 	}
-
-	public override string ToString()
-	{
-		return Position + " fwd " + Forward + " up " + Up + " " + Width;
-	}
 }

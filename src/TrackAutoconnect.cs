@@ -118,7 +118,6 @@ class TrackAutoconnect : KartMonoBehaviour
 
 		AStarVoxelNode startNode = StartNodeOf(start);
 		AStarVoxelNode endNode = GoalNodeOf(end);
-		Debug.Log("Autoconnect from " + startNode + " to " + endNode);
 
 		m_start = start;
 		LastRoad = null;

@@ -2,13 +2,12 @@ using System;
 
 /// <summary>
 /// Figures of a saved track, counted when it is saved: how many road parts, race objects and walls
-/// it has, how many of the parts fork or join the road, and its laps (0 for a sprint).
+/// it has, and its laps (0 for a sprint).
 /// </summary>
 [Serializable]
 public class TrackStats
 {
 	public int parts;
-	public int forks;
 	public int objects;
 	public int walls;
 	public int laps;
@@ -19,14 +18,6 @@ public class TrackStats
 		if (track.trackParts != null)
 		{
 			stats.parts = track.trackParts.Count;
-			for (int i = 0; i < track.trackParts.Count; i++)
-			{
-				TrackPart part = track.trackParts[i];
-				if (part != null && part.nexts != null && part.previous != null && (part.nexts.Length > 1 || part.previous.Length > 1))
-				{
-					stats.forks++;
-				}
-			}
 		}
 		if (track.objects != null)
 		{
