@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class TweenAlpha : UITweener
 {
-	[Range(0f, 1f)] public float from = 1f;
-	[Range(0f, 1f)] public float to = 1f;
+	public float from = 1f;
+	public float to = 1f;
 
 	public float value
 	{

@@ -27,21 +27,6 @@ public class UIButtonColor : MonoBehaviour
 		set { SetState(value, false); }
 	}
 
-	public Color defaultColor
-	{
-		get
-		{
-			if (!mInitDone) OnInit();
-			return mDefaultColor;
-		}
-		set
-		{
-			if (!mInitDone) OnInit();
-			mDefaultColor = value;
-			UpdateColor(true);
-		}
-	}
-
 	public virtual bool isEnabled
 	{
 		get { return enabled; }

@@ -61,13 +61,6 @@ public class UIPanel : UIRect
 		set { mClipSoftness = value; }
 	}
 
-	// Centre (x, y) and size (z, w) of the clipping area before the offset.
-	public Vector4 baseClipRegion
-	{
-		get { return mClipRange; }
-		set { mClipRange = value; }
-	}
-
 	public Vector4 finalClipRegion
 	{
 		get

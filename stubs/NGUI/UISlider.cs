@@ -9,7 +9,7 @@ public class UISlider : MonoBehaviour
 	public Transform thumb;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	[SerializeField] [Range(0f, 1f)] float mValue = 1f;
+	[SerializeField] float mValue = 1f;
 
 	public float value
 	{

@@ -24,10 +24,6 @@ namespace UnityEngine.Purchasing
 	{
 		public string localizedPriceString { get; internal set; } = string.Empty;
 
-		public string localizedTitle { get; internal set; } = string.Empty;
-
-		public string localizedDescription { get; internal set; } = string.Empty;
-
 		public string isoCurrencyCode { get; internal set; } = string.Empty;
 
 		public decimal localizedPrice { get; internal set; }
@@ -51,11 +47,6 @@ namespace UnityEngine.Purchasing
 		public string transactionID { get; internal set; }
 
 		public string receipt { get; internal set; }
-
-		public bool hasReceipt
-		{
-			get { return !string.IsNullOrEmpty(receipt); }
-		}
 	}
 
 	public class ProductCollection

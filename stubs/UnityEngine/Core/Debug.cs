@@ -35,11 +35,6 @@ namespace UnityEngine
 			Write("Log", message);
 		}
 
-		public static void LogFormat(string format, params object[] args)
-		{
-			Write("Log", string.Format(format, args));
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write("Warning", message);

@@ -71,11 +71,6 @@ namespace UnityEngine
 			EngineLoop.StopCoroutines(this, c => c.m_methodName == methodName);
 		}
 
-		public void StopAllCoroutines()
-		{
-			EngineLoop.StopCoroutines(this, c => true);
-		}
-
 		// ---- Invoke ----
 
 		public void Invoke(string methodName, float time)
@@ -106,11 +101,6 @@ namespace UnityEngine
 		public bool IsInvoking(string methodName)
 		{
 			return EngineLoop.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

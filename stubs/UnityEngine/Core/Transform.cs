@@ -162,35 +162,6 @@ namespace UnityEngine
 			return (object)m_parent != null ? m_parent.m_children.IndexOf(this) : 0;
 		}
 
-		public void SetSiblingIndex(int index)
-		{
-			if ((object)m_parent == null)
-			{
-				return;
-			}
-			List<Transform> siblings = m_parent.m_children;
-			siblings.Remove(this);
-			siblings.Insert(Math.Max(0, Math.Min(index, siblings.Count)), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			for (int i = 0; i < m_children.Count; i++)
@@ -260,12 +231,6 @@ namespace UnityEngine
 		public Vector3 lossyScale
 		{
 			get { return (object)m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
-		}
-
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
 		}
 
 		public Vector3 forward
@@ -434,13 +399,6 @@ namespace UnityEngine
 			{
 				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 			}
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion delta = Quaternion.AngleAxis(angle, axis);
-			position = point + delta * (position - point);
-			rotation = delta * rotation;
 		}
 
 		public void LookAt(Transform target)

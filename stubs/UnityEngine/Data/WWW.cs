@@ -83,11 +83,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return m_isDone && m_result.headers != null ? m_result.headers : new Dictionary<string, string>(); }
-		}
-
 		public Texture2D texture
 		{
 			get
@@ -115,15 +110,6 @@ namespace UnityEngine
 				return null;
 			}
 			return EscapeBytes(Encoding.UTF8.GetBytes(s));
-		}
-
-		public static string UnEscapeURL(string s)
-		{
-			if (s == null)
-			{
-				return null;
-			}
-			return Uri.UnescapeDataString(s.Replace('+', ' '));
 		}
 
 		// Form/URL escaping as the engine's transcoder: letters, digits and -_.* kept, space as '+', the rest %XX.

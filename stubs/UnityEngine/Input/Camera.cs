@@ -69,16 +69,6 @@ namespace UnityEngine
 			get { return null; }
 		}
 
-		public static Camera[] allCameras
-		{
-			get { return LiveCameras().ToArray(); }
-		}
-
-		public static int allCamerasCount
-		{
-			get { return LiveCameras().Count; }
-		}
-
 		// ---- settings ----
 
 		public float fieldOfView { get; set; } = 60f;
@@ -120,11 +110,6 @@ namespace UnityEngine
 				m_aspect = value;
 				m_aspectSet = true;
 			}
-		}
-
-		public void ResetAspect()
-		{
-			m_aspectSet = false;
 		}
 
 		float TargetWidth
@@ -189,11 +174,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void ResetProjectionMatrix()
-		{
-			m_projectionSet = false;
-		}
-
 		// Camera space looks down -Z, as the engine's (OpenGL) convention.
 		public Matrix4x4 worldToCameraMatrix
 		{
@@ -216,11 +196,6 @@ namespace UnityEngine
 				m_worldToCamera = value;
 				m_worldToCameraSet = true;
 			}
-		}
-
-		public void ResetWorldToCameraMatrix()
-		{
-			m_worldToCameraSet = false;
 		}
 
 		public Matrix4x4 cameraToWorldMatrix
@@ -286,11 +261,6 @@ namespace UnityEngine
 			Vector3 nearWorld = toWorld.MultiplyPoint3x4(nearView);
 			Vector3 farWorld = toWorld.MultiplyPoint3x4(farView);
 			return new Ray(nearWorld, farWorld - nearWorld);
-		}
-
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			return ScreenPointToRay(ViewportToScreenPoint(position));
 		}
 
 		// The camera-space points on the near and far planes under a screen point.

@@ -65,15 +65,6 @@ namespace UnityEngine
 			s_touches = touches != null ? (Touch[])touches.Clone() : new Touch[0];
 		}
 
-		// Lets go of every key, button, axis and touch.
-		public static void ResetInputAxes()
-		{
-			s_keys.Clear();
-			s_buttons.Clear();
-			s_axes.Clear();
-			s_touches = new Touch[0];
-		}
-
 		static void OnFrame(float deltaTime)
 		{
 			Advance(s_keys, s_keysLastFrame, s_keysDown, s_keysUp);
@@ -175,16 +166,6 @@ namespace UnityEngine
 			return s_buttons.Contains(buttonName);
 		}
 
-		public static bool GetButtonDown(string buttonName)
-		{
-			return s_buttonsDown.Contains(buttonName);
-		}
-
-		public static bool GetButtonUp(string buttonName)
-		{
-			return s_buttonsUp.Contains(buttonName);
-		}
-
 		public static float GetAxis(string axisName)
 		{
 			float value;
@@ -200,29 +181,7 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; set; }
 
-		public static Vector2 mouseScrollDelta
-		{
-			get { return new Vector2(0f, GetAxis("Mouse ScrollWheel")); }
-		}
-
-		public static bool GetMouseButton(int button)
-		{
-			return GetKey(KeyCode.Mouse0 + button);
-		}
-
-		public static bool GetMouseButtonDown(int button)
-		{
-			return GetKeyDown(KeyCode.Mouse0 + button);
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return GetKeyUp(KeyCode.Mouse0 + button);
-		}
-
 		// ---- touches ----
-
-		public static bool multiTouchEnabled { get; set; } = true;
 
 		public static int touchCount
 		{

@@ -11,12 +11,6 @@ namespace UnityEngine
 		AutoRotation = 5
 	}
 
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
-	}
-
 	public static class Screen
 	{
 		static int s_width = 1280;
@@ -37,13 +31,6 @@ namespace UnityEngine
 		public static float dpi { get; set; } = 96f;
 
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-		public static Rect safeArea
-		{
-			get { return new Rect(0f, 0f, s_width, s_height); }
-		}
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{

@@ -12,34 +12,5 @@ namespace UnityEngine
 			get { return "PC"; }
 		}
 
-		public static string deviceName
-		{
-			get { return Environment.MachineName; }
-		}
-
-		// Stable per machine and user: a hash of their names.
-		public static string deviceUniqueIdentifier
-		{
-			get
-			{
-				byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
-				return Convert.ToHexString(hash).ToLowerInvariant();
-			}
-		}
-
-		public static string operatingSystem
-		{
-			get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; }
-		}
-
-		public static int processorCount
-		{
-			get { return Environment.ProcessorCount; }
-		}
-
-		public static int systemMemorySize
-		{
-			get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
-		}
 	}
 }

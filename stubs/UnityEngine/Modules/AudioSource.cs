@@ -60,11 +60,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void UnPause()
-		{
-			m_paused = false;
-		}
-
 		static void StepAll(float deltaTime)
 		{
 			foreach (AudioSource source in new List<AudioSource>(s_playing))

@@ -13,7 +13,6 @@ namespace UnityEngine
 		Dictionary<int, Texture> m_textures = new Dictionary<int, Texture>();
 		Dictionary<int, Vector2> m_offsets = new Dictionary<int, Vector2>();
 		Dictionary<int, Vector2> m_scales = new Dictionary<int, Vector2>();
-		HashSet<string> m_keywords = new HashSet<string>();
 
 		// The renderer whose .material made this copy (so a cloned renderer makes its own copy).
 		internal Renderer instanceOwner;
@@ -64,24 +63,6 @@ namespace UnityEngine
 		{
 			get { return GetTexture(s_mainTex); }
 			set { SetTexture(s_mainTex, value); }
-		}
-
-		public Vector2 mainTextureOffset
-		{
-			get { return GetTextureOffset(s_mainTex); }
-			set { SetTextureOffset(s_mainTex, value); }
-		}
-
-		public Vector2 mainTextureScale
-		{
-			get { return GetTextureScale(s_mainTex); }
-			set { SetTextureScale(s_mainTex, value); }
-		}
-
-		public string[] shaderKeywords
-		{
-			get { return new List<string>(m_keywords).ToArray(); }
-			set { m_keywords = new HashSet<string>(value ?? new string[0]); }
 		}
 
 		public bool HasProperty(string name)
@@ -253,21 +234,6 @@ namespace UnityEngine
 			m_scales[nameID] = value;
 		}
 
-		public void EnableKeyword(string keyword)
-		{
-			m_keywords.Add(keyword);
-		}
-
-		public void DisableKeyword(string keyword)
-		{
-			m_keywords.Remove(keyword);
-		}
-
-		public bool IsKeywordEnabled(string keyword)
-		{
-			return m_keywords.Contains(keyword);
-		}
-
 		// Shader tags are not kept; the render type follows the render queue as the engine's shaders set them.
 		public string GetTag(string tag, bool searchFallbacks, string defaultValue = "")
 		{
@@ -306,7 +272,6 @@ namespace UnityEngine
 			m_textures = new Dictionary<int, Texture>(mat.m_textures);
 			m_offsets = new Dictionary<int, Vector2>(mat.m_offsets);
 			m_scales = new Dictionary<int, Vector2>(mat.m_scales);
-			m_keywords = new HashSet<string>(mat.m_keywords);
 		}
 	}
 }

@@ -49,18 +49,6 @@ namespace UnityEngine
 			set { m_tangents = value != null ? (Vector4[])value.Clone() : new Vector4[0]; }
 		}
 
-		public Vector2[] uv
-		{
-			get { return (Vector2[])m_uv.Clone(); }
-			set { m_uv = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
-		}
-
-		public Vector2[] uv2
-		{
-			get { return (Vector2[])m_uv2.Clone(); }
-			set { m_uv2 = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
-		}
-
 		public Color[] colors
 		{
 			get { return (Color[])m_colors.Clone(); }
@@ -86,41 +74,10 @@ namespace UnityEngine
 			}
 		}
 
-		public int subMeshCount
-		{
-			get { return m_subMeshes.Count; }
-			set
-			{
-				while (m_subMeshes.Count < value)
-				{
-					m_subMeshes.Add(new int[0]);
-				}
-				if (value >= 0 && m_subMeshes.Count > value)
-				{
-					m_subMeshes.RemoveRange(value, m_subMeshes.Count - value);
-				}
-			}
-		}
-
 		public Bounds bounds
 		{
 			get { return m_bounds; }
 			set { m_bounds = value; }
-		}
-
-		public int[] GetTriangles(int submesh)
-		{
-			return (int[])m_subMeshes[submesh].Clone();
-		}
-
-		public void SetTriangles(int[] triangles, int submesh)
-		{
-			if (submesh >= m_subMeshes.Count)
-			{
-				subMeshCount = submesh + 1;
-			}
-			m_subMeshes[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
-			RecalculateBounds();
 		}
 
 		public void Clear()
@@ -133,10 +90,6 @@ namespace UnityEngine
 			m_colors = new Color[0];
 			m_subMeshes = new List<int[]> { new int[0] };
 			m_bounds = new Bounds(Vector3.zero, Vector3.zero);
-		}
-
-		public void MarkDynamic()
-		{
 		}
 
 		public void RecalculateBounds()

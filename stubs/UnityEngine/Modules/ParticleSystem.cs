@@ -19,7 +19,6 @@ namespace UnityEngine
 
 		float m_duration = 5f;
 		bool m_loop = true;
-		float m_simulationSpeed = 1f;
 		MinMaxCurve m_startLifetime = new MinMaxCurve(5f);
 		MinMaxCurve m_startSize = new MinMaxCurve(1f);
 		MinMaxCurve m_startSpeed = new MinMaxCurve(5f);
@@ -37,11 +36,6 @@ namespace UnityEngine
 		public bool isPaused
 		{
 			get { return m_playing && m_paused; }
-		}
-
-		public bool isStopped
-		{
-			get { return !m_playing; }
 		}
 
 		public float time
@@ -156,7 +150,7 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				ps.m_time += deltaTime * ps.m_simulationSpeed;
+				ps.m_time += deltaTime;
 				if (ps.m_loop)
 				{
 					if (ps.m_duration > 0f && ps.m_time >= ps.m_duration)
@@ -192,12 +186,6 @@ namespace UnityEngine
 			{
 				get { return m_ps.m_loop; }
 				set { m_ps.m_loop = value; }
-			}
-
-			public float simulationSpeed
-			{
-				get { return m_ps.m_simulationSpeed; }
-				set { m_ps.m_simulationSpeed = value; }
 			}
 
 			public MinMaxCurve startLifetime

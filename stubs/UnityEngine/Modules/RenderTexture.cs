@@ -36,11 +36,6 @@ namespace UnityEngine
 			isCreated = false;
 		}
 
-		public bool IsCreated()
-		{
-			return isCreated;
-		}
-
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
 		{
 			for (int i = 0; i < s_temporaryPool.Count; i++)

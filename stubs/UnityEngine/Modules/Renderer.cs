@@ -32,11 +32,7 @@ namespace UnityEngine
 		{
 			get { return m_enabled && gameObject != null && gameObject.activeInHierarchy; }
 		}
-
-		public bool receiveShadows { get; set; } = true;
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-
 		public Material sharedMaterial
 		{
 			get { return m_materials.Length > 0 ? m_materials[0] : null; }

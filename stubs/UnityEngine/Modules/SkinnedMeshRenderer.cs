@@ -5,19 +5,9 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh { get; set; }
 		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
-
 		internal override Mesh GetBoundsMesh()
 		{
 			return sharedMesh;
-		}
-
-		public void BakeMesh(Mesh mesh)
-		{
-			if (mesh != null && sharedMesh != null)
-			{
-				mesh.CopyFrom(sharedMesh);
-			}
 		}
 	}
 }

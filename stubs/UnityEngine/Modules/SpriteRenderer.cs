@@ -5,6 +5,5 @@ namespace UnityEngine
 	{
 		public Color color { get; set; } = Color.white;
 		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 }

@@ -34,12 +34,6 @@ namespace UnityEngine
 
 		public TextureFormat format { get; private set; }
 
-		// The bytes given to the last LoadImage whose pixels could not be read (a JPG).
-		internal byte[] imageBytes
-		{
-			get { return m_imageBytes; }
-		}
-
 		void Allocate(int w, int h)
 		{
 			m_width = Math.Max(0, w);

@@ -141,12 +141,6 @@ namespace UnityEngine.Video
 			m_audioTargets[trackIndex] = source;
 		}
 
-		public AudioSource GetTargetAudioSource(ushort trackIndex)
-		{
-			AudioSource source;
-			return m_audioTargets.TryGetValue(trackIndex, out source) ? source : null;
-		}
-
 		void Unprepare()
 		{
 			m_playing = false;

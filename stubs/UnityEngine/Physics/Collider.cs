@@ -31,8 +31,6 @@ namespace UnityEngine
 			set { m_isTrigger = value; }
 		}
 
-		public float contactOffset { get; set; } = 0.01f;
-
 		public Rigidbody attachedRigidbody
 		{
 			get
@@ -97,11 +95,6 @@ namespace UnityEngine
 				}
 			}
 			return best;
-		}
-
-		public Vector3 ClosestPointOnBounds(Vector3 position)
-		{
-			return bounds.ClosestPoint(position);
 		}
 
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)

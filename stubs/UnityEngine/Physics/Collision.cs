@@ -19,11 +19,6 @@ namespace UnityEngine
 			get { return m_normal; }
 		}
 
-		public Collider thisCollider
-		{
-			get { return m_thisCollider; }
-		}
-
 		public Collider otherCollider
 		{
 			get { return m_otherCollider; }
@@ -80,31 +75,10 @@ namespace UnityEngine
 			get { return m_relativeVelocity; }
 		}
 
-		public Vector3 impulse
-		{
-			get { return m_impulse; }
-		}
-
 		public ContactPoint[] contacts
 		{
 			get { return (ContactPoint[])m_contacts.Clone(); }
 		}
 
-		public int contactCount
-		{
-			get { return m_contacts.Length; }
-		}
-
-		public ContactPoint GetContact(int index)
-		{
-			return m_contacts[index];
-		}
-
-		public int GetContacts(ContactPoint[] contacts)
-		{
-			int count = System.Math.Min(contacts.Length, m_contacts.Length);
-			System.Array.Copy(m_contacts, contacts, count);
-			return count;
-		}
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 
@@ -23,11 +22,6 @@ namespace UnityEngine
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
 		{
 			PhysicsWorld.SetIgnored(collider1, collider2, ignore);
-		}
-
-		public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
-		{
-			return (object)collider1 != null && (object)collider2 != null && PhysicsWorld.IsIgnored(collider1, collider2);
 		}
 
 		// ---- Raycast ----
@@ -223,11 +217,6 @@ namespace UnityEngine
 				results[i] = found[i];
 			}
 			return count;
-		}
-
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return OverlapSphereList(position, radius, layerMask, queryTriggerInteraction, true).Count > 0;
 		}
 
 		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default(Quaternion), int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)

@@ -40,14 +40,6 @@ namespace UnityEngine
 		Extrapolate = 2
 	}
 
-	public enum CollisionDetectionMode
-	{
-		Discrete = 0,
-		Continuous = 1,
-		ContinuousDynamic = 2,
-		ContinuousSpeculative = 3
-	}
-
 	public enum PhysicMaterialCombine
 	{
 		Average = 0,

@@ -100,11 +100,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool IsIgnored(Collider a, Collider b)
-		{
-			return s_ignored.Contains(new Pair(a, b));
-		}
-
 		// One fixed step: integrate the bodies, then send the contact messages.
 		static void Step(float dt)
 		{

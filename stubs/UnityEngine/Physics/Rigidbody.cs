@@ -15,10 +15,6 @@ namespace UnityEngine
 		bool m_sleeping;
 		bool m_hasCenterOfMass;
 		Vector3 m_centerOfMass;
-		bool m_hasMovePosition;
-		Vector3 m_movePosition;
-		bool m_hasMoveRotation;
-		Quaternion m_moveRotation;
 
 		public Rigidbody()
 		{
@@ -60,41 +56,15 @@ namespace UnityEngine
 
 		public float maxAngularVelocity { get; set; } = 7f;
 
-		public float maxDepenetrationVelocity { get; set; } = 10f;
-
-		public float sleepThreshold { get; set; } = 0.005f;
-
 		public bool useGravity { get; set; } = true;
 
 		public bool isKinematic { get; set; }
 
 		public bool detectCollisions { get; set; } = true;
 
-		public bool freezeRotation
-		{
-			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-			set
-			{
-				if (value)
-				{
-					constraints |= RigidbodyConstraints.FreezeRotation;
-				}
-				else
-				{
-					constraints &= ~RigidbodyConstraints.FreezeRotation;
-				}
-			}
-		}
-
 		public RigidbodyConstraints constraints { get; set; }
 
 		public RigidbodyInterpolation interpolation { get; set; }
-
-		public CollisionDetectionMode collisionDetectionMode { get; set; }
-
-		public Vector3 inertiaTensor { get; set; } = Vector3.one;
-
-		public Quaternion inertiaTensorRotation { get; set; } = Quaternion.identity;
 
 		public Vector3 centerOfMass
 		{
@@ -104,11 +74,6 @@ namespace UnityEngine
 				m_centerOfMass = value;
 				m_hasCenterOfMass = true;
 			}
-		}
-
-		public void ResetCenterOfMass()
-		{
-			m_hasCenterOfMass = false;
 		}
 
 		public Vector3 worldCenterOfMass
@@ -126,23 +91,6 @@ namespace UnityEngine
 		{
 			get { return transform.rotation; }
 			set { transform.rotation = value; }
-		}
-
-		public void MovePosition(Vector3 position)
-		{
-			m_movePosition = position;
-			m_hasMovePosition = true;
-		}
-
-		public void MoveRotation(Quaternion rot)
-		{
-			m_moveRotation = rot;
-			m_hasMoveRotation = true;
-		}
-
-		public bool IsSleeping()
-		{
-			return m_sleeping;
 		}
 
 		public void Sleep()
@@ -251,16 +199,6 @@ namespace UnityEngine
 			AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
 		}
 
-		public Vector3 GetPointVelocity(Vector3 worldPoint)
-		{
-			return m_velocity + Vector3.Cross(m_angularVelocity, worldPoint - worldCenterOfMass);
-		}
-
-		public Vector3 GetRelativePointVelocity(Vector3 relativePoint)
-		{
-			return GetPointVelocity(transform.TransformPoint(relativePoint));
-		}
-
 		// ---- the fixed step ----
 
 		internal bool IsLive
@@ -274,29 +212,7 @@ namespace UnityEngine
 			if (isKinematic)
 			{
 				ClearForces();
-				if (m_hasMovePosition)
-				{
-					Vector3 previous = t.position;
-					t.position = m_movePosition;
-					m_velocity = dt > 0f ? (m_movePosition - previous) / dt : Vector3.zero;
-				}
-				if (m_hasMoveRotation)
-				{
-					t.rotation = m_moveRotation;
-				}
-				m_hasMovePosition = false;
-				m_hasMoveRotation = false;
 				return;
-			}
-			if (m_hasMovePosition)
-			{
-				t.position = m_movePosition;
-				m_hasMovePosition = false;
-			}
-			if (m_hasMoveRotation)
-			{
-				t.rotation = m_moveRotation;
-				m_hasMoveRotation = false;
 			}
 			if (m_sleeping)
 			{

@@ -23,11 +23,6 @@ namespace UnityEngine.EventSystems
 			set { s_current = value; }
 		}
 
-		public GameObject currentSelectedGameObject
-		{
-			get { return m_currentSelected; }
-		}
-
 		public void SetSelectedGameObject(GameObject selected)
 		{
 			m_currentSelected = selected;
