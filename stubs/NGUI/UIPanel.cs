@@ -100,17 +100,6 @@ public class UIPanel : UIRect
 		}
 	}
 
-	public override Vector3[] worldCorners
-	{
-		get
-		{
-			Vector3[] corners = localCorners;
-			Transform t = transform;
-			for (int i = 0; i < 4; ++i) corners[i] = t.TransformPoint(corners[i]);
-			return corners;
-		}
-	}
-
 	// Whether a quad given by world corners overlaps the clipping area (always, when not clipped).
 	public bool IsVisible(Vector3 a, Vector3 b, Vector3 c, Vector3 d)
 	{

@@ -27,7 +27,16 @@ public abstract class UIRect : MonoBehaviour
 
 	public abstract Vector3[] localCorners { get; }
 
-	public abstract Vector3[] worldCorners { get; }
+	public Vector3[] worldCorners
+	{
+		get
+		{
+			Vector3[] corners = localCorners;
+			Transform t = transform;
+			for (int i = 0; i < 4; ++i) corners[i] = t.TransformPoint(corners[i]);
+			return corners;
+		}
+	}
 
 	// No anchors are kept by the stand-in: these have nothing to update.
 	public void ResetAnchors()
