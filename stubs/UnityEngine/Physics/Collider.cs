@@ -82,19 +82,7 @@ namespace UnityEngine
 		{
 			List<PhysicsShape> shapes = new List<PhysicsShape>();
 			BuildShapes(shapes);
-			Vector3 best = position;
-			float bestDistance = float.PositiveInfinity;
-			foreach (PhysicsShape shape in shapes)
-			{
-				Vector3 p = shape.ClosestPoint(position);
-				float d = (p - position).sqrMagnitude;
-				if (d < bestDistance)
-				{
-					bestDistance = d;
-					best = p;
-				}
-			}
-			return best;
+			return Physics.ClosestOf(shapes, position);
 		}
 
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)

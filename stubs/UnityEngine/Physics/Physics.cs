@@ -266,7 +266,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		static Vector3 ClosestOf(List<PhysicsShape> shapes, Vector3 position)
+		internal static Vector3 ClosestOf(List<PhysicsShape> shapes, Vector3 position)
 		{
 			Vector3 best = position;
 			float bestDistance = float.PositiveInfinity;
