@@ -139,7 +139,7 @@ namespace GameServer
 			foreach (string part in StarterParts)
 			{
 				string id = "CarAdventure_Normal_" + part;
-				player.garage.parts.Add(new KartPart { id = id, car = "CarAdventure", part = part, rarity = "Normal", level = 1, speed = 100, acceleration = 100, handling = 100, drifting = 100, boost = 100, offroad = 100, weight = 100 });
+				player.garage.parts.Add(new KartPartStats { id = id, car = "CarAdventure", part = part, rarity = "Normal", level = 1, speed = 100, acceleration = 100, handling = 100, drifting = 100, boost = 100, offroad = 100, weight = 100, specialType = "" });
 				car = SetCarPart(car, part, id);
 			}
 			player.garage.cars.Add(car);
@@ -671,7 +671,7 @@ namespace GameServer
 					garage.targetItemType = partIds.Count > 0 ? "Part" : colorIds.Count > 0 ? "Color" : "";
 					break;
 				case 3: // Activate: the items melt; the magic table is all zeros, so the target gains no level
-					KartPart targetPart = garage.targetItemType == "Part" ? garage.parts.Find(p => p.id == garage.targetItemId) : null;
+					KartPartStats targetPart = garage.targetItemType == "Part" ? garage.parts.Find(p => p.id == garage.targetItemId) : null;
 					KartColor targetColor = garage.targetItemType == "Color" ? garage.colors.Find(c => c.id == garage.targetItemId) : null;
 					if (targetPart == null && targetColor == null)
 					{

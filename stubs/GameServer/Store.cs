@@ -95,31 +95,12 @@ namespace GameServer
 
 	internal class Garage
 	{
-		public List<KartPart> parts = new List<KartPart>();
+		public List<KartPartStats> parts = new List<KartPartStats>();
 		public List<KartColor> colors = new List<KartColor>();
 		public List<KartCar> cars = new List<KartCar>();
 		public string targetItemId = "";
 		public string targetItemType = "";
 		public string selCarId = "";
-	}
-
-	internal class KartPart
-	{
-		public string id;
-		public string car;
-		public string part;
-		public string rarity;
-		public int level;
-		public int speed;
-		public int acceleration;
-		public int handling;
-		public int drifting;
-		public int boost;
-		public int offroad;
-		public int weight;
-		public string specialType = "";
-		public int specialPoints;
-		public int inCauldron;
 	}
 
 	internal class KartColor
