@@ -285,38 +285,21 @@ namespace UnityEngine
 
 		static List<Collider> OverlapSphereList(Vector3 position, float radius, int layerMask, QueryTriggerInteraction query, bool firstOnly)
 		{
-			List<Collider> found = new List<Collider>();
 			Bounds area = new Bounds(position, Vector3.one * (radius * 2f));
-			List<PhysicsShape> shapes = new List<PhysicsShape>();
-			foreach (Collider c in Candidates(layerMask, query))
-			{
-				if (!c.bounds.Intersects(area))
-				{
-					continue;
-				}
-				shapes.Clear();
-				c.BuildShapes(shapes);
-				foreach (PhysicsShape shape in shapes)
-				{
-					if (shape.OverlapsSphere(position, radius))
-					{
-						found.Add(c);
-						break;
-					}
-				}
-				if (firstOnly && found.Count > 0)
-				{
-					break;
-				}
-			}
-			return found;
+			return OverlapList(area, shape => shape.OverlapsSphere(position, radius), layerMask, query, firstOnly);
 		}
 
 		static List<Collider> OverlapBoxList(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask, QueryTriggerInteraction query, bool firstOnly)
 		{
-			List<Collider> found = new List<Collider>();
 			PhysicsShape box = PhysicsShape.Box(center, Orientation(orientation), halfExtents);
 			Bounds area = box.GetBounds();
+			return OverlapList(area, shape => shape.GetBounds().Intersects(area) && shape.OverlapsBox(box), layerMask, query, firstOnly);
+		}
+
+		// The colliders within the area that have a shape the test accepts.
+		static List<Collider> OverlapList(Bounds area, Func<PhysicsShape, bool> overlaps, int layerMask, QueryTriggerInteraction query, bool firstOnly)
+		{
+			List<Collider> found = new List<Collider>();
 			List<PhysicsShape> shapes = new List<PhysicsShape>();
 			foreach (Collider c in Candidates(layerMask, query))
 			{
@@ -328,7 +311,7 @@ namespace UnityEngine
 				c.BuildShapes(shapes);
 				foreach (PhysicsShape shape in shapes)
 				{
-					if (shape.GetBounds().Intersects(area) && shape.OverlapsBox(box))
+					if (overlaps(shape))
 					{
 						found.Add(c);
 						break;
