@@ -121,7 +121,7 @@ abstract class GameModeBase : KartMonoBehaviour
     /// After the race is Over, hasFinished is no longer set, but RaceOver still runs for every kart
     /// that arrives.
     /// </summary>
-    private void KartFinished(KartBehaviour kart)
+    protected virtual void KartFinished(KartBehaviour kart)
     {
         Debug.Log("Kart Finished " + kart.name);
 

@@ -58,35 +58,10 @@ abstract class StoryBossController : GameModeBase
 		}
 	}
 
-	internal override void OnKartLap(KartBehaviour kart)
-	{
-		if (!Track.IsCircuit)
-			return;
-
-		if (!kart.entity.hasFinished && kart.entity.lap > LapsTotal)
-			BossRaceKartFinished(kart);
-
-		if (kart is KartBehaviourGhost || kart is KartBehaviourAI)
-			return;
-
-		if (kart.entity.hasFinished && GameModeStatus != GameModeState.Over)
-			EndRace(false);
-	}
-
-	internal override void OnKartEndingReachPortal(KartBehaviour kart)
-	{
-		BossRaceKartFinished(kart);
-
-		if (kart is KartBehaviourGhost || kart is KartBehaviourAI)
-			return;
-
-		EndRace(true);
-	}
-
 	/// <summary>
 	/// As a kart finishing any race, but the player's result is a win only ahead of the boss.
 	/// </summary>
-	private void BossRaceKartFinished(KartBehaviour kart)
+	protected override void KartFinished(KartBehaviour kart)
 	{
 		Debug.Log("Kart Finished " + kart.name);
 
