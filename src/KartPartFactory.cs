@@ -80,7 +80,7 @@ public static class KartPartFactory
 		{
 		case KartPartType.Cockpit:
 			KartCockpit cockpit = go.AddComponent<KartCockpit>();
-			AddMesh(cockpit, root, MESH, new Vector3(0f, 1f, 0f), new Vector3(1.4f, 1.2f, 1.6f), MATERIAL_COCKPIT);
+			AddMesh(cockpit, go, new Vector3(0f, 1f, 0f), new Vector3(1.4f, 1.2f, 1.6f), MATERIAL_COCKPIT);
 			AddHelper(root, KartCockpit.FRONT_HELPER, new Vector3(0f, 0.6f, 0.8f));
 			AddHelper(root, KartCockpit.REAR_HELPER, new Vector3(0f, 0.6f, -0.8f));
 			return cockpit;
@@ -90,7 +90,7 @@ public static class KartPartFactory
 			// The front reaches forward from the cockpit, the rear backward.
 			float dir = type == KartPartType.Front ? 1f : -1f;
 			KartEnd end = go.AddComponent<KartEnd>();
-			AddMesh(end, root, MESH, new Vector3(0f, 0f, 0.6f * dir), new Vector3(1.6f, 0.6f, 1.2f), MATERIAL_END);
+			AddMesh(end, AddHelper(root, MESH, Vector3.zero).gameObject, new Vector3(0f, 0f, 0.6f * dir), new Vector3(1.6f, 0.6f, 1.2f), MATERIAL_END);
 			AddHelper(root, KartEnd.WHEEL_RIGHT_HELPER, new Vector3(WHEEL_SIDE, WHEEL_HEIGHT, WHEEL_LENGTH * dir));
 			AddHelper(root, KartEnd.WHEEL_LEFT_HELPER, new Vector3(-WHEEL_SIDE, WHEEL_HEIGHT, WHEEL_LENGTH * dir));
 			if (type == KartPartType.Rear)
@@ -104,14 +104,14 @@ public static class KartPartFactory
 			// The hub is at the wheel's origin; the visual hangs under a suspension object.
 			KartWheel wheel = go.AddComponent<KartWheel>();
 			Transform suspension = AddHelper(root, SUSPENSION, Vector3.zero);
-			AddMesh(wheel, suspension, KartWheel.VISUAL, Vector3.zero, new Vector3(WHEEL_WIDTH, WHEEL_RADIUS * 2f, WHEEL_RADIUS * 2f), MATERIAL_WHEEL);
+			AddMesh(wheel, AddHelper(suspension, KartWheel.VISUAL, Vector3.zero).gameObject, Vector3.zero, new Vector3(WHEEL_WIDTH, WHEEL_RADIUS * 2f, WHEEL_RADIUS * 2f), MATERIAL_WHEEL);
 			AddHelper(root, KartWheel.HELPER, Vector3.zero);
 			AddHelper(root, KartWheel.BASE_HELPER, new Vector3(0f, -WHEEL_RADIUS, 0f));
 			return wheel;
 
 		case KartPartType.Spoiler:
 			KartSpoiler spoiler = go.AddComponent<KartSpoiler>();
-			AddMesh(spoiler, root, MESH, new Vector3(0f, 0.2f, 0f), new Vector3(1.6f, 0.1f, 0.4f), MATERIAL_SPOILER);
+			AddMesh(spoiler, AddHelper(root, MESH, Vector3.zero).gameObject, new Vector3(0f, 0.2f, 0f), new Vector3(1.6f, 0.1f, 0.4f), MATERIAL_SPOILER);
 			return spoiler;
 		}
 
@@ -127,13 +127,13 @@ public static class KartPartFactory
 		return helper;
 	}
 
-	// A box mesh under the part, which also serves as every LOD level of it.
-	private static void AddMesh(KartPart part, Transform parent, string objectName, Vector3 center, Vector3 size, string materialName)
+	// A box mesh on the given object (the cockpit's on its own object, where the kart's mesh combiner looks
+	// first), which also serves as every LOD level of the part.
+	private static void AddMesh(KartPart part, GameObject go, Vector3 center, Vector3 size, string materialName)
 	{
 		Mesh mesh = CreateBox(center, size);
 		mesh.name = materialName;
 
-		GameObject go = AddHelper(parent, objectName, Vector3.zero).gameObject;
 		go.AddComponent<MeshFilter>().sharedMesh = mesh;
 		go.AddComponent<MeshRenderer>().sharedMaterial = GetMaterial(materialName);
 

@@ -16,12 +16,14 @@ namespace GameServer
 		public List<Track> tracks = new List<Track>();
 		public List<RaceEntry> results = new List<RaceEntry>();
 		public List<TrackRating> ratings = new List<TrackRating>();
+		public Content content = new Content();
 
 		public static Store Load(string file)
 		{
 			if (!string.IsNullOrEmpty(file) && File.Exists(file))
 			{
-				Store store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(file));
+				Store store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(file),
+					new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
 				if (store != null)
 				{
 					return store;

@@ -119,6 +119,7 @@ namespace UnityEngine
 			{
 				DestroyNow(so);
 			}
+			Resources.ClearProvided();
 			s_gameObjects.Clear();
 			s_behaviours.Clear();
 			s_scriptableObjects.Clear();
@@ -241,6 +242,31 @@ namespace UnityEngine
 		internal static void RegisterScriptableObject(ScriptableObject so)
 		{
 			s_scriptableObjects.Add(so);
+		}
+
+		// Makes an object tree (or a ScriptableObject) an asset: out of the registries, so the loop, the finders
+		// and a scene load no longer see it (Resources.Provide).
+		internal static void TakeOutOfScene(GameObject go, ScriptableObject so)
+		{
+			s_scriptableObjects.Remove(so);
+			if ((object)go == null)
+			{
+				return;
+			}
+			List<GameObject> tree = new List<GameObject>();
+			CollectTree(go, tree);
+			foreach (GameObject node in tree)
+			{
+				s_gameObjects.Remove(node);
+				foreach (Component component in node.m_components)
+				{
+					MonoBehaviour behaviour = component as MonoBehaviour;
+					if ((object)behaviour != null)
+					{
+						ForgetBehaviour(behaviour);
+					}
+				}
+			}
 		}
 
 		internal static IEnumerable<GameObject> LiveGameObjects()

@@ -228,10 +228,7 @@ namespace UnityEngine
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
-			if (!includeInactive && !activeInHierarchy)
-			{
-				return null;
-			}
+			// The object itself is always searched; its children when they are active or inactive ones are asked for.
 			Component own = GetComponent(type);
 			if (own != null)
 			{
@@ -239,6 +236,10 @@ namespace UnityEngine
 			}
 			foreach (Transform child in m_transform.m_children)
 			{
+				if (!includeInactive && !child.gameObject.activeInHierarchy)
+				{
+					continue;
+				}
 				Component found = child.gameObject.GetComponentInChildren(type, includeInactive);
 				if (found != null)
 				{

@@ -1,4 +1,5 @@
-// Stand-in for the engine's Resources: text files copied to <output>/Resources/ load as TextAssets; nothing else ships.
+// Stand-in for the engine's Resources: text files copied to <output>/Resources/ load as TextAssets, and the assets
+// that the engine's side (the start, a test) has put under a path with Provide load as the engine's project assets do.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,46 @@ namespace UnityEngine
 	{
 		private static readonly string[] s_textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
 		private static readonly Dictionary<string, TextAsset> s_loaded = new Dictionary<string, TextAsset>(StringComparer.Ordinal);
+
+		private static readonly SortedDictionary<string, Object> s_provided = new SortedDictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+		// Puts an asset under a path (e.g. "Data/Tracks/Part1"). An object tree leaves the scene, as a prefab is
+		// no scene object: it is not updated, found or unloaded, and Instantiate makes scene objects of it.
+		public static void Provide(string path, Object asset)
+		{
+			GameObject go = asset as GameObject;
+			if ((object)go == null && asset is Component)
+			{
+				go = ((Component)asset).gameObject;
+			}
+			EngineLoop.TakeOutOfScene(go, asset as ScriptableObject);
+			s_provided[Normalize(path)] = go ?? asset;
+		}
+
+		internal static void ClearProvided()
+		{
+			s_provided.Clear();
+		}
+
+		// A provided asset as the type asked: a prefab also answers the component of that type on its root.
+		private static Object AsType(Object asset, Type type)
+		{
+			if (asset == null)
+			{
+				return null;
+			}
+			if (type.IsInstanceOfType(asset))
+			{
+				return asset;
+			}
+			GameObject go = asset as GameObject;
+			return go != null && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
+		}
+
+		private static string Normalize(string path)
+		{
+			return path.Replace('\\', '/').Trim('/');
+		}
 
 		private static string RootFolder
 		{
@@ -27,7 +68,16 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			if (path == null || systemTypeInstance == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+			if (path == null || systemTypeInstance == null)
+			{
+				return null;
+			}
+			Object provided;
+			if (s_provided.TryGetValue(Normalize(path), out provided))
+			{
+				return AsType(provided, systemTypeInstance);
+			}
+			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 			{
 				return null;
 			}
@@ -63,9 +113,22 @@ namespace UnityEngine
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			List<Object> result = new List<Object>();
+			if (path != null && systemTypeInstance != null)
+			{
+				string folder = Normalize(path);
+				foreach (KeyValuePair<string, Object> entry in s_provided)
+				{
+					Object asset = AsType(entry.Value, systemTypeInstance);
+					if (asset != null && (folder.Length == 0 || entry.Key.Equals(folder, StringComparison.OrdinalIgnoreCase)
+						|| entry.Key.StartsWith(folder + "/", StringComparison.OrdinalIgnoreCase)))
+					{
+						result.Add(asset);
+					}
+				}
+			}
 			if (path != null && systemTypeInstance != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 			{
-				string folder = Path.Combine(RootFolder, path.Replace('\\', '/').Trim('/'));
+				string folder = Path.Combine(RootFolder, Normalize(path));
 				if (Directory.Exists(folder))
 				{
 					string[] files = Directory.GetFiles(folder);
@@ -141,7 +204,7 @@ namespace UnityEngine
 
 		private static bool SplitPath(string path, out string folder, out string fileName)
 		{
-			string relative = path.Replace('\\', '/').Trim('/');
+			string relative = Normalize(path);
 			int slash = relative.LastIndexOf('/');
 			fileName = slash < 0 ? relative : relative.Substring(slash + 1);
 			folder = slash < 0 ? RootFolder : Path.Combine(RootFolder, relative.Substring(0, slash));
