@@ -14,7 +14,6 @@ public static class KartPartFactory
 
 	private static readonly Dictionary<string, Material> s_materials = new Dictionary<string, Material>();
 
-	private const string MESH = "Mesh";
 	private const string SUSPENSION = "Suspension";
 
 	// Sizes of the plain models, in the kart's units (it is scaled down in the race).
@@ -90,7 +89,7 @@ public static class KartPartFactory
 			// The front reaches forward from the cockpit, the rear backward.
 			float dir = type == KartPartType.Front ? 1f : -1f;
 			KartEnd end = go.AddComponent<KartEnd>();
-			AddMesh(end, AddHelper(root, MESH, Vector3.zero).gameObject, new Vector3(0f, 0f, 0.6f * dir), new Vector3(1.6f, 0.6f, 1.2f), MATERIAL_END);
+			AddMesh(end, go, new Vector3(0f, 0f, 0.6f * dir), new Vector3(1.6f, 0.6f, 1.2f), MATERIAL_END);
 			AddHelper(root, KartEnd.WHEEL_RIGHT_HELPER, new Vector3(WHEEL_SIDE, WHEEL_HEIGHT, WHEEL_LENGTH * dir));
 			AddHelper(root, KartEnd.WHEEL_LEFT_HELPER, new Vector3(-WHEEL_SIDE, WHEEL_HEIGHT, WHEEL_LENGTH * dir));
 			if (type == KartPartType.Rear)
@@ -111,7 +110,7 @@ public static class KartPartFactory
 
 		case KartPartType.Spoiler:
 			KartSpoiler spoiler = go.AddComponent<KartSpoiler>();
-			AddMesh(spoiler, AddHelper(root, MESH, Vector3.zero).gameObject, new Vector3(0f, 0.2f, 0f), new Vector3(1.6f, 0.1f, 0.4f), MATERIAL_SPOILER);
+			AddMesh(spoiler, go, new Vector3(0f, 0.2f, 0f), new Vector3(1.6f, 0.1f, 0.4f), MATERIAL_SPOILER);
 			return spoiler;
 		}
 
@@ -127,8 +126,8 @@ public static class KartPartFactory
 		return helper;
 	}
 
-	// A box mesh on the given object (the cockpit's on its own object, where the kart's mesh combiner looks
-	// first), which also serves as every LOD level of the part.
+	// A box mesh on the given object (the part's own, where the kart's mesh combiner looks first; a wheel's
+	// visual), which also serves as every LOD level of the part.
 	private static void AddMesh(KartPart part, GameObject go, Vector3 center, Vector3 size, string materialName)
 	{
 		Mesh mesh = CreateBox(center, size);

@@ -105,6 +105,30 @@ public class RaceTests : GameTest
 		Assert.Equal(3, last.entity.place);
 		Assert.Null(EngineLoop.lastException);
 	}
+
+	[Fact]
+	public void TimeTrialRunComesBackAsAGhostOnTheTracksPathInTheNextTimeTrial()
+	{
+		RaceScene first = new RaceScene(1, 0, true);
+		List<Vector3> path = new List<Vector3>();
+		Assert.True(first.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
+		Assert.True(first.RunUntil(() => { path.Add(first.Player.transform.position); return GameModeBase.GameModeStatus == GameModeState.Over; }, 30f));
+		// As the time trial's results do: the player's run kept as the track's ghost.
+		TrackEntity entity = first.track.entity;
+		Assert.True(first.track.CommitKartStateRecord(first.Player, first.Player.kartPhysics.m_recorder));
+
+		EngineLoop.Reset();
+		PlacementsController.Clear();
+		RaceScene next = new RaceScene(1, 0, true, entity);
+		Assert.True(next.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
+		KartBehaviourGhost ghost = Assert.Single(next.track.ghosts);
+		next.RunUntil(() => false, 2f);
+		Assert.True(ghost.isGhostActive);
+		int frame = (int)Mathf.Round(2f / Time.fixedDeltaTime);
+		Assert.InRange(Vector3.Distance(ghost.transform.position, path[frame]), 0f, 1f);
+		Assert.InRange(Vector3.Distance(path[frame], path[0]), 5f, 100f);
+		Assert.Null(EngineLoop.lastException);
+	}
 }
 
 /// <summary>
@@ -117,9 +141,10 @@ internal class RaceScene
 	internal const float LINE_Z = 20f;
 
 	internal readonly TrackBehaviour track;
-	internal readonly StoryRaceController mode;
+	internal readonly GameModeBase mode;
 
-	internal RaceScene(int laps, int aiKarts)
+	// A story race against AI karts, or with timeTrial a time trial (on the given track entity when there is one).
+	internal RaceScene(int laps, int aiKarts, bool timeTrial = false, TrackEntity entity = null)
 	{
 		Prefabs();
 		Screens();
@@ -129,7 +154,7 @@ internal class RaceScene
 		camera.AddComponent<Camera>();
 		rig.AddComponent<OurAutoCam>();
 		new GameObject("Analytics").AddComponent<ManagerAnalytics>();
-		track = Track(laps);
+		track = Track(laps, entity);
 
 		// The story level picked: the player's selected car against AI karts of the level's results.
 		Garage garage = PlayerProfile.gameData.garage;
@@ -141,11 +166,19 @@ internal class RaceScene
 		{
 			aiCars.Add(new RaceResults(new PlayerInfo(), 60000, null, new AIData(50, StorageManager.GetGhostKartStr(new KartStatsGhost(Parts()), true))));
 		}
-		GameModeFactory.CreateStoryMode(track.entity, aiCars);
+		if (timeTrial)
+		{
+			GameModeFactory.CreateRaceMode(track.entity);
+		}
+		else
+		{
+			GameModeFactory.CreateStoryMode(track.entity, aiCars);
+		}
 
 		// As the race scene does once the track is loaded: the mode on the scene's object, the track set, then
 		// the karts spawned on the grid once the race HUD is up.
-		mode = new GameObject("GameMode").AddComponent<StoryRaceController>();
+		GameObject modeObject = new GameObject("GameMode");
+		mode = timeTrial ? modeObject.AddComponent<TimeTrialController>() : modeObject.AddComponent<StoryRaceController>();
 		mode.Track = track;
 		track.gameMode = mode;
 		track.SetTrack();
@@ -236,9 +269,13 @@ internal class RaceScene
 		prefabs.inputConfigGlobal.minTopAcceleration = prefabs.inputConfigGlobal.maxTopAcceleration = 5f;
 		prefabs.inputConfigGlobal.minTurnSpeed = prefabs.inputConfigGlobal.maxTurnSpeed = 2f;
 		prefabs.Kart = KartPrefab();
+		prefabs.trackMaterial = new Material(Shader.Find("Standard"));
 		PrefabManager.PrefabEntity = prefabs;
-		// the skin the track loader reads for the track (no skins ship)
-		typeof(SkinManager).GetField("skinData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new GameObject("Skin").AddComponent<SkinData>());
+		// the world's skin, as the engine's project holds it, with its background model
+		SkinData skin = new GameObject("Skin").AddComponent<SkinData>();
+		skin.ambientLight = new AmbientLight();
+		skin.background = Child(skin.gameObject, "Background");
+		Resources.Provide(Paths.GetSkinsPath() + "/Skin", skin);
 	}
 
 	// The kart prefab: the body with its rigidbody, the track logic collider first, effects, sounds and shadow.
@@ -314,7 +351,7 @@ internal class RaceScene
 		return screen;
 	}
 
-	static TrackBehaviour Track(int laps)
+	static TrackBehaviour Track(int laps, TrackEntity entity)
 	{
 		GameObject go = new GameObject("Track");
 		foreach (string child in new[] { "Segments", "Scenery", "Paths", "Karts" })
@@ -322,10 +359,14 @@ internal class RaceScene
 			new GameObject(child).transform.SetParent(go.transform, false);
 		}
 		TrackBehaviour track = go.AddComponent<TrackBehaviour>();
+		track.entity = entity ?? track.entity;
 		track.entity.laps = laps;
+		track.skybox = Child(go, "Skybox");
+		track.skybox.AddComponent<MeshRenderer>();
+		track.worldBackground = Child(go, "Background");
 
 		// the road: flat ground of the track layer, with walls along the start line
-		GameObject ground = Child(track.segmentsContainer.gameObject, "Ground");
+		GameObject ground = track.ground = Child(track.segmentsContainer.gameObject, "Ground");
 		ground.layer = LayerManager.Track;
 		BoxCollider box = ground.AddComponent<BoxCollider>();
 		box.center = new Vector3(SIDE / 2f, -0.5f, SIDE / 2f);
@@ -363,6 +404,7 @@ internal class RaceScene
 			track.trackParts[i].previous[0] = track.trackParts[(i + 3) % 4];
 		}
 		track.BuildWaypoints();
+		SkinManager.LoadSkinDataByTrack(track);
 		return track;
 	}
 
@@ -374,6 +416,7 @@ internal class RaceScene
 		line.startCheckpoint = Checkpoint(go, LINE_Z);
 		line.firstCheckpoint = Checkpoint(go, LINE_Z + 6f);
 		line.startPositionSolo = Child(go, "Solo").transform;
+		Child(line.startPositionSolo.gameObject, "Spot").transform.localPosition = new Vector3(0f, 0.5f, LINE_Z - 8f);
 		line.startPositionsStoryRace = Child(go, "Grid").transform;
 		for (int i = 0; i < 4; i++)
 		{

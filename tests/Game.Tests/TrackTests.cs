@@ -126,14 +126,15 @@ internal static class TrackScene
 		RegisterParts();
 	}
 
+	// The track-part catalogue and the parts' models, as the engine's project holds them, read by the game's loader.
 	static void RegisterParts()
 	{
-		TrackPartsFactory.trackPartsData = new Dictionary<int, TrackPartDataXSkin>();
 		Add(STARTLINE, true);
 		Add(STRAIGHT, false, Vector3.zero);
 		Add(RIGHT, false, new Vector3(0f, 90f, 0f));
 		Add(LEFT, false, new Vector3(0f, -90f, 0f));
 		Add(FORK, false, new Vector3(0f, 90f, 0f), new Vector3(0f, -90f, 0f));
+		TrackPartsFactory.LoadParts(true);
 	}
 
 	// A part of one tile: its pivot and its targets on that tile, the road leaving each target turned by its angles.
@@ -151,7 +152,8 @@ internal static class TrackScene
 		tiles[5, 5, 0] = 255;
 		entity.OccupationArray = tiles;
 		entity.DetailedOccupationArray = TrackPartOccupation.localDetailedOccSize;
-		TrackPartsFactory.trackPartsData.Add(id, new TrackPartDataXSkin(entity, PartObject("Prefab" + id, new Vector3(0f, -500f, 0f))));
+		Resources.Provide(Paths.TRACK_PARTS_DATA + "/" + entity.name, entity);
+		Resources.Provide(Paths.GetSkinPathTracksBase() + entity.name, PartObject("Prefab" + id, Vector3.zero));
 	}
 
 	// A track part's object: its mesh and its colliders as the first two children.

@@ -244,8 +244,8 @@ namespace UnityEngine
 			s_scriptableObjects.Add(so);
 		}
 
-		// Makes an object tree (or a ScriptableObject) an asset: out of the registries, so the loop, the finders
-		// and a scene load no longer see it (Resources.Provide).
+		// Makes an object tree (or a ScriptableObject) an asset: out of the registries, so the loop, the finders,
+		// physics and a scene load no longer see it (Resources.Provide).
 		internal static void TakeOutOfScene(GameObject go, ScriptableObject so)
 		{
 			s_scriptableObjects.Remove(so);
@@ -260,6 +260,7 @@ namespace UnityEngine
 				s_gameObjects.Remove(node);
 				foreach (Component component in node.m_components)
 				{
+					PhysicsWorld.Forget(component);
 					MonoBehaviour behaviour = component as MonoBehaviour;
 					if ((object)behaviour != null)
 					{

@@ -278,14 +278,13 @@ namespace UnityEngine
 
 		void CollectInChildren(Type type, bool includeInactive, List<Component> result)
 		{
-			if (!includeInactive && !activeInHierarchy)
-			{
-				return;
-			}
 			result.AddRange(GetComponents(type));
 			foreach (Transform child in m_transform.m_children)
 			{
-				child.gameObject.CollectInChildren(type, includeInactive, result);
+				if (includeInactive || child.gameObject.activeInHierarchy)
+				{
+					child.gameObject.CollectInChildren(type, includeInactive, result);
+				}
 			}
 		}
 

@@ -59,6 +59,13 @@ namespace UnityEngine
 			s_bodies.Add(body);
 		}
 
+		// An asset's collider or body is no part of the world.
+		internal static void Forget(Component component)
+		{
+			s_colliders.Remove(component as Collider);
+			s_bodies.Remove(component as Rigidbody);
+		}
+
 		static void Hook()
 		{
 			if (!s_hooked)
