@@ -1,8 +1,45 @@
 // Stand-in for the game server's content: what only the real server decides, kept plain and small in the
 // store's data file, where the person running the stand-in can edit it.
+using System.Collections.Generic;
+
 namespace GameServer
 {
 	internal class Content
 	{
+		// Chests: a won race hands a chest of raceChestType (the game loads its model from "Chests/<type>/Chest"),
+		// ready after chestSeconds or opened early for chestTokens; an opened chest holds chestParts new level-1
+		// parts of the player's karts (an offer's chest its carParts) and chestTickets tickets. chestColors are the
+		// colours of the chests' themes. A new player starts with startTokens.
+		public string raceChestType = "T1";
+		public int chestSeconds = 2;
+		public int chestTokens = 30;
+		public int chestParts = 1;
+		public int chestTickets = 5;
+		public List<KartColor> chestColors = new List<KartColor>();
+		public int startTokens = 20;
+		// The chests shop's offers, bought with tokens; each hands an instant chest of its type.
+		public List<ChestOffer> chestOffers = new List<ChestOffer>
+		{
+			new ChestOffer { id = "offer1", type = "T1", theme = "*", tokens = 15, carParts = 2 }
+		};
+		// The token packs, under the game's product ids (g_Globals.ProductName).
+		public List<PackOfTokens> packsOfTokens = new List<PackOfTokens>
+		{
+			new PackOfTokens { id = "tokens1", tokens = 100, price = "0.99" },
+			new PackOfTokens { id = "tokens2", tokens = 550, price = "4.99" },
+			new PackOfTokens { id = "tokens3", tokens = 1200, price = "9.99" },
+			new PackOfTokens { id = "tokens4", tokens = 2500, price = "19.99" },
+			new PackOfTokens { id = "tokens5", tokens = 6500, price = "49.99" },
+			new PackOfTokens { id = "tokens6", tokens = 14000, price = "99.99" }
+		};
+		// The cauldron's magic table (Garage.Cauldron.Magic): what a part put in gives (sell) and what the target's
+		// next level costs (buy), by rarity; with no growth set, every level costs the same.
+		public global::Garage.Cauldron.Magic cauldronMagic = new global::Garage.Cauldron.Magic
+		{
+			sell_Min_Normal = 10, buy_Min_Normal = 20,
+			sell_Min_Rare = 20, buy_Min_Rare = 40,
+			sell_Min_Epic = 40, buy_Min_Epic = 80,
+			sell_Min_Undead = 80, buy_Min_Undead = 160
+		};
 	}
 }

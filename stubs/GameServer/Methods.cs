@@ -62,8 +62,8 @@ namespace GameServer
 				case "srr": return SendRaceResults(player, req);
 				case "rrr": return RetrieveRaceResults(player, req);
 				case "psg": return SaveGarage(player, req);
-				case "poc": return Reply("E08"); // no chest to open
-				case "pmc": return Reply(Ok, new JObject { ["Slots"] = Slots() }); // no chest waits for a slot
+				case "poc": return OpenChest(player, req);
+				case "pmc": return ManageChests(player, req);
 				case "plu": return LevelUp(player);
 				case "slu": return LeagueUp(player);
 				case "puc": return UseCauldron(player, req);
@@ -77,7 +77,7 @@ namespace GameServer
 					// Reports and "rewards collected" notices: nothing ended or to keep, so just OK.
 					return Reply(Ok);
 				case "prl": return RefillLives(player, req);
-				case "bco": return Reply("E08"); // the chests shop has no offers
+				case "bco": return BuyChestOffer(player, req);
 				case "lap": return ListAvailableProducts(player);
 				case "vpp": return Reply("E11"); // billing: never paid
 			}
@@ -122,6 +122,7 @@ namespace GameServer
 			player.info.gameImage = req.GetInt("PI");
 			player.info.gameColor = req.GetInt("PC");
 			player.info.level = 1;
+			player.pocket.tokens = m_store.content.startTokens;
 			long now = Now();
 			player.storyLives = new Lives { count = StoryLivesMax, regenStart = now };
 			player.cupLives = new Lives { count = CupLivesMax, regenStart = now };
@@ -182,7 +183,8 @@ namespace GameServer
 				["cars"] = JArray.FromObject(player.garage.cars),
 				["cauldron"] = new JObject
 				{
-					["magicLeft"] = 0,
+					["magicLeft"] = player.garage.magicLeft,
+					["magic"] = JObject.FromObject(m_store.content.cauldronMagic),
 					["targetItemId"] = player.garage.targetItemId,
 					["targetItemType"] = player.garage.targetItemType
 				},
@@ -239,7 +241,7 @@ namespace GameServer
 				["StoryMode"] = storyMode,
 				["Season"] = season,
 				["Tutorial"] = new JObject { ["tutorialChecklist"] = JArray.FromObject(player.tutorialChecklist), ["unlockUI"] = JArray.FromObject(player.unlockUI) },
-				["Slots"] = Slots(),
+				["Slots"] = Slots(player),
 				["Products"] = Products(),
 				["ChestsShop"] = ChestsShop()
 			};
@@ -288,30 +290,32 @@ namespace GameServer
 			};
 		}
 
-		private static JObject Products()
+		private JObject Products()
 		{
 			return new JObject
 			{
-				["packsOfTokens"] = new JArray(),
+				["packsOfTokens"] = JArray.FromObject(m_store.content.packsOfTokens),
 				["packsOfTickets"] = new JArray(),
 				["livesSystem"] = new JObject { ["refillLivesStory"] = 0, ["refillLivesOnlineCups"] = 0 }
 			};
 		}
 
-		private static JObject ChestsShop()
+		private JObject ChestsShop()
 		{
-			return new JObject { ["endsOn"] = ChestsShopEndsOnSeconds, ["offers"] = new JArray() };
+			return new JObject { ["endsOn"] = ChestsShopEndsOnSeconds, ["offers"] = JArray.FromObject(m_store.content.chestOffers) };
 		}
 
-		// No chest slot holds a chest: races win none and the chests shop has no offers.
-		private static JObject Slots()
+		// The player's chest slots (with the seconds each chest has left), instant chests and opened count.
+		private JObject Slots(Player player)
 		{
-			JArray chests = new JArray();
-			for (int i = 0; i < ChestSlots; i++)
+			long now = Now();
+			return new JObject
 			{
-				chests.Add(new JObject { ["id"] = "", ["type"] = "", ["theme"] = "", ["tokens"] = 0, ["readyOn"] = 0 });
-			}
-			return new JObject { ["openedChests"] = 0, ["chests"] = chests, ["instantChests"] = new JArray(), ["chestColors"] = new JArray() };
+				["openedChests"] = player.chests.opened,
+				["chests"] = new JArray(player.chests.slots.Select(c => c.ToJson(now))),
+				["instantChests"] = new JArray(player.chests.instant.Select(c => c.ToJson(now))),
+				["chestColors"] = JArray.FromObject(m_store.content.chestColors)
+			};
 		}
 
 		private static int ConvertXPToPlayerLevel(int xp)
@@ -573,6 +577,10 @@ namespace GameServer
 				}
 				fields["StoryResult"] = new JObject { ["StarsNow"] = starsNow, ["StarsAll"] = starsAll, ["StoryNPCs"] = new JArray() };
 			}
+			if (entry.place == 1)
+			{
+				fields["NewChest"] = WinChest(player);
+			}
 			return Reply(Ok, fields, true);
 		}
 
@@ -670,12 +678,19 @@ namespace GameServer
 					garage.targetItemId = partIds.Count > 0 ? partIds.First() : colorIds.Count > 0 ? colorIds.First() : "";
 					garage.targetItemType = partIds.Count > 0 ? "Part" : colorIds.Count > 0 ? "Color" : "";
 					break;
-				case 3: // Activate: the items melt; the magic table is all zeros, so the target gains no level
+				case 3: // Activate: the items melt into magic that levels the target up
 					KartPartStats targetPart = garage.targetItemType == "Part" ? garage.parts.Find(p => p.id == garage.targetItemId) : null;
 					KartColor targetColor = garage.targetItemType == "Color" ? garage.colors.Find(c => c.id == garage.targetItemId) : null;
 					if (targetPart == null && targetColor == null)
 					{
 						return Reply("E08");
+					}
+					int level = LevelByMagic(player, garage.parts.FindAll(p => p != targetPart && partIds.Contains(p.id)),
+						garage.colors.FindAll(c => c != targetColor && colorIds.Contains(c.id)),
+						targetPart != null ? targetPart.rarity : targetColor.rarity, targetPart != null ? targetPart.level : player.info.level);
+					if (targetPart != null)
+					{
+						targetPart.level = level;
 					}
 					garage.parts.RemoveAll(p => p != targetPart && partIds.Contains(p.id));
 					garage.colors.RemoveAll(c => c != targetColor && colorIds.Contains(c.id));
@@ -690,7 +705,7 @@ namespace GameServer
 					}
 					break;
 			}
-			fields["MagicLeft"] = 0;
+			fields["MagicLeft"] = garage.magicLeft;
 			return Reply(Ok, fields, true);
 		}
 

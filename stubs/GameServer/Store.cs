@@ -75,6 +75,7 @@ namespace GameServer
 		public Lives cupLives = new Lives();
 		public List<TutorialItem> tutorialChecklist = new List<TutorialItem>();
 		public List<TutorialItem> unlockUI = new List<TutorialItem>();
+		public PlayerChests chests = new PlayerChests();
 	}
 
 	internal class PlayerInfo
@@ -103,6 +104,7 @@ namespace GameServer
 		public string targetItemId = "";
 		public string targetItemType = "";
 		public string selCarId = "";
+		public int magicLeft;
 	}
 
 	internal class KartColor

@@ -303,7 +303,7 @@ internal class RaceScene
 		new GameObject("ScreenManager").AddComponent<ScreenManager>();
 	}
 
-	static T Screen<T>(GameObject root) where T : ScreenBase
+	internal static T Screen<T>(GameObject root) where T : ScreenBase
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		go.SetActive(false);
