@@ -27,6 +27,7 @@ public class ChestServerTests : GameTest
 
 			// Once its timer has run, the chest opens from its slot with a new part of the player's kart and tickets.
 			Thread.Sleep(2100);
+			Chest second = WinRace();
 			GameObject slotObject = new GameObject("Slot");
 			slotObject.SetActive(false);
 			ChestGridElement slot = slotObject.AddComponent<ChestGridElement>();
@@ -39,8 +40,7 @@ public class ChestServerTests : GameTest
 			Assert.True(ScreenOpenChest.instance.IsVisible());
 			Assert.Null(EngineLoop.lastException);
 
-			// A second chest opened early for more tokens than the player has is refused.
-			Chest second = WinRace();
+			// The second chest, opened early for more tokens than the player has, is refused.
 			string error = null;
 			ManagerNetwork.instance.OpenPlayerChest(second.id, true, r => error = "opened", e => error = e);
 			Assert.True(ServerTests.StepUntil(() => error != null));
@@ -53,7 +53,7 @@ public class ChestServerTests : GameTest
 			Assert.True(ServerTests.StartGame(server));
 			slots = PlayerProfile.gameData.slots;
 			Assert.NotNull(PlayerProfile.gameData.garage.GetPartById(part.id));
-			Assert.Equal(new[] { second.id, "" }, new[] { slots.chests[0].id, slots.chests[1].type });
+			Assert.Equal(new[] { "", second.id }, new[] { slots.chests[0].type, slots.chests[1].id });
 			Assert.Equal(new[] { 1, 5, 20 }, new[] { slots.openedChests, PlayerProfile.gameData.pocket.tickets, PlayerProfile.gameData.pocket.tokens });
 		}
 		finally
