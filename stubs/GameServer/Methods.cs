@@ -14,9 +14,7 @@ namespace GameServer
 		private const int LivesRegenSeconds = 1800;
 		private const int RaceXp = 100;
 		private const int ChestSlots = 4;
-		private const int Worlds = 8;
 		private const int LevelsPerWorld = 16;
-		private const int SeasonEndsOnSeconds = 30 * 24 * 3600;
 		private const int ChestsShopEndsOnSeconds = 24 * 3600;
 		private const int MsPerFrame = 20; // Time.fixedDeltaTime: one recorded ghost frame
 		private const int XpMinValue = 1000;
@@ -27,7 +25,8 @@ namespace GameServer
 		private const double TrackFeaturedMinRate = 4.5;
 
 		// Result codes: OK, E06 unknown player (ManagerNetwork then makes a new account), E07 unknown track,
-		// E08 not allowed (another player's track, no chest or offer, no cauldron target), E10 nothing to level up,
+		// E08 not allowed (another player's track, no chest or offer, no cauldron target, a world the stars don't reach,
+		// nothing ended to collect), E10 nothing to level up,
 		// E11 purchase not paid.
 		private const string Ok = "OK";
 
@@ -72,10 +71,10 @@ namespace GameServer
 				case "psr": return SendRating(player, req);
 				case "rte":
 				case "rge":
-				case "ecd":
-				case "esd":
-					// Reports and "rewards collected" notices: nothing ended or to keep, so just OK.
+					// Reports: nothing to keep, so just OK.
 					return Reply(Ok);
+				case "ecd": return EndedCupDone(player, req);
+				case "esd": return EndedSeasonDone(player, req);
 				case "prl": return RefillLives(player, req);
 				case "bco": return Reply("E08"); // the chests shop has no offers
 				case "lap": return ListAvailableProducts(player);
@@ -138,9 +137,9 @@ namespace GameServer
 			KartCar car = new KartCar { id = "1", color = "0" };
 			foreach (string part in StarterParts)
 			{
-				string id = "CarAdventure_Normal_" + part;
-				player.garage.parts.Add(new KartPartStats { id = id, car = "CarAdventure", part = part, rarity = "Normal", level = 1, speed = 100, acceleration = 100, handling = 100, drifting = 100, boost = 100, offroad = 100, weight = 100, specialType = "" });
-				car = SetCarPart(car, part, id);
+				KartPartStats stats = StarterPart(part);
+				player.garage.parts.Add(stats);
+				car = SetCarPart(car, part, stats.id);
 			}
 			player.garage.cars.Add(car);
 			player.garage.selCarId = car.id;
@@ -194,12 +193,10 @@ namespace GameServer
 				levels.Add(new JObject { ["trackId"] = level.trackId, ["stars"] = level.stars, ["index"] = level.index, ["starsAnim"] = false, ["starsOld"] = 0 });
 			}
 			JArray worldStars = new JArray();
-			JArray worldBosses = new JArray();
-			for (int w = 0; w < Worlds; w++)
+			for (int w = 0; w < m_store.content.worldBosses.Count; w++)
 			{
-				// A world opens with one star per level of the worlds before it; no boss levels.
+				// A world opens with one star per level of the worlds before it.
 				worldStars.Add(w * LevelsPerWorld);
-				worldBosses.Add("");
 			}
 			JObject storyMode = new JObject
 			{
@@ -208,26 +205,9 @@ namespace GameServer
 				["levels"] = levels,
 				["unlockedWorlds"] = JArray.FromObject(player.unlockedWorlds),
 				["worldStars"] = worldStars,
-				["worldBosses"] = worldBosses,
+				["worldBosses"] = JArray.FromObject(m_store.content.worldBosses),
 				["storyNPCs"] = new JArray(),
 				["levelsToUnlockNow"] = new JArray()
-			};
-			JObject season = new JObject
-			{
-				["id"] = "1",
-				["name"] = "",
-				["count"] = 1,
-				["endsOn"] = SeasonEndsOnSeconds,
-				["curPoints"] = 0,
-				["allPoints"] = 0,
-				["xpPlus"] = 0,
-				["livesRegenSeconds"] = player.cupLives.RegenSeconds(CupLivesMax, now),
-				["livesCount"] = player.cupLives.count,
-				["cups"] = new JArray(),
-				["leagues"] = new JArray(new JObject { ["minPoints"] = 0, ["xpPlus"] = 1, ["tokens"] = 0, ["thematic"] = 0, ["chestType"] = "", ["chestCount"] = 0 }),
-				["cupRewards"] = new JArray(),
-				["endedCups"] = new JArray(),
-				["endedSeasons"] = new JArray()
 			};
 			JObject fields = new JObject
 			{
@@ -237,7 +217,7 @@ namespace GameServer
 				["TrophyRoom"] = new JObject { ["trophies"] = JArray.FromObject(player.trophies) },
 				["Garage"] = garage,
 				["StoryMode"] = storyMode,
-				["Season"] = season,
+				["Season"] = SeasonData(player, now),
 				["Tutorial"] = new JObject { ["tutorialChecklist"] = JArray.FromObject(player.tutorialChecklist), ["unlockUI"] = JArray.FromObject(player.unlockUI) },
 				["Slots"] = Slots(),
 				["Products"] = Products(),
@@ -248,7 +228,6 @@ namespace GameServer
 
 		private JObject GameVars()
 		{
-			int storyTracks = m_store.tracks.Count(t => t.status == 2);
 			return new JObject
 			{
 				["livesStoryRegenSeconds"] = LivesRegenSeconds,
@@ -277,7 +256,7 @@ namespace GameServer
 				["xpFactorCurve"] = XpFactorCurve,
 				["xpFactorLevel"] = XpFactorLevel,
 				["maxPlayerLevel"] = MaxPlayerLevel,
-				["lastStoryLevelNum"] = Math.Max(0, storyTracks - 1),
+				["lastStoryLevelNum"] = Math.Max(0, StoryStages().Count - 1),
 				["ghostErrorMin"] = 0.001,
 				["ghostErrorMax"] = 1.0,
 				["numChestSlots"] = ChestSlots,
@@ -348,12 +327,6 @@ namespace GameServer
 			}
 			player.info.level++;
 			return Reply(Ok, new JObject { ["PlayerInfo"] = JObject.FromObject(player.info) }, true);
-		}
-
-		private Answer LeagueUp(Player player)
-		{
-			// One league (minPoints 0): there is never a league to go up to.
-			return Reply("E10");
 		}
 
 		// --- Tracks ---
@@ -438,28 +411,21 @@ namespace GameServer
 			{
 				case 0: tracks = tracks.Where(t => t.authorId == player.id); break; // MyTracks
 				case 2: tracks = tracks.Where(t => t.status == 1 && Rating(t) >= TrackFeaturedMinRate); break; // FeaturedTracks
-				case 3: tracks = tracks.Where(t => t.status == 2); break; // StoryMode
-				case 4: tracks = Enumerable.Empty<Track>(); break; // Championships: there are no cups
+				case 3: return ListStoryStages(player); // StoryMode
+				case 4: return ListCupTracks(player); // Championships
 				default: tracks = tracks.Where(t => t.status == 1); break; // DailyTracks, TrendingTracks
 			}
 			if (search.Length > 0)
 			{
 				tracks = tracks.Where(t => t.name.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0);
 			}
-			if (filter == 3)
+			switch (sort)
 			{
-				tracks = tracks.OrderBy(t => t.id); // story levels in order
-			}
-			else
-			{
-				switch (sort)
-				{
-					case 1: tracks = tracks.OrderByDescending(Rating).ThenByDescending(t => t.id); break; // BestRated
-					case 2: tracks = tracks.OrderByDescending(t => t.plays).ThenByDescending(t => t.id); break; // MostPlayed
-					case 3: tracks = tracks.OrderBy(t => BestTime(t, int.MaxValue)).ThenBy(t => t.id); break; // ShortestRace
-					case 4: tracks = tracks.OrderByDescending(t => BestTime(t, -1)).ThenBy(t => t.id); break; // LongestRace
-					default: tracks = tracks.OrderByDescending(t => t.updatedAt).ThenByDescending(t => t.id); break; // MostRecent
-				}
+				case 1: tracks = tracks.OrderByDescending(Rating).ThenByDescending(t => t.id); break; // BestRated
+				case 2: tracks = tracks.OrderByDescending(t => t.plays).ThenByDescending(t => t.id); break; // MostPlayed
+				case 3: tracks = tracks.OrderBy(t => BestTime(t, int.MaxValue)).ThenBy(t => t.id); break; // ShortestRace
+				case 4: tracks = tracks.OrderByDescending(t => BestTime(t, -1)).ThenBy(t => t.id); break; // LongestRace
+				default: tracks = tracks.OrderByDescending(t => t.updatedAt).ThenByDescending(t => t.id); break; // MostRecent
 			}
 			List<Track> all = tracks.ToList();
 			long now = Now();
@@ -585,8 +551,9 @@ namespace GameServer
 			JArray results = new JArray();
 			if (mode == 2)
 			{
-				// AIData: a story race starts (the game takes a life); no AI opponents.
+				// AIData: a story race starts (the game takes a life), against the stage's AI karts.
 				player.storyLives.Consume(StoryLivesMax, LivesRegenSeconds, now);
+				results = StoryRaceOpponents(player, trackId);
 			}
 			else
 			{
@@ -697,6 +664,11 @@ namespace GameServer
 		private Answer UnlockWorld(Player player, Request req)
 		{
 			int world = req.GetInt("W");
+			// The world's price, as gpd's worldStars: one star per level of the worlds before it.
+			if (player.storyLevels.Sum(l => l.stars) < (world - 1) * LevelsPerWorld)
+			{
+				return Reply("E08");
+			}
 			if (world > 0 && !player.unlockedWorlds.Contains(world))
 			{
 				player.unlockedWorlds.Add(world);

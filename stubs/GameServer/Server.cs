@@ -29,6 +29,7 @@ namespace GameServer
 			m_listener = listener;
 			m_dataFile = dataFile;
 			m_store = Store.Load(dataFile);
+			m_store.Save(dataFile); // a fresh server's file holds the content, for the person running it to edit
 			BaseUrl = "http://127.0.0.1:" + port + "/";
 			MasterUrl = BaseUrl;
 		}

@@ -73,6 +73,9 @@ namespace GameServer
 		public List<StoryLevel> storyLevels = new List<StoryLevel>();
 		public List<int> unlockedWorlds = new List<int>();
 		public Lives cupLives = new Lives();
+		public int seasonPoints;
+		public List<int> collectedCups = new List<int>();
+		public List<int> collectedSeasons = new List<int>();
 		public List<TutorialItem> tutorialChecklist = new List<TutorialItem>();
 		public List<TutorialItem> unlockUI = new List<TutorialItem>();
 	}

@@ -117,9 +117,14 @@ internal class RaceScene
 	internal const float LINE_Z = 20f;
 
 	internal readonly TrackBehaviour track;
-	internal readonly StoryRaceController mode;
+	internal readonly GameModeBase mode;
 
-	internal RaceScene(int laps, int aiKarts)
+	internal RaceScene(int laps, int aiKarts) : this(laps, AiCars(aiKarts), false)
+	{
+	}
+
+	// The story level picked, against the AI karts of the level's results; a boss level is the boss fight of world 1.
+	internal RaceScene(int laps, List<RaceResults> aiCars, bool boss)
 	{
 		Prefabs();
 		Screens();
@@ -131,26 +136,41 @@ internal class RaceScene
 		new GameObject("Analytics").AddComponent<ManagerAnalytics>();
 		track = Track(laps);
 
-		// The story level picked: the player's selected car against AI karts of the level's results.
+		// The player's selected car.
 		Garage garage = PlayerProfile.gameData.garage;
 		garage.parts.AddRange(Parts());
 		garage.cars.Add(new KartStatsPlayer("1", "Cockpit", "Front", "Rear", "FrontWheel", "RearWheel", "Spoiler", "0"));
 		garage.selCarId = "1";
-		List<RaceResults> aiCars = new List<RaceResults>();
-		for (int i = 0; i < aiKarts; i++)
-		{
-			aiCars.Add(new RaceResults(new PlayerInfo(), 60000, null, new AIData(50, StorageManager.GetGhostKartStr(new KartStatsGhost(Parts()), true))));
-		}
-		GameModeFactory.CreateStoryMode(track.entity, aiCars);
 
 		// As the race scene does once the track is loaded: the mode on the scene's object, the track set, then
 		// the karts spawned on the grid once the race HUD is up.
-		mode = new GameObject("GameMode").AddComponent<StoryRaceController>();
+		GameObject modeObject = new GameObject("GameMode");
+		if (boss)
+		{
+			GameModeFactory.CreateStoryBossMode(track.entity, aiCars);
+			mode = modeObject.AddComponent<BossFightW1>();
+		}
+		else
+		{
+			GameModeFactory.CreateStoryMode(track.entity, aiCars);
+			mode = modeObject.AddComponent<StoryRaceController>();
+		}
 		mode.Track = track;
 		track.gameMode = mode;
 		track.SetTrack();
 		GameModeBase.GameModeStatus = GameModeState.WaitingPlayers;
 		mode.InvokeRepeating("UpdateWaitingPlayers", 1f, 1f);
+	}
+
+	// AI karts of a level's results, of the same parts.
+	static List<RaceResults> AiCars(int count)
+	{
+		List<RaceResults> aiCars = new List<RaceResults>();
+		for (int i = 0; i < count; i++)
+		{
+			aiCars.Add(new RaceResults(new PlayerInfo(), 60000, null, new AIData(50, StorageManager.GetGhostKartStr(new KartStatsGhost(Parts()), true))));
+		}
+		return aiCars;
 	}
 
 	internal KartBehaviour Player
@@ -373,8 +393,9 @@ internal class RaceScene
 		line.lastCheckpoint = Checkpoint(go, LINE_Z - 6f);
 		line.startCheckpoint = Checkpoint(go, LINE_Z);
 		line.firstCheckpoint = Checkpoint(go, LINE_Z + 6f);
-		line.startPositionSolo = Child(go, "Solo").transform;
 		line.startPositionsStoryRace = Child(go, "Grid").transform;
+		// a boss fight starts from the solo start (TrackBehaviour takes the grid for story races only)
+		line.startPositionSolo = line.startPositionsStoryRace;
 		for (int i = 0; i < 4; i++)
 		{
 			Transform spot = Child(line.startPositionsStoryRace.gameObject, "Spot" + i).transform;

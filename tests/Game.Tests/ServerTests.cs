@@ -10,7 +10,7 @@ using Xunit;
 public class ServerTests : GameTest
 {
 	// The boot objects of the first scene, pointed at the server; true once the player's data is loaded.
-	private static bool StartGame(GameServer.Server server)
+	internal static bool StartGame(GameServer.Server server)
 	{
 		GetMasterServerAddress.m_instance = null;
 		GetMasterServerAddress.m_serverBaseURL = string.Empty;
@@ -29,7 +29,7 @@ public class ServerTests : GameTest
 	}
 
 	// Steps the player loop (the requests answer in real time) until done, at most 500 frames.
-	private static bool StepUntil(Func<bool> done)
+	internal static bool StepUntil(Func<bool> done)
 	{
 		for (int frame = 0; frame < 500 && !done(); frame++)
 		{
