@@ -41,5 +41,11 @@ namespace GameServer
 			sell_Min_Epic = 40, buy_Min_Epic = 80,
 			sell_Min_Undead = 80, buy_Min_Undead = 160
 		};
+		// Story mode: the stored tracks that are its stages, in order (16 a world, the last of each world its boss
+		// level), and each world's boss (GameModeLoader knows PACO, MUU, BABA and PEOPEO); one world per boss.
+		public List<int> storyStages = new List<int>();
+		public List<string> worldBosses = new List<string> { "PACO", "MUU", "BABA", "PEOPEO" };
+		// The cups season: its cups with their stored tracks and rewards, and the leagues its points reach.
+		public ContentSeason season = new ContentSeason();
 	}
 }

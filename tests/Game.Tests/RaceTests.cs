@@ -109,7 +109,7 @@ public class RaceTests : GameTest
 	[Fact]
 	public void TimeTrialRunComesBackAsAGhostOnTheTracksPathInTheNextTimeTrial()
 	{
-		RaceScene first = new RaceScene(1, 0, true);
+		RaceScene first = new RaceScene(1, new List<RaceResults>(), GameModesEnum.TimeTrial);
 		List<Vector3> path = new List<Vector3>();
 		Assert.True(first.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
 		Assert.True(first.RunUntil(() => { path.Add(first.Player.transform.position); return GameModeBase.GameModeStatus == GameModeState.Over; }, 30f));
@@ -119,7 +119,7 @@ public class RaceTests : GameTest
 
 		EngineLoop.Reset();
 		PlacementsController.Clear();
-		RaceScene next = new RaceScene(1, 0, true, entity);
+		RaceScene next = new RaceScene(1, new List<RaceResults>(), GameModesEnum.TimeTrial, entity);
 		Assert.True(next.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
 		KartBehaviourGhost ghost = Assert.Single(next.track.ghosts);
 		next.RunUntil(() => false, 2f);
@@ -143,8 +143,13 @@ internal class RaceScene
 	internal readonly TrackBehaviour track;
 	internal readonly GameModeBase mode;
 
-	// A story race against AI karts, or with timeTrial a time trial (on the given track entity when there is one).
-	internal RaceScene(int laps, int aiKarts, bool timeTrial = false, TrackEntity entity = null)
+	internal RaceScene(int laps, int aiKarts) : this(laps, AiCars(aiKarts), GameModesEnum.StoryRace)
+	{
+	}
+
+	// The level picked: a story race against the AI karts of the level's results, with them the boss fight of
+	// world 1, or a time trial (on the given track entity when there is one).
+	internal RaceScene(int laps, List<RaceResults> aiCars, GameModesEnum type, TrackEntity entity = null)
 	{
 		Prefabs();
 		Screens();
@@ -156,34 +161,46 @@ internal class RaceScene
 		new GameObject("Analytics").AddComponent<ManagerAnalytics>();
 		track = Track(laps, entity);
 
-		// The story level picked: the player's selected car against AI karts of the level's results.
+		// The player's selected car.
 		Garage garage = PlayerProfile.gameData.garage;
 		garage.parts.AddRange(Parts());
 		garage.cars.Add(new KartStatsPlayer("1", "Cockpit", "Front", "Rear", "FrontWheel", "RearWheel", "Spoiler", "0"));
 		garage.selCarId = "1";
-		List<RaceResults> aiCars = new List<RaceResults>();
-		for (int i = 0; i < aiKarts; i++)
-		{
-			aiCars.Add(new RaceResults(new PlayerInfo(), 60000, null, new AIData(50, StorageManager.GetGhostKartStr(new KartStatsGhost(Parts()), true))));
-		}
-		if (timeTrial)
-		{
-			GameModeFactory.CreateRaceMode(track.entity);
-		}
-		else
-		{
-			GameModeFactory.CreateStoryMode(track.entity, aiCars);
-		}
 
 		// As the race scene does once the track is loaded: the mode on the scene's object, the track set, then
 		// the karts spawned on the grid once the race HUD is up.
 		GameObject modeObject = new GameObject("GameMode");
-		mode = timeTrial ? modeObject.AddComponent<TimeTrialController>() : modeObject.AddComponent<StoryRaceController>();
+		switch (type)
+		{
+		case GameModesEnum.TimeTrial:
+			GameModeFactory.CreateRaceMode(track.entity);
+			mode = modeObject.AddComponent<TimeTrialController>();
+			break;
+		case GameModesEnum.StoryBossFight:
+			GameModeFactory.CreateStoryBossMode(track.entity, aiCars);
+			mode = modeObject.AddComponent<BossFightW1>();
+			break;
+		default:
+			GameModeFactory.CreateStoryMode(track.entity, aiCars);
+			mode = modeObject.AddComponent<StoryRaceController>();
+			break;
+		}
 		mode.Track = track;
 		track.gameMode = mode;
 		track.SetTrack();
 		GameModeBase.GameModeStatus = GameModeState.WaitingPlayers;
 		mode.InvokeRepeating("UpdateWaitingPlayers", 1f, 1f);
+	}
+
+	// AI karts of a level's results, of the same parts.
+	static List<RaceResults> AiCars(int count)
+	{
+		List<RaceResults> aiCars = new List<RaceResults>();
+		for (int i = 0; i < count; i++)
+		{
+			aiCars.Add(new RaceResults(new PlayerInfo(), 60000, null, new AIData(50, StorageManager.GetGhostKartStr(new KartStatsGhost(Parts()), true))));
+		}
+		return aiCars;
 	}
 
 	internal KartBehaviour Player
@@ -415,9 +432,9 @@ internal class RaceScene
 		line.lastCheckpoint = Checkpoint(go, LINE_Z - 6f);
 		line.startCheckpoint = Checkpoint(go, LINE_Z);
 		line.firstCheckpoint = Checkpoint(go, LINE_Z + 6f);
-		line.startPositionSolo = Child(go, "Solo").transform;
-		Child(line.startPositionSolo.gameObject, "Spot").transform.localPosition = new Vector3(0f, 0.5f, LINE_Z - 8f);
 		line.startPositionsStoryRace = Child(go, "Grid").transform;
+		// a boss fight starts from the solo start (TrackBehaviour takes the grid for story races only)
+		line.startPositionSolo = line.startPositionsStoryRace;
 		for (int i = 0; i < 4; i++)
 		{
 			Transform spot = Child(line.startPositionsStoryRace.gameObject, "Spot" + i).transform;
