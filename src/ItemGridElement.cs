@@ -96,6 +96,7 @@ public class ItemGridElement : GridElementBase
 		m_itemPartType = kartPart.part;
 
 		m_kartPart = kartPart;
+		m_kartColor = null;
 
 		if(m_itemNameLabel != null)
 		{
@@ -111,6 +112,7 @@ public class ItemGridElement : GridElementBase
 		m_itemPartType = string.Empty;
 
 		m_kartColor = kartColor;
+		m_kartPart = null;
 		
 		if(m_itemNameLabel != null)
 		{

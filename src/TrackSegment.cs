@@ -6,8 +6,9 @@ using UnityEngine;
 /// A run of road parts with no fork or join inside: the ids of its parts in driving order, where
 /// its first part lies and how it is turned, and which segments lead into its start (si, one
 /// entry per entry point of the first part) and out of its end (so, one entry per exit of the
-/// last part), -1 where nothing is joined. Segment 0 is the main one: it starts with the start
-/// line, whose grid cell is p; it is cyclic when its end leads straight back into the start line.
+/// last part), up to the last one joined, -1 where one before it is not. Segment 0 is the main
+/// one: it starts with the start line, whose grid cell is p; it is cyclic when its end leads
+/// straight back into the start line.
 /// </summary>
 [Serializable]
 public class TrackSegment
@@ -195,20 +196,29 @@ public class TrackSegment
 				continue;
 			}
 
-			TrackPart[] previous = segment.start.previous ?? new TrackPart[0];
-			segment.si = new int[previous.Length];
-			for (int i = 0; i < previous.Length; i++)
-			{
-				segment.si[i] = IndexOf(segments, previous[i], false);
-			}
-
-			TrackPart[] nexts = segment.end.nexts ?? new TrackPart[0];
-			segment.so = new int[nexts.Length];
-			for (int i = 0; i < nexts.Length; i++)
-			{
-				segment.so[i] = IndexOf(segments, nexts[i], true);
-			}
+			segment.si = Links(segments, segment.start.previous, false);
+			segment.so = Links(segments, segment.end.nexts, true);
 		}
+	}
+
+	/// <summary>
+	/// The segments joined at each entry point (or exit), up to the last one joined: a -1 keeps the
+	/// place of one not joined before it, and a start or end joined to nothing has no entry.
+	/// </summary>
+	static int[] Links(List<TrackSegment> segments, TrackPart[] parts, bool byStart)
+	{
+		parts = parts ?? new TrackPart[0];
+		int count = parts.Length;
+		while (count > 0 && IndexOf(segments, parts[count - 1], byStart) == -1)
+		{
+			count--;
+		}
+		int[] links = new int[count];
+		for (int i = 0; i < count; i++)
+		{
+			links[i] = IndexOf(segments, parts[i], byStart);
+		}
+		return links;
 	}
 
 	static int IndexOf(List<TrackSegment> segments, TrackPart part, bool byStart)

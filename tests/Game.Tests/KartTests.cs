@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The kart builds the garage makes from a car's parts, the stats they sum to, and the garage's equip rules.
+// The kart builds the garage makes from a car's parts, the stats they sum to, the garage's equip rules and its item list.
 public class KartTests : GameTest
 {
 	public KartTests()
@@ -166,6 +166,45 @@ public class KartTests : GameTest
 		Assert.Same(car, garage.GetCarByItem("f2", "Part"));
 		Assert.Equal(9 + 2 + 3 + 4 + 5 + 6, other.GetFullStats(false).speed);
 		Assert.Equal("1,c,f2,r,fw,rw,s,0;2,c2,f,r,fw,rw,s,0", garage.GetGarageString());
+	}
+
+	[Fact]
+	public void PaintPickedInTheListAfterThePartsIsTheOneMarkedSelected()
+	{
+		Garage garage = PlayerProfile.gameData.garage;
+		garage.parts.Add(Part("c", "Cockpit", 1));
+		garage.colors.Add(new KartColor { id = "0" });
+		garage.LoadNewItems();
+		ItemsStashGrid grid = StashGrid();
+		// the same list element shows the cockpit, then the paint; picking it marks it as the garage screen does
+		grid.FillPartsList(KartPartType.Cockpit, null, null);
+		grid.FillColorsList(null, item => grid.SetSelected(item));
+
+		((ItemGridElement)grid.m_endlessScroll.GetItemAt(0)).OnPressButton();
+
+		Assert.True(((ItemStashData)grid.m_endlessScroll.m_itemDatas[0]).selected);
+	}
+
+	// The garage's item list with its tabs and a scroll list of one element.
+	private static ItemsStashGrid StashGrid()
+	{
+		ItemsStashGrid grid = new GameObject("Items").AddComponent<ItemsStashGrid>();
+		grid.m_tabSystem = new GameObject("Tabs").AddComponent<TabSystem>();
+		grid.m_tabSystem.m_tabsGrid = new GameObject("TabsGrid").AddComponent<UIGrid>();
+		grid.m_emptyLabel = new GameObject("Empty").AddComponent<UILabel>();
+		GameObject scroll = new GameObject("Scroll");
+		ItemGridElement element = new GameObject("Item").AddComponent<ItemGridElement>();
+		element.transform.SetParent(scroll.transform, false);
+		element.m_masterContainer = new GameObject("Master").AddComponent<UIWidget>();
+		element.m_levelLabel = new GameObject("Level").AddComponent<UILabel>();
+		element.m_levelDock = new GameObject("LevelDock").AddComponent<UISprite>();
+		element.m_rarityWidgetsMaterial = new UIWidget[0];
+		element.m_partIconTextures = new GameObject("PartIcon").AddComponent<PartIconTextures>();
+		element.m_colorIconTextures = new GameObject("ColorIcon").AddComponent<ColorIconTextures>();
+		element.m_colorIconTextures.m_defaultContainer = new GameObject("Default").transform;
+		element.m_colorIconTextures.m_coloredContainer = new GameObject("Coloured").transform;
+		grid.m_endlessScroll = scroll.AddComponent<EndlessScrollView>();
+		return grid;
 	}
 
 	[Fact]

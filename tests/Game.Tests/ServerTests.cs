@@ -29,7 +29,7 @@ public class ServerTests : GameTest
 	}
 
 	// Steps the player loop (the requests answer in real time) until done, at most 500 frames.
-	private static bool StepUntil(Func<bool> done)
+	internal static bool StepUntil(Func<bool> done)
 	{
 		for (int frame = 0; frame < 500 && !done(); frame++)
 		{

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // The player's tracks: laid in the editor, saved through TrackSaver and StorageManager (PlayerPrefs), then
-// listed and loaded back through StorageManager and TrackLoader in a later run.
+// listed and loaded back through StorageManager and TrackLoader in a later run; offered for publishing in the HUB.
 public class TrackTests : GameTest
 {
 	public TrackTests()
@@ -78,6 +78,29 @@ public class TrackTests : GameTest
 	}
 
 	[Fact]
+	public void NewTrackWithoutAPictureIsNotPublished()
+	{
+		TrackEntity track = StorageManager.AddNewTrack();
+		// made valid in the editor and played, never pictured
+		track.invalidCode = 0;
+		track.yourPlays = 1;
+		GameObject root = new GameObject("UI Root");
+		root.AddComponent<UIRoot>();
+		ScreenHUBTrackDetails details = TrackScene.Blank<ScreenHUBTrackDetails>();
+		details.transform.SetParent(root.transform, false);
+		details.m_uiWindow.m_fadeIn = new UIWindow.FadeIn();
+		TrackScene.Blank<DialogGeneric>().transform.SetParent(root.transform, false);
+		new GameObject("ScreenManager").AddComponent<ScreenManager>();
+		ManagerTrack.m_lastSelectedTrack = track;
+		ScreenManager.OpenScreen(typeof(ScreenHUBTrackDetails), true);
+		Assert.True(ServerTests.StepUntil(() => details.m_uiWindow.IsInteractable));
+
+		details.OnPressPublishTrack();
+
+		Assert.Equal("Editor_MissingThumbnail", DialogGeneric.instance.m_description.text);
+	}
+
+	[Fact]
 	public void DeletedTrackIsGoneWithItsRoadAndItsIdIsNotGivenAgain()
 	{
 		TrackBehaviour track = TrackScene.OpenEditor(StorageManager.AddNewTrack());
@@ -105,6 +128,7 @@ internal static class TrackScene
 	internal const int RIGHT = 2;
 	internal const int LEFT = -2;
 	internal const int FORK = 5;		// T junction: exits to the right (0) and to the left (1)
+	internal const int MERGE = 6;		// joins a road from behind (entry 0) and one from the left (entry 1)
 
 	/// <summary>
 	/// A fresh start of the game: empty scene, nothing of the tracks read yet, the parts registered.
@@ -134,6 +158,8 @@ internal static class TrackScene
 		Add(RIGHT, false, new Vector3(0f, 90f, 0f));
 		Add(LEFT, false, new Vector3(0f, -90f, 0f));
 		Add(FORK, false, new Vector3(0f, 90f, 0f), new Vector3(0f, -90f, 0f));
+		Add(MERGE, false, Vector3.zero);
+		TrackPartsFactory.trackPartsData[MERGE].data.pivots = new[] { new TrackPartConnector(), new TrackPartConnector { rotation = new Vector3(0f, 90f, 0f) } };
 	}
 
 	// A part of one tile: its pivot and its targets on that tile, the road leaving each target turned by its angles.
@@ -211,6 +237,32 @@ internal static class TrackScene
 		screen.m_introContainer = new GameObject("Intro").transform;
 		screen.m_lapsMessageContainer = new GameObject("Laps").transform;
 		new GameObject("ScreenManager").AddComponent<ScreenManager>();
+	}
+
+	/// <summary>
+	/// An object of a scene with its script, not woken yet: each object field the script leaves empty gets a blank
+	/// child object (a widget, a container) of its own, but a screen's window is on the screen itself.
+	/// </summary>
+	internal static T Blank<T>() where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T script = go.AddComponent<T>();
+		foreach (FieldInfo field in typeof(T).GetFields())
+		{
+			if (field.GetValue(script) != null || !(field.FieldType == typeof(GameObject) || field.FieldType.IsSubclassOf(typeof(Component))))
+			{
+				continue;
+			}
+			GameObject blank = go;
+			if (field.FieldType != typeof(UIWindow))
+			{
+				blank = new GameObject(field.Name);
+				blank.transform.SetParent(go.transform, false);
+			}
+			field.SetValue(script, field.FieldType == typeof(GameObject) ? blank : field.FieldType == typeof(Transform) ? blank.transform : blank.AddComponent(field.FieldType));
+		}
+		return script;
 	}
 
 	/// <summary>
