@@ -14,12 +14,17 @@ namespace GameServer
 		public string theme = "";
 		public int tokens;
 		public int parts;
-		public long readyAt;
+		public long readyAt; // Unix milliseconds
 
-		// As the game reads it: readyOn is the seconds left.
-		public JObject ToJson(long now)
+		public static long NowMs()
 		{
-			return new JObject { ["id"] = id, ["type"] = type, ["theme"] = theme, ["tokens"] = tokens, ["readyOn"] = Math.Max(0, readyAt - now) };
+			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+
+		// As the game reads it: readyOn is the seconds left, rounded up, so that it never reads ready before its time.
+		public JObject ToJson()
+		{
+			return new JObject { ["id"] = id, ["type"] = type, ["theme"] = theme, ["tokens"] = tokens, ["readyOn"] = Math.Max(0, (readyAt - NowMs() + 999) / 1000) };
 		}
 	}
 
@@ -47,9 +52,8 @@ namespace GameServer
 		private JObject WinChest(Player player)
 		{
 			Content content = m_store.content;
-			long now = Now();
-			player.chests.won = new StoredChest { id = NewId(), type = content.raceChestType, theme = "*", tokens = content.chestTokens, parts = content.chestParts, readyAt = now + content.chestSeconds };
-			return player.chests.won.ToJson(now);
+			player.chests.won = new StoredChest { id = NewId(), type = content.raceChestType, theme = "*", tokens = content.chestTokens, parts = content.chestParts, readyAt = StoredChest.NowMs() + content.chestSeconds * 1000L };
+			return player.chests.won.ToJson();
 		}
 
 		// pmc: the chest won last goes into slot C (1 is the first), over what was there; answers the slots.
@@ -74,7 +78,7 @@ namespace GameServer
 			string id = req.Get("C");
 			int slot = Array.FindIndex(chests.slots, c => c.type.Length > 0 && c.id == id);
 			StoredChest chest = slot >= 0 ? chests.slots[slot] : chests.instant.Find(c => c.id == id);
-			bool early = chest != null && Now() < chest.readyAt;
+			bool early = chest != null && StoredChest.NowMs() < chest.readyAt;
 			if (chest == null || (early && req.GetInt("T") != 1))
 			{
 				return Reply("E08");
@@ -124,7 +128,7 @@ namespace GameServer
 			player.pocket.tokens -= offer.tokens;
 			StoredChest chest = new StoredChest { id = NewId(), type = offer.type, theme = offer.theme, parts = offer.carParts };
 			player.chests.instant.Add(chest);
-			return Reply(Ok, new JObject { ["InstantChests"] = new JArray(chest.ToJson(Now())) }, true);
+			return Reply(Ok, new JObject { ["InstantChests"] = new JArray(chest.ToJson()) }, true);
 		}
 
 		// puc's Activate, as Garage.GetCauldronMagic counts it with the content's magic table: the magic of the melted

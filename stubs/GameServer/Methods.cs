@@ -286,12 +286,11 @@ namespace GameServer
 		// The player's chest slots (with the seconds each chest has left), instant chests and opened count.
 		private JObject Slots(Player player)
 		{
-			long now = Now();
 			return new JObject
 			{
 				["openedChests"] = player.chests.opened,
-				["chests"] = new JArray(player.chests.slots.Select(c => c.ToJson(now))),
-				["instantChests"] = new JArray(player.chests.instant.Select(c => c.ToJson(now))),
+				["chests"] = new JArray(player.chests.slots.Select(c => c.ToJson())),
+				["instantChests"] = new JArray(player.chests.instant.Select(c => c.ToJson())),
 				["chestColors"] = JArray.FromObject(m_store.content.chestColors)
 			};
 		}
