@@ -141,7 +141,7 @@ namespace GameServer
 			return Reply(Ok, null, true);
 		}
 
-		// Up one league once the season points reach the next league's minPoints, with its tokens.
+		// Up one league once the season points reach the next league's minPoints, with its tokens and instant chests.
 		private Answer LeagueUp(Player player)
 		{
 			List<Season.League> leagues = m_store.content.season.leagues;
@@ -152,7 +152,14 @@ namespace GameServer
 			}
 			player.info.league = next;
 			player.pocket.tokens += leagues[next].tokens;
-			JObject rewards = new JObject { ["league"] = next, ["xpPlus"] = leagues[next].xpPlus, ["tokens"] = leagues[next].tokens, ["instantChests"] = new JArray() };
+			JArray chests = new JArray();
+			for (int i = 0; i < leagues[next].chestCount; i++)
+			{
+				StoredChest chest = new StoredChest { id = NewId(), type = leagues[next].chestType, theme = "*", parts = m_store.content.chestParts };
+				player.chests.instant.Add(chest);
+				chests.Add(chest.ToJson());
+			}
+			JObject rewards = new JObject { ["league"] = next, ["xpPlus"] = leagues[next].xpPlus, ["tokens"] = leagues[next].tokens, ["instantChests"] = chests };
 			return Reply(Ok, new JObject { ["LeagueRewards"] = rewards }, true);
 		}
 	}
@@ -167,8 +174,8 @@ namespace GameServer
 		public List<Season.League> leagues = new List<Season.League>
 		{
 			new Season.League { minPoints = 0, xpPlus = 0, tokens = 0, thematic = 0, chestType = "", chestCount = 0 },
-			new Season.League { minPoints = 100, xpPlus = 0, tokens = 10, thematic = 0, chestType = "", chestCount = 0 },
-			new Season.League { minPoints = 300, xpPlus = 0, tokens = 20, thematic = 0, chestType = "", chestCount = 0 }
+			new Season.League { minPoints = 100, xpPlus = 0, tokens = 10, thematic = 0, chestType = "T1", chestCount = 1 },
+			new Season.League { minPoints = 300, xpPlus = 0, tokens = 20, thematic = 0, chestType = "T1", chestCount = 1 }
 		};
 	}
 

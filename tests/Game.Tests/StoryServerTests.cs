@@ -112,7 +112,7 @@ public class StoryServerTests : GameTest
 			Assert.Equal(1, PlayerProfile.gameData.season.LeagueUpAvail(0));
 			MsgReturnSeasonLeagueUp up = null;
 			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.LeagueUp(r => { up = r; ok(); }, error)));
-			Assert.Equal(new[] { 1, 10 }, new[] { up.LeagueRewards.league, up.LeagueRewards.tokens });
+			Assert.Equal(new[] { 1, 10, 1 }, new[] { up.LeagueRewards.league, up.LeagueRewards.tokens, up.LeagueRewards.instantChests.Count });
 			Assert.Equal("E10", Answer((ok, error) => ManagerNetwork.instance.LeagueUp(r => ok(), error)));
 
 			Restart(content => content["season"]["endsAt"] = 0);
