@@ -2,6 +2,7 @@
 // (Content.cs), the request and the stored player.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -32,7 +33,7 @@ namespace GameServer
 	// the chest won in the last race until pmc puts it into a slot, and how many have been opened.
 	internal class PlayerChests
 	{
-		public StoredChest[] slots = { new StoredChest(), new StoredChest(), new StoredChest(), new StoredChest() };
+		public StoredChest[] slots = Enumerable.Range(0, Server.ChestSlots).Select(i => new StoredChest()).ToArray();
 		public List<StoredChest> instant = new List<StoredChest>();
 		public StoredChest won;
 		public int opened;
@@ -126,9 +127,16 @@ namespace GameServer
 				return Reply(TooFewTokens);
 			}
 			player.pocket.tokens -= offer.tokens;
-			StoredChest chest = new StoredChest { id = NewId(), type = offer.type, theme = offer.theme, parts = offer.carParts };
-			player.chests.instant.Add(chest);
+			StoredChest chest = GiveInstantChest(player, offer.type, offer.theme, offer.carParts);
 			return Reply(Ok, new JObject { ["InstantChests"] = new JArray(chest.ToJson()) }, true);
+		}
+
+		// An instant chest handed to the player (an offer bought, a league up): it opens at once.
+		private static StoredChest GiveInstantChest(Player player, string type, string theme, int parts)
+		{
+			StoredChest chest = new StoredChest { id = NewId(), type = type, theme = theme, parts = parts };
+			player.chests.instant.Add(chest);
+			return chest;
 		}
 
 		// puc's Activate, as Garage.GetCauldronMagic counts it with the content's magic table: the magic of the melted

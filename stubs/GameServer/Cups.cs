@@ -155,9 +155,7 @@ namespace GameServer
 			JArray chests = new JArray();
 			for (int i = 0; i < leagues[next].chestCount; i++)
 			{
-				StoredChest chest = new StoredChest { id = NewId(), type = leagues[next].chestType, theme = "*", parts = m_store.content.chestParts };
-				player.chests.instant.Add(chest);
-				chests.Add(chest.ToJson());
+				chests.Add(GiveInstantChest(player, leagues[next].chestType, "*", m_store.content.chestParts).ToJson());
 			}
 			JObject rewards = new JObject { ["league"] = next, ["xpPlus"] = leagues[next].xpPlus, ["tokens"] = leagues[next].tokens, ["instantChests"] = chests };
 			return Reply(Ok, new JObject { ["LeagueRewards"] = rewards }, true);

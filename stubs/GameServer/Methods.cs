@@ -13,7 +13,7 @@ namespace GameServer
 		private const int CupLivesMax = 5;
 		private const int LivesRegenSeconds = 1800;
 		private const int RaceXp = 100;
-		private const int ChestSlots = 4;
+		internal const int ChestSlots = 4;
 		private const int LevelsPerWorld = 16;
 		private const int ChestsShopEndsOnSeconds = 24 * 3600;
 		private const int MsPerFrame = 20; // Time.fixedDeltaTime: one recorded ghost frame
@@ -196,8 +196,7 @@ namespace GameServer
 			JArray worldStars = new JArray();
 			for (int w = 0; w < m_store.content.worldBosses.Count; w++)
 			{
-				// A world opens with one star per level of the worlds before it.
-				worldStars.Add(w * LevelsPerWorld);
+				worldStars.Add(WorldStars(w));
 			}
 			JObject storyMode = new JObject
 			{
@@ -674,11 +673,16 @@ namespace GameServer
 			return Reply(Ok, fields, true);
 		}
 
+		// The stars that open a world (0 the first): one star per level of the worlds before it.
+		private static int WorldStars(int world)
+		{
+			return world * LevelsPerWorld;
+		}
+
 		private Answer UnlockWorld(Player player, Request req)
 		{
 			int world = req.GetInt("W");
-			// The world's price, as gpd's worldStars: one star per level of the worlds before it.
-			if (player.storyLevels.Sum(l => l.stars) < (world - 1) * LevelsPerWorld)
+			if (player.storyLevels.Sum(l => l.stars) < WorldStars(world - 1))
 			{
 				return Reply("E08");
 			}
