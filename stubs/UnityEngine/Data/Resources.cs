@@ -113,25 +113,26 @@ namespace UnityEngine
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			List<Object> result = new List<Object>();
-			if (path != null && systemTypeInstance != null)
+			if (path == null || systemTypeInstance == null)
 			{
-				string folder = Normalize(path);
-				foreach (KeyValuePair<string, Object> entry in s_provided)
+				return result.ToArray();
+			}
+			string folder = Normalize(path);
+			foreach (KeyValuePair<string, Object> entry in s_provided)
+			{
+				Object asset = AsType(entry.Value, systemTypeInstance);
+				if (asset != null && (folder.Length == 0 || entry.Key.Equals(folder, StringComparison.OrdinalIgnoreCase)
+					|| entry.Key.StartsWith(folder + "/", StringComparison.OrdinalIgnoreCase)))
 				{
-					Object asset = AsType(entry.Value, systemTypeInstance);
-					if (asset != null && (folder.Length == 0 || entry.Key.Equals(folder, StringComparison.OrdinalIgnoreCase)
-						|| entry.Key.StartsWith(folder + "/", StringComparison.OrdinalIgnoreCase)))
-					{
-						result.Add(asset);
-					}
+					result.Add(asset);
 				}
 			}
-			if (path != null && systemTypeInstance != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+			if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 			{
-				string folder = Path.Combine(RootFolder, Normalize(path));
-				if (Directory.Exists(folder))
+				string directory = Path.Combine(RootFolder, folder);
+				if (Directory.Exists(directory))
 				{
-					string[] files = Directory.GetFiles(folder);
+					string[] files = Directory.GetFiles(directory);
 					Array.Sort(files, StringComparer.Ordinal);
 					foreach (string file in files)
 					{
@@ -141,7 +142,7 @@ namespace UnityEngine
 						}
 					}
 				}
-				else
+				else if (!s_provided.ContainsKey(folder)) // an asset provided at the path itself is listed above
 				{
 					Object single = Load(path, systemTypeInstance);
 					if (single != null)
