@@ -16,11 +16,7 @@ public class ConfetiParticles : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
-		particles = GetComponent<ParticleSystem>();
-		if (particles == null)
-		{
-			particles = GetComponentInChildren<ParticleSystem>();
-		}
+		particles = GetComponentInChildren<ParticleSystem>();
 	}
 
 	void OnDestroy()
