@@ -7,7 +7,8 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-	// A chest the player holds: the game's Chest, with the time it is ready at (Unix seconds) and the parts it holds.
+	// A chest the player holds: the game's Chest, with the time it is ready at, the parts it holds and, for an offer's
+	// chest, the offer's minimums of undead, epic and rare parts.
 	internal class StoredChest
 	{
 		public string id = "";
@@ -15,6 +16,9 @@ namespace GameServer
 		public string theme = "";
 		public int tokens;
 		public int parts;
+		public int rareMin;
+		public int epicMin;
+		public int undeadMin;
 		public long readyAt; // Unix milliseconds
 
 		public static long NowMs()
@@ -22,10 +26,23 @@ namespace GameServer
 			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 		}
 
-		// As the game reads it: readyOn is the seconds left, rounded up, so that it never reads ready before its time.
+		// As the game reads it: readyOn is the seconds left, rounded up. The game counts them down and shows the chest
+		// ready once under a second is left, as IsReady takes it.
 		public JObject ToJson()
 		{
 			return new JObject { ["id"] = id, ["type"] = type, ["theme"] = theme, ["tokens"] = tokens, ["readyOn"] = Math.Max(0, (readyAt - NowMs() + 999) / 1000) };
+		}
+
+		// The car of the chest's theme (a KartName), or null for any car ("*").
+		public string Car()
+		{
+			return theme.Length > 0 && theme != "*" ? theme : null;
+		}
+
+		// Ready as Chest.GetRemainingSeconds reads it: its whole seconds left, cut down, are 0.
+		public bool IsReady()
+		{
+			return readyAt - NowMs() < 1000;
 		}
 	}
 
@@ -71,15 +88,15 @@ namespace GameServer
 			return Reply(Ok, new JObject { ["Slots"] = Slots(player) }, placed);
 		}
 
-		// poc: opens chest C, of a slot once its time is up (or before, for its tokens, when T is 1) or an instant
-		// chest; its new parts (copies at level 1 of the player's own, in turn) and tickets go to the garage and pocket.
+		// poc: opens chest C, of a slot once it is ready (or before, for its tokens, when T is 1) or an instant chest;
+		// what it holds (ChestItems) and its tickets go to the garage and pocket.
 		private Answer OpenChest(Player player, Request req)
 		{
 			PlayerChests chests = player.chests;
 			string id = req.Get("C");
 			int slot = Array.FindIndex(chests.slots, c => c.type.Length > 0 && c.id == id);
 			StoredChest chest = slot >= 0 ? chests.slots[slot] : chests.instant.Find(c => c.id == id);
-			bool early = chest != null && StoredChest.NowMs() < chest.readyAt;
+			bool early = chest != null && !chest.IsReady();
 			if (chest == null || (early && req.GetInt("T") != 1))
 			{
 				return Reply("E08");
@@ -100,21 +117,62 @@ namespace GameServer
 			{
 				chests.instant.Remove(chest);
 			}
-			List<KartPartStats> own = new List<KartPartStats>(player.garage.parts);
-			JArray items = new JArray();
-			for (int i = 0; i < chest.parts && own.Count > 0; i++)
-			{
-				KartPartStats source = own[(chests.opened + i) % own.Count];
-				KartPartStats part = new KartPartStats(source) { id = source.car + "_" + source.rarity + "_" + source.part + "_" + NewId(), level = 1, inCauldron = 0 };
-				player.garage.parts.Add(part);
-				items.Add(new JObject { ["ItemType"] = "Part", ["NewPart"] = JObject.FromObject(part) });
-			}
+			List<KartPartStats> parts = new List<KartPartStats>();
+			KartColor paint;
+			JArray items = ChestItems(player, chest, parts, out paint);
 			chests.opened++;
 			player.pocket.tickets += m_store.content.chestTickets;
-			return Reply(Ok, new JObject { ["ChestId"] = chest.id, ["NewCarId"] = "", ["NewTickets"] = m_store.content.chestTickets, ["NewItems"] = items, ["AskEquipAll"] = 0 }, true);
+			// One part of each kind of the theme's car and a paint complete that car: a new car when the player has none
+			// of its id, else the selected car is asked to equip them (the game takes the first part of each kind).
+			string newCarId = "";
+			int askEquipAll = 0;
+			if (paint != null && chest.Car() != null && StarterParts.All(k => parts.Exists(p => p.part == k)))
+			{
+				if (!player.garage.cars.Exists(c => c.id == chest.theme))
+				{
+					KartCar car = new KartCar { id = chest.theme, color = paint.id };
+					parts.AsEnumerable().Reverse().ToList().ForEach(p => SetCarPart(car, p.part, p.id));
+					player.garage.cars.Add(car);
+					newCarId = car.id;
+				}
+				else if (player.garage.selCarId == chest.theme)
+				{
+					askEquipAll = 1;
+				}
+			}
+			return Reply(Ok, new JObject { ["ChestId"] = chest.id, ["NewCarId"] = newCarId, ["NewTickets"] = m_store.content.chestTickets, ["NewItems"] = items, ["AskEquipAll"] = askEquipAll }, true);
 		}
 
-		// bco: offer C, for its tokens, hands an instant chest of its type.
+		// What a chest holds, added to the garage: its new level-1 parts, of its theme's car (for "*", of the player's own
+		// cars in turn), of each kind in turn, the first undeadMin undead, then epicMin epic and rareMin rare, the rest
+		// normal; then the content's next paint, if it lists any. The parts come first, as the game reads them.
+		private JArray ChestItems(Player player, StoredChest chest, List<KartPartStats> parts, out KartColor paint)
+		{
+			int opened = player.chests.opened;
+			List<string> cars = player.garage.parts.Select(p => p.car).DefaultIfEmpty(StarterPart(StarterParts[0]).car).Distinct().ToList();
+			JArray items = new JArray();
+			for (int i = 0; i < chest.parts; i++)
+			{
+				string kind = StarterParts[(opened + i) % StarterParts.Length];
+				KartPartStats part = new KartPartStats(StarterPart(kind)) { car = chest.Car() ?? cars[(opened + i) % cars.Count] };
+				part.rarity = i < chest.undeadMin ? "Undead" : i < chest.undeadMin + chest.epicMin ? "Epic" : i < chest.undeadMin + chest.epicMin + chest.rareMin ? "Rare" : "Normal";
+				part.id = part.car + "_" + part.rarity + "_" + kind + "_" + NewId();
+				parts.Add(part);
+				items.Add(new JObject { ["ItemType"] = "Part", ["NewPart"] = JObject.FromObject(part) });
+			}
+			player.garage.parts.AddRange(parts);
+			List<KartColor> paints = m_store.content.chestPaints;
+			paint = paints.Count > 0 ? JObject.FromObject(paints[opened % paints.Count]).ToObject<KartColor>() : null;
+			if (paint != null)
+			{
+				paint.id += "_" + NewId();
+				player.garage.colors.Add(paint);
+				items.Add(new JObject { ["ItemType"] = "Color", ["NewColor"] = JObject.FromObject(paint) });
+			}
+			return items;
+		}
+
+		// bco: offer C, for its tokens, hands an instant chest of its type, theme, parts and minimums.
 		private Answer BuyChestOffer(Player player, Request req)
 		{
 			ChestOffer offer = m_store.content.chestOffers.Find(o => o.id == req.Get("C"));
@@ -128,6 +186,9 @@ namespace GameServer
 			}
 			player.pocket.tokens -= offer.tokens;
 			StoredChest chest = GiveInstantChest(player, offer.type, offer.theme, offer.carParts);
+			chest.rareMin = offer.rareMin;
+			chest.epicMin = offer.epicMin;
+			chest.undeadMin = offer.undeadMin;
 			return Reply(Ok, new JObject { ["InstantChests"] = new JArray(chest.ToJson()) }, true);
 		}
 

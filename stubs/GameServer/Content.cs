@@ -8,14 +8,20 @@ namespace GameServer
 	{
 		// Chests: a won race hands a chest of raceChestType (the game loads its model from "Chests/<type>/Chest"),
 		// ready after chestSeconds or opened early for chestTokens; an opened chest holds chestParts new level-1
-		// parts of the player's karts (an offer's chest its carParts) and chestTickets tickets. chestColors are the
-		// colours of the chests' themes. A new player starts with startTokens.
+		// parts (an offer's chest its carParts, of its theme's car), one of chestPaints in turn and chestTickets
+		// tickets. chestColors are the colours of the chests' themes, by name (a KartName). Paints and colours are
+		// the game's KartColor. A new player starts with startTokens.
 		public string raceChestType = "T1";
 		public int chestSeconds = 2;
 		public int chestTokens = 30;
 		public int chestParts = 1;
 		public int chestTickets = 5;
 		public List<KartColor> chestColors = new List<KartColor>();
+		public List<KartColor> chestPaints = new List<KartColor>
+		{
+			Paint("1", "Rare", "#C81E1E", "#F0F0F0", "#202020"),
+			Paint("2", "Normal", "#1E50C8", "#F0C81E", "#F0F0F0")
+		};
 		public int startTokens = 20;
 		// The chests shop's offers, bought with tokens; each hands an instant chest of its type.
 		public List<ChestOffer> chestOffers = new List<ChestOffer>
@@ -47,5 +53,17 @@ namespace GameServer
 		public List<string> worldBosses = new List<string> { "PACO", "MUU", "BABA", "PEOPEO" };
 		// The cups season: its cups with their stored tracks and rewards, and the leagues its points reach.
 		public ContentSeason season = new ContentSeason();
+
+		// A paint of three colours, with the shine of the game's default colour (Data/kartData).
+		private static KartColor Paint(string id, string rarity, string color1, string color2, string color3)
+		{
+			return new KartColor
+			{
+				id = id, name = "", index = int.Parse(id), rarity = rarity,
+				color1_Color = color1, color1_SpecColor = "#808080", color1_RimColor = "#808080", color1_ReflectColor = "#000000",
+				color2_Color = color2, color2_SpecColor = "#808080", color2_RimColor = "#808080", color2_ReflectColor = "#000000",
+				color3_Color = color3, color3_SpecColor = "#808080", color3_RimColor = "#808080", color3_ReflectColor = "#000000"
+			};
+		}
 	}
 }

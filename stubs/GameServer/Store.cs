@@ -110,15 +110,6 @@ namespace GameServer
 		public int magicLeft;
 	}
 
-	internal class KartColor
-	{
-		public string id;
-		public string name = "";
-		public int index;
-		public string rarity = "";
-		public int inCauldron;
-	}
-
 	internal class KartCar
 	{
 		public string id = "0";

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +13,7 @@ using Xunit;
 public class ChestServerTests : GameTest
 {
 	[Fact]
-	public void WonChestOpensAfterItsTimerAndOneOpenedEarlyWithTooFewTokensStaysAfterARestart()
+	public void WonChestOpensByItsButtonOnceShownReadyAndOneOpenedEarlyWithTooFewTokensStaysAfterARestart()
 	{
 		string data = Path.Combine(dataPath, "server.json");
 		GameServer.Server server = GameServer.Server.Start(0, data);
@@ -25,22 +26,22 @@ public class ChestServerTests : GameTest
 			Assert.Equal(new[] { won.id, "" }, new[] { slots.chests[0].id, slots.chests[1].type });
 			Assert.False(slots.IsReadyChestOnSlot(0));
 
-			// Once its timer has run, the chest opens from its slot with a new part of the player's kart and tickets.
-			Thread.Sleep(2100);
-			Chest second = WinRace();
-			GameObject slotObject = new GameObject("Slot");
-			slotObject.SetActive(false);
-			ChestGridElement slot = slotObject.AddComponent<ChestGridElement>();
+			// As soon as the game shows it ready, its button opens it with a new part of the player's kart, a paint
+			// and tickets.
+			Assert.True(SpinWait.SpinUntil(() => slots.IsReadyChestOnSlot(0), 3000));
+			ChestGridElement slot = new GameObject("Slot").AddComponent<ChestGridElement>();
 			slot.m_chest = slots.chests[0];
-			slotObject.AddComponent<ScreenMyChests>().OnPressSlotChest(slot, 0);
+			ScreenMyChests.instance.OnPressSlotChest(slot, 0);
 			Assert.True(ServerTests.StepUntil(() => PlayerProfile.gameData.garage.parts.Count == 7));
 			KartPartStats part = PlayerProfile.gameData.garage.parts[6];
 			Assert.Equal(new object[] { "CarAdventure", 1, 5 }, new object[] { part.car, part.level, PlayerProfile.gameData.pocket.tickets });
+			Assert.Equal("#C81E1E", PlayerProfile.gameData.garage.colors[1].color1_Color);
 			Assert.True(slots.IsSlotEmpty(0));
 			Assert.True(ScreenOpenChest.instance.IsVisible());
 			Assert.Null(EngineLoop.lastException);
 
-			// The second chest, opened early for more tokens than the player has, is refused.
+			// The next chest, opened early for more tokens than the player has, is refused.
+			Chest second = WinRace();
 			string error = null;
 			ManagerNetwork.instance.OpenPlayerChest(second.id, true, r => error = "opened", e => error = e);
 			Assert.True(ServerTests.StepUntil(() => error != null));
@@ -53,8 +54,50 @@ public class ChestServerTests : GameTest
 			Assert.True(ServerTests.StartGame(server));
 			slots = PlayerProfile.gameData.slots;
 			Assert.NotNull(PlayerProfile.gameData.garage.GetPartById(part.id));
-			Assert.Equal(new[] { "", second.id }, new[] { slots.chests[0].type, slots.chests[1].id });
+			Assert.Equal(new[] { second.id, "" }, new[] { slots.chests[0].id, slots.chests[1].type });
 			Assert.Equal(new[] { 1, 5, 20 }, new[] { slots.openedChests, PlayerProfile.gameData.pocket.tickets, PlayerProfile.gameData.pocket.tokens });
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
+	[Fact]
+	public void OfferOfACarsThemeOpensIntoThatCarPaintedByItsPaintAndOnceItIsSelectedAFullSetAsksToEquip()
+	{
+		string data = Path.Combine(dataPath, "server.json");
+		GameServer.Server.Start(0, data).Stop();
+		JObject store = JObject.Parse(File.ReadAllText(data));
+		store["content"]["chestOffers"] = JArray.FromObject(new[] { new { id = "archer", type = "T1", theme = "CarArcher", tokens = 5, carParts = 7, rareMin = 2, epicMin = 1, undeadMin = 1 } });
+		File.WriteAllText(data, store.ToString());
+		GameServer.Server server = GameServer.Server.Start(0, data);
+		try
+		{
+			Assert.True(ServerTests.StartGame(server));
+			ChestScreens();
+			ScreenCarReward reward = CarRewardScreen();
+			Garage garage = PlayerProfile.gameData.garage;
+			OpenOffer("archer");
+			Assert.True(reward.IsVisible());
+			List<KartPartStats> parts = garage.parts.Skip(6).ToList();
+			Assert.All(parts, p => Assert.Equal("CarArcher", p.car));
+			Assert.Equal(new[] { 1, 1, 2 }, new[] { "Undead", "Epic", "Rare" }.Select(r => parts.Count(p => p.rarity == r)));
+			KartStatsPlayer car = garage.GetCarById("CarArcher");
+			Assert.Equal(new[] { parts[0].id, garage.colors[0].id }, new[] { car.cockpit, car.color });
+			Color paint;
+			ColorUtility.TryParseHtmlString(garage.colors[0].color1_Color, out paint);
+			Assert.Contains(paint, reward.m_carContainer.GetComponentsInChildren<MeshRenderer>().Select(r => r.sharedMaterial.GetColor("_Color")));
+
+			// The car, selected and saved as the garage saves it, is asked to equip the next full set.
+			bool saved = false;
+			ManagerNetwork.instance.SavePlayerGarage(garage.selCarId, garage.GetGarageString(), r => saved = true, e => { });
+			Assert.True(ServerTests.StepUntil(() => saved));
+			OpenOffer("archer");
+			Assert.Equal(2, garage.cars.Count);
+			reward.OnPressContinue();
+			Assert.Equal("CarReward_AskToEquip", DialogGeneric.instance.m_description.text);
+			Assert.Null(EngineLoop.lastException);
 		}
 		finally
 		{
@@ -160,6 +203,21 @@ public class ChestServerTests : GameTest
 		return result.NewChest;
 	}
 
+	// Offer C bought with tokens, its instant chest opened as the home screen opens it and tapped through.
+	private static void OpenOffer(string offer)
+	{
+		MsgReturnBuyChestOffer bought = null;
+		ManagerNetwork.instance.BuyChestOffer(offer, r => bought = r, e => { });
+		Assert.True(ServerTests.StepUntil(() => bought != null));
+		ScreenMyChests.OpenInstantChest(bought.InstantChests[0]);
+		ScreenOpenChest open = ScreenOpenChest.instance;
+		Assert.True(ServerTests.StepUntil(() => open.m_state == OpenChestState.TapToOpen && open.m_uiWindow.IsInteractable));
+		open.OnPressContinue();
+		open.OnPressContinue();
+		open.OnPressContinue();
+		EngineLoop.Step(0.02f);
+	}
+
 	// The screens these jobs open, with blank widgets in their fields, under the UI root with the screen manager;
 	// the tutorial and analytics managers; and the chest model the chest screens load.
 	private static void ChestScreens()
@@ -178,7 +236,7 @@ public class ChestServerTests : GameTest
 		dialog.m_informContainer = Widget<Transform>(dialog).gameObject;
 		dialog.m_buttonYesLabel = Widget<UILabel>(dialog);
 		dialog.m_buttonNoLabel = Widget<UILabel>(dialog);
-		ScreenOpenChest open = RaceScene.Screen<ScreenOpenChest>(root);
+		ScreenOpenChest open = Shown<ScreenOpenChest>(root);
 		open.m_blockerWidget = Widget<UIBlockerWidget>(open);
 		open.m_tapLabel = Widget<UILabel>(open);
 		open.m_chestContainer = Widget<Transform>(open).gameObject;
@@ -187,12 +245,44 @@ public class ChestServerTests : GameTest
 		open.m_scrollItems.gameObject.AddComponent<UIPanel>();
 		open.m_gridItems = Widget<UIGrid>(open);
 		open.m_scrollDrag = Widget<UIDragScrollView>(open);
+		ScreenMyChests chests = RaceScene.Screen<ScreenMyChests>(root);
+		chests.m_blockerWidget = Widget<UIBlockerWidget>(chests);
 		new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		new GameObject("ManagerTutorial").AddComponent<ManagerTutorial>();
 		new GameObject("ManagerAnalytics").AddComponent<ManagerAnalytics>();
 		GameObject chest = new GameObject("Chest");
-		chest.AddComponent<UIChest>().m_animator = chest.AddComponent<Animator>();
+		UIChest model = chest.AddComponent<UIChest>();
+		model.m_animator = chest.AddComponent<Animator>();
+		model.m_chestCap = chest.AddComponent<MeshRenderer>();
 		Resources.Provide("Chests/T1/Chest", chest);
+	}
+
+	// The car reward screen, with blank widgets.
+	private static ScreenCarReward CarRewardScreen()
+	{
+		PrefabEntity prefabs = ScriptableObject.CreateInstance<PrefabEntity>();
+		prefabs.kartBody = new Material(Shader.Find("Standard"));
+		PrefabManager.PrefabEntity = prefabs;
+		ScreenCarReward reward = Shown<ScreenCarReward>(GameObject.Find("UI Root"));
+		reward.m_blockerWidget = Widget<UIBlockerWidget>(reward);
+		reward.m_containerTween = Widget<TweenScale>(reward);
+		reward.m_carNameLabel = Widget<UILabel>(reward);
+		reward.m_carRot = Widget<Transform>(reward);
+		reward.m_carContainer = Widget<Transform>(reward);
+		reward.InitScreen();
+		return reward;
+	}
+
+	// A screen whose window fades in and takes taps, with its panel a child and its transitions set, as in the scenes.
+	private static T Shown<T>(GameObject root) where T : ScreenBase
+	{
+		T screen = RaceScene.Screen<T>(root);
+		UnityEngine.Object.DestroyImmediate(screen.m_panel);
+		screen.m_panel = Widget<UIPanel>(screen);
+		screen.m_uiWindow.m_onScreen = new UIWindow.OnScreen();
+		screen.m_uiWindow.m_fadeIn = new UIWindow.FadeIn();
+		screen.m_uiWindow.m_fadeOut = new UIWindow.FadeOut();
+		return screen;
 	}
 
 	// The garage's cauldron panel with blank widgets.
