@@ -68,6 +68,10 @@ abstract class StoryBossController : GameModeBase
 		bool isPlayer = kart.behaviourType == KartBehaviourType.Player;
 		int result = isPlayer ? (IsBossBeaten ? 1 : -1) : 0;
 
+		// A lost fight's place is 0, as ShowResults reckons it: the results send the kart's place, and 0 earns no stars.
+		if (result < 0)
+			kart.entity.SetPlace(0);
+
 		if (GameModeStatus != GameModeState.Over)
 			kart.entity.hasFinished = true;
 

@@ -47,5 +47,12 @@ namespace GameServer
 		public List<string> worldBosses = new List<string> { "PACO", "MUU", "BABA", "PEOPEO" };
 		// The cups season: its cups with their stored tracks and rewards, and the leagues its points reach.
 		public ContentSeason season = new ContentSeason();
+		// The story stages that have a rival: the stage (1 the first) and the rival's kart (a KartName).
+		public List<StoryMode.StoryNPC> storyNPCs = new List<StoryMode.StoryNPC>();
+		// The game's latest version (the start asks to download it when it is above the game's own), the XP a race
+		// gives, and the tokens a refill of story lives or cup tickets costs.
+		public string latestGameVersion = "1.0";
+		public int raceXp = 100;
+		public Products.LivesSystem livesSystem = new Products.LivesSystem { refillLivesStory = 10, refillLivesOnlineCups = 10 };
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game server's cups season: the content's season, cups and leagues, the players' places in the
-// cups, the rewards of ended cups and seasons, and league ups.
+// cups, the rewards (trophies, chests) of ended cups and seasons, and league ups.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,7 +83,8 @@ namespace GameServer
 			return Listed(list, cupResults);
 		}
 
-		// The ended cups the player raced in and has not collected, with the rewards of the player's place.
+		// The ended cups the player raced in and has not collected, with the rewards of the player's place: the cup's
+		// trophy and the rank's instant chests are handed once, as the cup is first listed ended.
 		private List<EndedCup> EndedCups(Player player, long now)
 		{
 			List<EndedCup> ended = new List<EndedCup>();
@@ -94,14 +95,21 @@ namespace GameServer
 				CupRewards.Rank rank = cup.ranks.Find(r => r.IsInRange(place));
 				if (rank != null)
 				{
-					EndedCup.Rewards rewards = new EndedCup.Rewards { place = place, total = standings.Count, seasonPoints = rank.seasonPoints, tokens = rank.tokens };
+					string trophy = "CUP" + cup.id;
+					List<string> chests = Enumerable.Range(0, rank.chestCount).Select(i => trophy + "-" + i).ToList();
+					if (HandTrophy(player, new TrophyRoom.Trophy { id = trophy, context = "CUP", name = cup.name, place = place, total = standings.Count, points = rank.seasonPoints, cupType = cup.type, cupTheme = cup.theme, cupDiff = cup.diff }))
+					{
+						chests.ForEach(id => GiveInstantChest(player, rank.chestType, "*", m_store.content.chestParts).id = id);
+					}
+					EndedCup.Rewards rewards = new EndedCup.Rewards { place = place, total = standings.Count, seasonPoints = rank.seasonPoints, tokens = rank.tokens, instantChests = chests, trophies = new List<string> { trophy } };
 					ended.Add(new EndedCup { id = cup.id, name = cup.name, type = cup.type, theme = cup.theme, diff = cup.diff, rewards = rewards });
 				}
 			}
 			return ended;
 		}
 
-		// The season once ended, for a player who earned points in it and has not collected it: its league's tokens.
+		// The season once ended, for a player who earned points in it and has not collected it: its league's tokens and
+		// its flag trophy.
 		private List<EndedSeason> EndedSeasons(Player player, long now)
 		{
 			ContentSeason season = m_store.content.season;
@@ -110,6 +118,9 @@ namespace GameServer
 			{
 				List<Player> ranked = m_store.players.Where(p => p.seasonPoints > 0).OrderByDescending(p => p.seasonPoints).ToList();
 				EndedSeason.Rewards rewards = new EndedSeason.Rewards { place = ranked.IndexOf(player) + 1, total = ranked.Count, league = player.info.league, tokens = season.leagues[player.info.league].tokens };
+				rewards.trophies.Add("SEASON" + season.id);
+				HandTrophy(player, new TrophyRoom.Trophy { id = rewards.trophies[0], context = "SEASON", name = season.name, place = rewards.place, total = rewards.total, points = player.seasonPoints, league = rewards.league,
+					metalDark = season.metalDark, metalMedium = season.metalMedium, metalLight = season.metalLight, fabricDark = season.fabricDark, fabricMedium = season.fabricMedium, fabricLight = season.fabricLight });
 				ended.Add(new EndedSeason { id = season.id, count = season.id, name = season.name, rewards = rewards });
 			}
 			return ended;
@@ -168,6 +179,9 @@ namespace GameServer
 		public int id = 1;
 		public string name = "Season 1";
 		public long endsAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 30 * 24 * 3600;
+		// The colours of its flag, the trophy of its end (HTML colours, dark to light): metal and fabric.
+		public string metalDark = "#7A5A12", metalMedium = "#C9A032", metalLight = "#F5DC82";
+		public string fabricDark = "#1B2F7A", fabricMedium = "#3454C9", fabricLight = "#8CA5F5";
 		public List<ContentCup> cups = new List<ContentCup> { new ContentCup() };
 		public List<Season.League> leagues = new List<Season.League>
 		{

@@ -12,7 +12,6 @@ namespace GameServer
 		private const int StoryLivesMax = 5;
 		private const int CupLivesMax = 5;
 		private const int LivesRegenSeconds = 1800;
-		private const int RaceXp = 100;
 		internal const int ChestSlots = 4;
 		private const int LevelsPerWorld = 16;
 		private const int ChestsShopEndsOnSeconds = 24 * 3600;
@@ -206,9 +205,10 @@ namespace GameServer
 				["unlockedWorlds"] = JArray.FromObject(player.unlockedWorlds),
 				["worldStars"] = worldStars,
 				["worldBosses"] = JArray.FromObject(m_store.content.worldBosses),
-				["storyNPCs"] = new JArray(),
+				["storyNPCs"] = JArray.FromObject(m_store.content.storyNPCs),
 				["levelsToUnlockNow"] = new JArray()
 			};
+			JObject season = SeasonData(player, now); // before the trophy room: an ended cup or season hands its trophy
 			JObject fields = new JObject
 			{
 				["GameVars"] = GameVars(),
@@ -217,7 +217,7 @@ namespace GameServer
 				["TrophyRoom"] = new JObject { ["trophies"] = JArray.FromObject(player.trophies) },
 				["Garage"] = garage,
 				["StoryMode"] = storyMode,
-				["Season"] = SeasonData(player, now),
+				["Season"] = season,
 				["Tutorial"] = new JObject { ["tutorialChecklist"] = JArray.FromObject(player.tutorialChecklist), ["unlockUI"] = JArray.FromObject(player.unlockUI) },
 				["Slots"] = Slots(player),
 				["Products"] = Products(),
@@ -234,7 +234,7 @@ namespace GameServer
 				["livesStoryMax"] = StoryLivesMax,
 				["livesCupsRegenSeconds"] = LivesRegenSeconds,
 				["livesCupsMax"] = CupLivesMax,
-				["latestGameVersion"] = "1.0",
+				["latestGameVersion"] = m_store.content.latestGameVersion,
 				["playerNameMinLen"] = 1,
 				["playerNameMaxLen"] = 64,
 				["trackNameMinLen"] = 1,
@@ -273,7 +273,7 @@ namespace GameServer
 			{
 				["packsOfTokens"] = JArray.FromObject(m_store.content.packsOfTokens),
 				["packsOfTickets"] = new JArray(),
-				["livesSystem"] = new JObject { ["refillLivesStory"] = 0, ["refillLivesOnlineCups"] = 0 }
+				["livesSystem"] = JObject.FromObject(m_store.content.livesSystem)
 			};
 		}
 
@@ -513,16 +513,18 @@ namespace GameServer
 			{
 				track.plays++;
 			}
-			player.info.xp += RaceXp;
+			player.info.xp += m_store.content.raceXp;
 			JObject fields = new JObject
 			{
 				["RaceId"] = entry.raceId,
-				["XP"] = RaceXp,
+				["XP"] = m_store.content.raceXp,
 				["Place"] = entry.place,
 				["PersonalRecord"] = personalRecord,
 				["AskForVote"] = track != null && track.status == 1 && track.authorId != player.id && !m_store.ratings.Exists(r => r.trackId == trackId && r.playerId == player.id) ? 1 : 0
 			};
-			if ((track != null && track.status == 2) || !hasRecord)
+			// A story stage's result, sent without a ghost: its stars, the rivals, and a world's boss beaten its trophy.
+			int stage = StoryStages().FindIndex(t => t.id == trackId);
+			if (stage >= 0 && !hasRecord)
 			{
 				int starsAll = player.storyLevels.Sum(l => l.stars);
 				int starsNow = entry.place >= 1 && entry.place <= 3 ? 4 - entry.place : 0;
@@ -538,7 +540,13 @@ namespace GameServer
 						level.stars = Math.Max(level.stars, starsNow);
 					}
 				}
-				fields["StoryResult"] = new JObject { ["StarsNow"] = starsNow, ["StarsAll"] = starsAll, ["StoryNPCs"] = new JArray() };
+				JObject story = new JObject { ["StarsNow"] = starsNow, ["StarsAll"] = starsAll, ["StoryNPCs"] = JArray.FromObject(m_store.content.storyNPCs) };
+				TrophyRoom.Trophy trophy = new TrophyRoom.Trophy { id = "STORY" + stage / LevelsPerWorld, context = "STORY", name = WorldBoss(stage) };
+				if (starsNow > 0 && !string.IsNullOrEmpty(trophy.name) && HandTrophy(player, trophy))
+				{
+					story["NewTrophy"] = JObject.FromObject(trophy);
+				}
+				fields["StoryResult"] = story;
 			}
 			if (entry.place == 1)
 			{
@@ -590,10 +598,17 @@ namespace GameServer
 			return Reply(Ok, new JObject { ["payload"] = payload, ["results"] = results }, mode == 2 || (mode == 1 && cupId > 0));
 		}
 
+		// Story lives, or cup tickets (M 1), refilled for the tokens the content's livesSystem asks.
 		private Answer RefillLives(Player player, Request req)
 		{
-			// Products.livesSystem: a refill costs 0 tokens.
-			if (req.GetInt("M") == 1)
+			bool cups = req.GetInt("M") == 1;
+			int price = cups ? m_store.content.livesSystem.refillLivesOnlineCups : m_store.content.livesSystem.refillLivesStory;
+			if (player.pocket.tokens < price)
+			{
+				return Reply(TooFewTokens);
+			}
+			player.pocket.tokens -= price;
+			if (cups)
 			{
 				player.cupLives = new Lives { count = CupLivesMax, regenStart = Now() };
 			}

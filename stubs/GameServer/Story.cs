@@ -1,4 +1,5 @@
-// Stand-in for the game server's story mode: the stages and bosses of the content, and the AI karts of a story race.
+// Stand-in for the game server's story mode: the stages and bosses of the content, the AI karts of a story race, and
+// the player's trophy room.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -43,7 +44,7 @@ namespace GameServer
 			List<Track> stages = StoryStages();
 			int stage = stages.FindIndex(t => t.id == trackId);
 			JArray results = new JArray();
-			string boss = stage % LevelsPerWorld == LevelsPerWorld - 1 ? m_store.content.worldBosses.ElementAtOrDefault(stage / LevelsPerWorld) : null;
+			string boss = WorldBoss(stage);
 			if (!string.IsNullOrEmpty(boss))
 			{
 				// The boss drives a new player's kart; its race time 0 keeps it first once the game sorts the results
@@ -58,6 +59,24 @@ namespace GameServer
 				results.Add(AiResult(racer.info, entry.raceTime, difficulty, entry.kart));
 			}
 			return results;
+		}
+
+		// The boss of a world's last stage (its boss level), or null on another stage.
+		private string WorldBoss(int stage)
+		{
+			return stage % LevelsPerWorld == LevelsPerWorld - 1 ? m_store.content.worldBosses.ElementAtOrDefault(stage / LevelsPerWorld) : null;
+		}
+
+		// A trophy (a world's boss beaten, an ended cup or season) put once into the player's trophy room, by its id;
+		// true when it is new.
+		private static bool HandTrophy(Player player, TrophyRoom.Trophy trophy)
+		{
+			if (player.trophies.Exists(t => (string)t["id"] == trophy.id))
+			{
+				return false;
+			}
+			player.trophies.Add(JObject.FromObject(trophy));
+			return true;
 		}
 
 		private static JObject AiResult(PlayerInfo info, int raceTime, int difficulty, string kart)

@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 // Story mode and cups from the server stand-in's content, edited in its data file as the person running it does:
-// the stages and bosses, AI karts of stored results, the worlds' star prices, cups, season points and leagues.
+// the stages, rivals and bosses, AI karts of stored results, stars and trophies, the worlds' star prices, lives refills,
+// cups with their trophies and chests, season points and leagues.
 public class StoryServerTests : GameTest
 {
 	private GameServer.Server server;
@@ -18,18 +20,22 @@ public class StoryServerTests : GameTest
 	}
 
 	[Fact]
-	public void NewPlayerRacesTheFirstStageAgainstTheAuthorsKartAndItsStarsOpenTheNext()
+	public void NewPlayerRacesTheFirstStageAgainstTheAuthorsKartItsStarsOpenTheNextWhereTheRivalWaits()
 	{
 		WithServer(DataFile, () =>
 		{
-			List<int> ids = Publish(2);
+			List<int> ids = Publish(3);
 			string kart = SendGhost(0, ids[0]);
 			string author = PlayerProfile.gameData.info.token;
-			Restart(content => content["storyStages"] = new JArray(ids));
+			Restart(content =>
+			{
+				content["storyStages"] = new JArray(ids[0], ids[1]);
+				content["storyNPCs"] = JArray.Parse("[{ 'stage': 2, 'NPC': 'CarDragon' }]");
+			});
 			StartGame(true);
 
 			Assert.Equal(1, PlayerProfile.gameData.gameVars.lastStoryLevelNum);
-			Assert.Equal(ids, StoryMap().Select(t => t.id));
+			Assert.Equal(ids.Take(2), StoryMap().Select(t => t.id));
 			List<RaceResults> ai = AiKarts(ids[0]);
 			Assert.Equal(new[] { author, kart }, new[] { Assert.Single(ai).PlayerInfo.token, ai[0].AIData.kart });
 
@@ -40,44 +46,78 @@ public class StoryServerTests : GameTest
 			MsgReturnSendRaceResults sent = null;
 			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.SendRaceResults(0, ids[0], race.Player.entity.place, null, r => { sent = r; ok(); }, error)));
 			Assert.Equal(3, sent.StoryResult.StarsNow);
+			// a track that is no story stage earns no stars
+			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.SendRaceResults(0, ids[2], 1, null, r => { sent = r; ok(); }, error)));
+			Assert.Null(sent.StoryResult);
 			Reload();
 			Assert.True(PlayerProfile.gameData.storyMode.IsLevelUnlocked(1));
 			Assert.False(PlayerProfile.gameData.storyMode.IsLevelUnlocked(2));
+			Assert.Null(PlayerProfile.gameData.storyMode.GetLevel(ids[2]));
+
+			// the map's second stage shows its rival's tag, with the portrait of its kart (CarDragon, the fifth)
+			TrackStoryElement stage = StoryStage();
+			stage.SetPlayerNPCTag(true, 2);
+			Assert.True(stage.m_npcTag.gameObject.activeSelf);
+			Assert.Equal(4 / 8f, stage.m_npcTag.m_portraitNPC.uvRect.x);
+			stage.SetPlayerNPCTag(true, 1);
+			Assert.False(stage.m_npcTag.gameObject.activeSelf);
 		});
 	}
 
 	[Fact]
-	public void LastStageOfAWorldIsItsBossFightAgainstTheBossKart()
+	public void LastStageOfAWorldIsItsBossFightLostWithNoStarsAndWonForTheWorldsTrophy()
 	{
 		WithServer(DataFile, () =>
 		{
 			List<int> ids = Publish(16);
-			Restart(content => content["storyStages"] = new JArray(ids));
+			Restart(content =>
+			{
+				content["storyStages"] = new JArray(ids);
+				content["raceXp"] = 250;
+			});
 			StartGame(false);
 
 			Assert.Equal("PACO", PlayerProfile.gameData.storyMode.worldBosses[0]);
 			List<RaceResults> ai = AiKarts(ids[15]);
 			Assert.Equal("PACO", Assert.Single(ai).PlayerInfo.gameName);
-			RaceScene race = new RaceScene(1, ai, GameModesEnum.StoryBossFight);
-			Assert.True(race.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
+			RaceScene race = StoryRace(ids[15], ai);
 			StoryBossController fight = (StoryBossController)race.mode;
 			Assert.Same(race.Ai(0), fight.Boss);
 			Assert.Equal(1f, fight.Boss.m_difficulty);
+			// the boss over the line first: the fight is lost, and the results earn no stars
 			race.Finish(fight.Boss);
 			Assert.False(fight.IsBossBeaten);
+			Assert.Equal(0, Results(race));
+			Assert.Equal(250, ScreenLevelUp.m_earnedXP);
+			Reload();
+			Assert.Null(PlayerProfile.gameData.storyMode.GetLevel(ids[15]));
+
+			// the player over the line first wins the fight and the world's trophy, for the trophy reward and the profile
+			StartGame(false);
+			race = StoryRace(ids[15], AiKarts(ids[15]));
+			Assert.Equal(3, Results(race));
+			TrophyRoom.Trophy trophy = ScreenRaceRewardsTrophy.m_newTrophy;
+			Assert.Equal(new[] { "STORY", "PACO" }, new[] { trophy.context, trophy.name });
+			Reload();
+			Assert.Equal(trophy.id, Assert.Single(PlayerProfile.gameData.trophyRoom.trophies).id);
+			Assert.Equal(3, PlayerProfile.gameData.storyMode.GetLevel(ids[15]).stars);
+			Assert.Null(EngineLoop.lastException);
 		});
 	}
 
 	[Fact]
 	public void WorldUnlockIsRefusedUntilThePlayersStarsReachItsPrice()
 	{
-		WithServer(null, () =>
+		WithServer(DataFile, () =>
 		{
+			List<int> ids = Publish(6);
+			Restart(content => content["storyStages"] = new JArray(ids));
+			StartGame(false);
 			Assert.Equal(16, PlayerProfile.gameData.storyMode.worldStars[1]);
 			Assert.Equal("E08", Answer((ok, error) => ManagerNetwork.instance.UnlockWorld(2, () => ok(), error)));
 
 			// six levels won with three stars each
-			for (int track = 1; track <= 6; track++)
+			foreach (int track in ids)
 			{
 				Assert.Null(Answer((ok, error) => ManagerNetwork.instance.SendRaceResults(0, track, 1, null, r => ok(), error)));
 			}
@@ -88,7 +128,7 @@ public class StoryServerTests : GameTest
 	}
 
 	[Fact]
-	public void CupRaceEarnsSeasonPointsWhenTheCupEndsThatRaiseTheLeagueAndRewardsAreCollectedOnce()
+	public void CupRaceEarnsSeasonPointsTrophiesAndChestsWhenTheCupEndsThatRaiseTheLeagueAndRewardsAreCollectedOnce()
 	{
 		WithServer(DataFile, () =>
 		{
@@ -102,10 +142,27 @@ public class StoryServerTests : GameTest
 			SendGhost(cup.id, track);
 
 			// the cup and then the season end
-			Restart(content => content["season"]["cups"][0]["endsAt"] = 0);
+			Restart(content =>
+			{
+				content["season"]["cups"][0]["endsAt"] = 0;
+				content["season"]["cups"][0]["ranks"][0]["chestType"] = "T1";
+				content["season"]["cups"][0]["ranks"][0]["chestCount"] = 1;
+			});
 			StartGame(false);
 			EndedCup ended = PlayerProfile.gameData.season.GetFirstValidEndedCup();
 			Assert.Equal(new[] { 1, 100, 10 }, new[] { ended.rewards.place, ended.rewards.seasonPoints, ended.rewards.tokens });
+			// the end-of-cup dialog shows the cup's trophy, then the rewards screen its tokens, trophy and rank's chest
+			Screens(true);
+			ScreenDialogEndOfCup.instance.SetupDialogEndOfCup();
+			Coat coat = ScreenDialogEndOfCup.instance.m_coat.m_coat;
+			Assert.Equal(new object[] { "Cup 1", Coat.Championship.Weekly, Coat.Metal.Bronze }, new object[] { coat.m_themeLabel.text, coat.championship, coat.metal });
+			List<string> rewards = new List<string>();
+			for (int i = 0; i < 3; i++)
+			{
+				ScreenSeasonRewards.instance.SetupSeasonRewards();
+				rewards.Add(ScreenSeasonRewards.instance.m_rewardName.text);
+			}
+			Assert.Equal(new[] { "10 Tokens", "Cup 1", "Chest_Type_T1" }, rewards);
 			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.EndedCupDone(ended.id.ToString(), r => ok(), error)));
 			Assert.Equal("E08", Answer((ok, error) => ManagerNetwork.instance.EndedCupDone(ended.id.ToString(), r => ok(), error)));
 			Reload();
@@ -121,8 +178,37 @@ public class StoryServerTests : GameTest
 			Assert.Equal(new[] { 100, 1, 20 + 10 + 10 }, new[] { PlayerProfile.gameData.season.curPoints, PlayerProfile.gameData.info.league, PlayerProfile.gameData.pocket.tokens });
 			EndedSeason season = PlayerProfile.gameData.season.GetFirstValidEndedSeason();
 			Assert.Equal(10, season.rewards.tokens);
+			// the end-of-season dialog shows the season's flag
+			Screens(true);
+			ScreenDialogEndOfSeason.instance.SetupDialogEndOfSeason();
+			coat = ScreenDialogEndOfSeason.instance.m_coat.m_coat;
+			Assert.Equal(new object[] { "Season 1", Coat.Championship.Flag }, new object[] { coat.m_themeLabel.text, coat.championship });
 			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.EndedSeasonDone(season.id.ToString(), r => ok(), error)));
 			Assert.Equal("E08", Answer((ok, error) => ManagerNetwork.instance.EndedSeasonDone(season.id.ToString(), r => ok(), error)));
+			Assert.Null(EngineLoop.lastException);
+		});
+	}
+
+	[Fact]
+	public void LivesRefillIsChargedItsPriceAndRefusedWithTooFewTokensAndANewVersionStopsTheStart()
+	{
+		WithServer(DataFile, () =>
+		{
+			Restart(content => content["livesSystem"]["refillLivesStory"] = 15);
+			StartGame(false);
+			Screens(true);
+			Assert.True(PlayerProfile.gameData.storyMode.ConsumeLives());
+			UIStoryContainer.RefillStoryLives();
+			DialogGeneric.instance.OnClickConfirm();
+			Assert.True(ServerTests.StepUntil(() => PlayerProfile.gameData.pocket.tokens == 20 - 15));
+			Reload();
+			Assert.Equal(new[] { 5, 5 }, new[] { PlayerProfile.gameData.pocket.tokens, PlayerProfile.gameData.storyMode.livesCount });
+			Assert.Equal("E09", Answer((ok, error) => ManagerNetwork.instance.PlayerRefillLives(ManagerNetwork.RefillLivesMode.StoryMode, r => ok(), error)));
+
+			Restart(content => content["latestGameVersion"] = "1.1");
+			EngineLoop.Reset();
+			Assert.False(ServerTests.StartGame(server));
+			Assert.Equal(NetworkManagerState.DOWNLOAD_NEW_VERSION, ManagerNetwork.instance.GetState());
 		});
 	}
 
@@ -214,6 +300,95 @@ public class StoryServerTests : GameTest
 		hub.GetTracksFromServer(TabTrackFilter.Story, ManagerNetwork.TracksOrder.MostRecent, string.Empty, null, (failed, code) => done = !failed);
 		Assert.True(ServerTests.StepUntil(() => done));
 		return ScreenStory.m_storyTracks;
+	}
+
+	// The stage raced as the story map starts it, against its AI karts, with the results screens up.
+	private static RaceScene StoryRace(int trackId, List<RaceResults> ai)
+	{
+		TrackEntity stage = StoryMap().Find(t => t.id == trackId);
+		Screens(false);
+		PlacementsController.Clear();
+		ScreenManager.SetStartScreen(null); // the screen a race's results go on to opens in the menu, not in a race
+		ManagerTrack.m_lastSelectedTrack = stage;
+		RaceScene race = new RaceScene(1, ai, GameModesEnum.StoryBossFight, stage);
+		Assert.True(race.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
+		return race;
+	}
+
+	// The player over the line; the stars the results screen shows once the server has answered the results it sent.
+	private static int Results(RaceScene race)
+	{
+		race.Finish(race.Player);
+		Assert.True(race.RunUntil(() => ScreenResults.instance.m_state != ResultsState.Null, 6f));
+		Assert.True(ServerTests.StepUntil(() => ScreenResults.instance.m_state == ResultsState.TapToContinue));
+		return ScreenResults.instance.m_starsStory.Count(s => s.gameObject.activeSelf);
+	}
+
+	// The screens of these jobs under the UI root with blank widgets (the manager made with them, or by the race),
+	// and the chest model the rewards screen loads.
+	private static void Screens(bool manager)
+	{
+		GameObject root = new GameObject("UI Root");
+		root.AddComponent<UIRoot>();
+		Transform star = new GameObject("Star").transform;
+		Screen<ScreenResults>(root).m_starsStory = new[] { star, UnityEngine.Object.Instantiate(star), UnityEngine.Object.Instantiate(star) };
+		Screen<ScreenLevelUp>(root);
+		Screen<ScreenLoadingModal>(root);
+		Screen<DialogGeneric>(root);
+		foreach (ScreenBase screen in new ScreenBase[] { Screen<ScreenDialogEndOfCup>(root), Screen<ScreenDialogEndOfSeason>(root), Screen<ScreenSeasonRewards>(root) })
+		{
+			BlankCoat(screen is ScreenSeasonRewards ? ((ScreenSeasonRewards)screen).m_trophy : ((ScreenDialogEndOfBase)screen).m_coat);
+		}
+		new GameObject("ManagerTutorial").AddComponent<ManagerTutorial>();
+		if (manager)
+		{
+			new GameObject("ScreenManager").AddComponent<ScreenManager>();
+		}
+		GameObject chest = new GameObject("Chest");
+		chest.AddComponent<UIChest>().m_animator = chest.AddComponent<Animator>();
+		Resources.Provide("Chests/T1/Chest", chest);
+	}
+
+	private static T Screen<T>(GameObject root) where T : ScreenBase
+	{
+		return Blank(RaceScene.Screen<T>(root));
+	}
+
+	// A trophy coat with blank widgets: no materials to apply, the sprites and textures it picks from.
+	private static void BlankCoat(CoatTrophyElement element)
+	{
+		Coat coat = Blank(Blank(element).m_coat);
+		coat.m_metalWidgets = coat.m_fabricWidgets = coat.m_coatExclusives = coat.m_trophyExclusives = new UIWidget[0];
+		coat.m_championshipSprites = new string[5];
+		coat.m_trophyTextures = new Texture[9];
+		coat.m_numTracksStars = new[] { coat.transform, coat.transform, coat.transform };
+	}
+
+	// A stage of the story map with blank widgets, its player and rival tags at their three places.
+	private static TrackStoryElement StoryStage()
+	{
+		GameObject go = new GameObject("Stage");
+		go.SetActive(false);
+		TrackStoryElement stage = Blank(go.AddComponent<TrackStoryElement>());
+		stage.m_tagHelpers = new[] { go.transform, go.transform, go.transform };
+		Blank(stage.m_playerTag).m_materials = Blank(stage.m_npcTag).m_materials = new Material[3];
+		return stage;
+	}
+
+	// A blank widget, object or transform, as the scene holds them, in each empty field of the component.
+	private static T Blank<T>(T owner) where T : Component
+	{
+		foreach (FieldInfo field in owner.GetType().GetFields())
+		{
+			Type type = field.FieldType;
+			if ((type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && field.GetValue(owner) as UnityEngine.Object == null)
+			{
+				GameObject go = new GameObject(field.Name);
+				go.transform.SetParent(owner.transform, false);
+				field.SetValue(owner, type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : go.AddComponent(type));
+			}
+		}
+		return owner;
 	}
 
 	private static List<RaceResults> AiKarts(int trackId)
