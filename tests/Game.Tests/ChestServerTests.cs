@@ -76,17 +76,18 @@ public class ChestServerTests : GameTest
 		{
 			Assert.True(ServerTests.StartGame(server));
 			ChestScreens();
-			ScreenCarReward reward = CarRewardScreen();
+			ScreenCarReward reward = ScreenCarReward.instance;
 			Garage garage = PlayerProfile.gameData.garage;
 			OpenOffer("archer");
+			Assert.True(ServerTests.StepUntil(() => !ScreenOpenChest.instance.gameObject.activeSelf));
 			Assert.True(reward.IsVisible());
 			List<KartPartStats> parts = garage.parts.Skip(6).ToList();
 			Assert.All(parts, p => Assert.Equal("CarArcher", p.car));
 			Assert.Equal(new[] { 1, 1, 2 }, new[] { "Undead", "Epic", "Rare" }.Select(r => parts.Count(p => p.rarity == r)));
 			KartStatsPlayer car = garage.GetCarById("CarArcher");
-			Assert.Equal(new[] { parts[0].id, garage.colors[0].id }, new[] { car.cockpit, car.color });
+			Assert.Equal(new[] { parts[0].id, garage.colors.Last().id }, new[] { car.cockpit, car.color });
 			Color paint;
-			ColorUtility.TryParseHtmlString(garage.colors[0].color1_Color, out paint);
+			ColorUtility.TryParseHtmlString(garage.colors.Last().color1_Color, out paint);
 			Assert.Contains(paint, reward.m_carContainer.GetComponentsInChildren<MeshRenderer>().Select(r => r.sharedMaterial.GetColor("_Color")));
 
 			// The car, selected and saved as the garage saves it, is asked to equip the next full set.
@@ -95,6 +96,7 @@ public class ChestServerTests : GameTest
 			Assert.True(ServerTests.StepUntil(() => saved));
 			OpenOffer("archer");
 			Assert.Equal(2, garage.cars.Count);
+			Assert.True(ServerTests.StepUntil(() => reward.m_uiWindow.IsInteractable));
 			reward.OnPressContinue();
 			Assert.Equal("CarReward_AskToEquip", DialogGeneric.instance.m_description.text);
 			Assert.Null(EngineLoop.lastException);
@@ -219,7 +221,7 @@ public class ChestServerTests : GameTest
 	}
 
 	// The screens these jobs open, with blank widgets in their fields, under the UI root with the screen manager;
-	// the tutorial and analytics managers; and the chest model the chest screens load.
+	// the tutorial and analytics managers; the chest model the chest screens load and the prefabs they show.
 	private static void ChestScreens()
 	{
 		GameObject root = new GameObject("UI Root");
@@ -236,15 +238,8 @@ public class ChestServerTests : GameTest
 		dialog.m_informContainer = Widget<Transform>(dialog).gameObject;
 		dialog.m_buttonYesLabel = Widget<UILabel>(dialog);
 		dialog.m_buttonNoLabel = Widget<UILabel>(dialog);
-		ScreenOpenChest open = Shown<ScreenOpenChest>(root);
-		open.m_blockerWidget = Widget<UIBlockerWidget>(open);
-		open.m_tapLabel = Widget<UILabel>(open);
-		open.m_chestContainer = Widget<Transform>(open).gameObject;
-		open.m_itemAnimTrans = Widget<Transform>(open);
-		open.m_scrollItems = Widget<UIScrollView>(open);
-		open.m_scrollItems.gameObject.AddComponent<UIPanel>();
-		open.m_gridItems = Widget<UIGrid>(open);
-		open.m_scrollDrag = Widget<UIDragScrollView>(open);
+		Shown<ScreenOpenChest>(root).m_scrollItems.gameObject.AddComponent<UIPanel>();
+		Shown<ScreenCarReward>(root);
 		ScreenMyChests chests = RaceScene.Screen<ScreenMyChests>(root);
 		chests.m_blockerWidget = Widget<UIBlockerWidget>(chests);
 		new GameObject("ScreenManager").AddComponent<ScreenManager>();
@@ -255,30 +250,22 @@ public class ChestServerTests : GameTest
 		model.m_animator = chest.AddComponent<Animator>();
 		model.m_chestCap = chest.AddComponent<MeshRenderer>();
 		Resources.Provide("Chests/T1/Chest", chest);
-	}
-
-	// The car reward screen, with blank widgets.
-	private static ScreenCarReward CarRewardScreen()
-	{
 		PrefabEntity prefabs = ScriptableObject.CreateInstance<PrefabEntity>();
 		prefabs.kartBody = new Material(Shader.Find("Standard"));
+		ItemChestGridElement item = TrackScene.Blank<ItemChestGridElement>();
+		ColorIconTextures paint = TrackScene.Blank(TrackScene.Blank(item.m_itemElement).m_colorIconTextures);
+		paint.m_slots = new[] { Widget<UISprite>(paint), Widget<UISprite>(paint), Widget<UISprite>(paint) };
+		TrackScene.Blank(item.m_ticketsElement);
+		item.m_itemElement.m_rarityWidgetsMaterial = new UIWidget[0];
+		prefabs.itemChestGridElement = item.gameObject;
 		PrefabManager.PrefabEntity = prefabs;
-		ScreenCarReward reward = Shown<ScreenCarReward>(GameObject.Find("UI Root"));
-		reward.m_blockerWidget = Widget<UIBlockerWidget>(reward);
-		reward.m_containerTween = Widget<TweenScale>(reward);
-		reward.m_carNameLabel = Widget<UILabel>(reward);
-		reward.m_carRot = Widget<Transform>(reward);
-		reward.m_carContainer = Widget<Transform>(reward);
-		reward.InitScreen();
-		return reward;
 	}
 
-	// A screen whose window fades in and takes taps, with its panel a child and its transitions set, as in the scenes.
+	// A screen of the scene under the UI root, with blank widgets, whose window fades in and takes taps.
 	private static T Shown<T>(GameObject root) where T : ScreenBase
 	{
-		T screen = RaceScene.Screen<T>(root);
-		UnityEngine.Object.DestroyImmediate(screen.m_panel);
-		screen.m_panel = Widget<UIPanel>(screen);
+		T screen = TrackScene.Blank<T>();
+		screen.transform.SetParent(root.transform, false);
 		screen.m_uiWindow.m_onScreen = new UIWindow.OnScreen();
 		screen.m_uiWindow.m_fadeIn = new UIWindow.FadeIn();
 		screen.m_uiWindow.m_fadeOut = new UIWindow.FadeOut();

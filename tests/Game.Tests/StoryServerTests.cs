@@ -351,13 +351,13 @@ public class StoryServerTests : GameTest
 
 	private static T Screen<T>(GameObject root) where T : ScreenBase
 	{
-		return Blank(RaceScene.Screen<T>(root));
+		return TrackScene.Blank(RaceScene.Screen<T>(root));
 	}
 
 	// A trophy coat with blank widgets: no materials to apply, the sprites and textures it picks from.
 	private static void BlankCoat(CoatTrophyElement element)
 	{
-		Coat coat = Blank(Blank(element).m_coat);
+		Coat coat = TrackScene.Blank(TrackScene.Blank(element).m_coat);
 		coat.m_metalWidgets = coat.m_fabricWidgets = coat.m_coatExclusives = coat.m_trophyExclusives = new UIWidget[0];
 		coat.m_championshipSprites = new string[5];
 		coat.m_trophyTextures = new Texture[9];
@@ -369,26 +369,10 @@ public class StoryServerTests : GameTest
 	{
 		GameObject go = new GameObject("Stage");
 		go.SetActive(false);
-		TrackStoryElement stage = Blank(go.AddComponent<TrackStoryElement>());
+		TrackStoryElement stage = TrackScene.Blank(go.AddComponent<TrackStoryElement>());
 		stage.m_tagHelpers = new[] { go.transform, go.transform, go.transform };
-		Blank(stage.m_playerTag).m_materials = Blank(stage.m_npcTag).m_materials = new Material[3];
+		TrackScene.Blank(stage.m_playerTag).m_materials = TrackScene.Blank(stage.m_npcTag).m_materials = new Material[3];
 		return stage;
-	}
-
-	// A blank widget, object or transform, as the scene holds them, in each empty field of the component.
-	private static T Blank<T>(T owner) where T : Component
-	{
-		foreach (FieldInfo field in owner.GetType().GetFields())
-		{
-			Type type = field.FieldType;
-			if ((type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && field.GetValue(owner) as UnityEngine.Object == null)
-			{
-				GameObject go = new GameObject(field.Name);
-				go.transform.SetParent(owner.transform, false);
-				field.SetValue(owner, type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : go.AddComponent(type));
-			}
-		}
-		return owner;
 	}
 
 	private static List<RaceResults> AiKarts(int trackId)

@@ -250,21 +250,27 @@ internal static class TrackScene
 		GameObject go = new GameObject(typeof(T).Name);
 		go.SetActive(false);
 		T script = go.AddComponent<T>();
-		foreach (FieldInfo field in typeof(T).GetFields())
+		foreach (FieldInfo field in typeof(T).GetFields().Where(f => f.FieldType == typeof(UIWindow)))
 		{
-			if (field.GetValue(script) != null || !(field.FieldType == typeof(GameObject) || field.FieldType.IsSubclassOf(typeof(Component))))
-			{
-				continue;
-			}
-			GameObject blank = go;
-			if (field.FieldType != typeof(UIWindow))
-			{
-				blank = new GameObject(field.Name);
-				blank.transform.SetParent(go.transform, false);
-			}
-			field.SetValue(script, field.FieldType == typeof(GameObject) ? blank : field.FieldType == typeof(Transform) ? blank.transform : blank.AddComponent(field.FieldType));
+			field.SetValue(script, go.AddComponent<UIWindow>());
 		}
-		return script;
+		return Blank(script);
+	}
+
+	// A blank widget, object or transform, as the scene holds them, in each empty field of the component.
+	internal static T Blank<T>(T owner) where T : Component
+	{
+		foreach (FieldInfo field in owner.GetType().GetFields())
+		{
+			Type type = field.FieldType;
+			if ((type == typeof(GameObject) || type.IsSubclassOf(typeof(Component))) && field.GetValue(owner) as UnityEngine.Object == null)
+			{
+				GameObject go = new GameObject(field.Name);
+				go.transform.SetParent(owner.transform, false);
+				field.SetValue(owner, type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : go.AddComponent(type));
+			}
+		}
+		return owner;
 	}
 
 	/// <summary>
