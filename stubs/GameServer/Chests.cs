@@ -126,16 +126,20 @@ namespace GameServer
 			// of its id, else the selected car is asked to equip them (the game takes the first part of each kind).
 			string newCarId = "";
 			int askEquipAll = 0;
-			if (paint != null && chest.Car() != null && StarterParts.All(k => parts.Exists(p => p.part == k)))
+			string theme = chest.Car();
+			if (paint != null && theme != null && StarterParts.All(k => parts.Exists(p => p.part == k)))
 			{
-				if (!player.garage.cars.Exists(c => c.id == chest.theme))
+				if (!player.garage.cars.Exists(c => c.id == theme))
 				{
-					KartCar car = new KartCar { id = chest.theme, color = paint.id };
-					parts.AsEnumerable().Reverse().ToList().ForEach(p => SetCarPart(car, p.part, p.id));
+					KartCar car = new KartCar { id = theme, color = paint.id };
+					foreach (string kind in StarterParts)
+					{
+						SetCarPart(car, kind, parts.Find(p => p.part == kind).id);
+					}
 					player.garage.cars.Add(car);
 					newCarId = car.id;
 				}
-				else if (player.garage.selCarId == chest.theme)
+				else if (player.garage.selCarId == theme)
 				{
 					askEquipAll = 1;
 				}

@@ -245,11 +245,7 @@ public class ChestServerTests : GameTest
 		new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		new GameObject("ManagerTutorial").AddComponent<ManagerTutorial>();
 		new GameObject("ManagerAnalytics").AddComponent<ManagerAnalytics>();
-		GameObject chest = new GameObject("Chest");
-		UIChest model = chest.AddComponent<UIChest>();
-		model.m_animator = chest.AddComponent<Animator>();
-		model.m_chestCap = chest.AddComponent<MeshRenderer>();
-		Resources.Provide("Chests/T1/Chest", chest);
+		ChestModel();
 		PrefabEntity prefabs = ScriptableObject.CreateInstance<PrefabEntity>();
 		prefabs.kartBody = new Material(Shader.Find("Standard"));
 		ItemChestGridElement item = TrackScene.Blank<ItemChestGridElement>();
@@ -261,14 +257,21 @@ public class ChestServerTests : GameTest
 		PrefabManager.PrefabEntity = prefabs;
 	}
 
+	// The model of a T1 chest, as the chest screens load it, with the cap a theme paints.
+	internal static void ChestModel()
+	{
+		GameObject chest = new GameObject("Chest");
+		UIChest model = chest.AddComponent<UIChest>();
+		model.m_animator = chest.AddComponent<Animator>();
+		model.m_chestCap = chest.AddComponent<MeshRenderer>();
+		Resources.Provide("Chests/T1/Chest", chest);
+	}
+
 	// A screen of the scene under the UI root, with blank widgets, whose window fades in and takes taps.
 	private static T Shown<T>(GameObject root) where T : ScreenBase
 	{
 		T screen = TrackScene.Blank<T>();
 		screen.transform.SetParent(root.transform, false);
-		screen.m_uiWindow.m_onScreen = new UIWindow.OnScreen();
-		screen.m_uiWindow.m_fadeIn = new UIWindow.FadeIn();
-		screen.m_uiWindow.m_fadeOut = new UIWindow.FadeOut();
 		return screen;
 	}
 

@@ -343,9 +343,7 @@ public class StoryServerTests : GameTest
 		{
 			new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		}
-		GameObject chest = new GameObject("Chest");
-		chest.AddComponent<UIChest>().m_animator = chest.AddComponent<Animator>();
-		Resources.Provide("Chests/T1/Chest", chest);
+		ChestServerTests.ChestModel();
 	}
 
 	private static T Screen<T>(GameObject root) where T : ScreenBase

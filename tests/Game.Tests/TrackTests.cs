@@ -88,7 +88,6 @@ public class TrackTests : GameTest
 		root.AddComponent<UIRoot>();
 		ScreenHUBTrackDetails details = TrackScene.Blank<ScreenHUBTrackDetails>();
 		details.transform.SetParent(root.transform, false);
-		details.m_uiWindow.m_fadeIn = new UIWindow.FadeIn();
 		TrackScene.Blank<DialogGeneric>().transform.SetParent(root.transform, false);
 		new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		ManagerTrack.m_lastSelectedTrack = track;
@@ -243,7 +242,8 @@ internal static class TrackScene
 
 	/// <summary>
 	/// An object of a scene with its script, not woken yet: each object field the script leaves empty gets a blank
-	/// child object (a widget, a container) of its own, but a screen's window is on the screen itself.
+	/// child object (a widget, a container) of its own, but a screen's window is on the screen itself, with the
+	/// transitions the scene sets on it, so that it fades in and takes taps.
 	/// </summary>
 	internal static T Blank<T>() where T : Component
 	{
@@ -252,7 +252,11 @@ internal static class TrackScene
 		T script = go.AddComponent<T>();
 		foreach (FieldInfo field in typeof(T).GetFields().Where(f => f.FieldType == typeof(UIWindow)))
 		{
-			field.SetValue(script, go.AddComponent<UIWindow>());
+			UIWindow window = go.AddComponent<UIWindow>();
+			window.m_onScreen = new UIWindow.OnScreen();
+			window.m_fadeIn = new UIWindow.FadeIn();
+			window.m_fadeOut = new UIWindow.FadeOut();
+			field.SetValue(script, window);
 		}
 		return Blank(script);
 	}
