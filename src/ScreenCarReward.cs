@@ -135,9 +135,11 @@ public class ScreenCarReward : ScreenRaceRewardsBase
                     // Equip
                     if (op)
                     {
-                        // Accepting replaces the kart in the selected garage slot; either answer
-                        // leaves the screen.
+                        // Accepting replaces the kart in the selected garage slot and saves the garage;
+                        // either answer leaves the screen.
                         PlayerProfile.gameData.garage.SetCarAt(m_newCar, PlayerProfile.gameData.garage.GetSelCarIndex());
+                        ManagerNetwork.instance.SavePlayerGarage(PlayerProfile.gameData.garage.selCarId, PlayerProfile.gameData.garage.GetGarageString(),
+                            delegate(MsgReturnPlayerSaveGarage result) { }, delegate(string error) { });
                         m_newCar = null;
                     }
                     ExitScreen();

@@ -24,6 +24,7 @@ public class ScreenSeasonRewards : ScreenRaceRewardsBase
 
 	private Chest m_curInstantChest;
 	private int m_totalTokens;
+	private object m_tokensOf;
 
 	// Awake ---------------------------
 	public override void InitScreen()
@@ -89,17 +90,24 @@ public class ScreenSeasonRewards : ScreenRaceRewardsBase
 	public void SetupSeasonRewards()
 	{
 		m_curInstantChest = null;
-		m_totalTokens = ScreenSeasonRewards.m_endedCup != null ? ScreenSeasonRewards.m_endedCup.rewards.tokens : ScreenSeasonRewards.m_endedSeason != null ? ScreenSeasonRewards.m_endedSeason.rewards.tokens : 0;
+		int tokens = ScreenSeasonRewards.m_endedCup != null ? ScreenSeasonRewards.m_endedCup.rewards.tokens : ScreenSeasonRewards.m_endedSeason != null ? ScreenSeasonRewards.m_endedSeason.rewards.tokens : 0;
+		// The tokens page zeroes the rewards' tokens: the total is kept for the collect of the same cup or season.
+		object rewarded = (object)ScreenSeasonRewards.m_endedCup ?? ScreenSeasonRewards.m_endedSeason;
+		if (rewarded != m_tokensOf)
+		{
+			m_tokensOf = rewarded;
+			m_totalTokens = tokens;
+		}
 		var trophies = ScreenSeasonRewards.m_endedCup != null ? ScreenSeasonRewards.m_endedCup.rewards.trophies : ScreenSeasonRewards.m_endedSeason != null ? ScreenSeasonRewards.m_endedSeason.rewards.trophies : null;
 		var instantChests = ScreenSeasonRewards.m_endedCup != null ? ScreenSeasonRewards.m_endedCup.rewards.instantChests : ScreenSeasonRewards.m_endedSeason != null ? ScreenSeasonRewards.m_endedSeason.rewards.instantChests : null;
 		var validInstantChests = instantChests != null ? PlayerProfile.gameData.season.GetValidInstantChests(instantChests) : null;
 
 		m_title.text = "[b]" + (m_endedCup != null ? Localization.Get("Cup_Rewards") : Localization.Get("Season_Rewards"));
 
-		if (m_totalTokens > 0)
+		if (tokens > 0)
 		{
 			m_state = RewardsState.Tokens;
-			m_rewardName.text = m_totalTokens + " Tokens";
+			m_rewardName.text = tokens + " Tokens";
 			if (ScreenSeasonRewards.m_endedCup != null)
 				ScreenSeasonRewards.m_endedCup.rewards.tokens = 0;
 			else if (ScreenSeasonRewards.m_endedSeason != null)
@@ -189,11 +197,12 @@ public class ScreenSeasonRewards : ScreenRaceRewardsBase
 			{
 				PlayerProfile.gameData.season.endedCups.Remove(m_endedCup);
 
-				ManagerNetwork.instance.EndedCupDone(m_endedCup.id.ToString(),
+				EndedCup cup = m_endedCup;
+				ManagerNetwork.instance.EndedCupDone(cup.id.ToString(),
 					delegate(MsgReturnEndedCupDone result)
 					{
-						TokenSourceType trueSource = m_endedCup.type == "DAILY" ? TokenSourceType.DailyCupResult : TokenSourceType.WeeklyCupResult;
-						ManagerAnalytics.LogTokensReceived(trueSource, m_endedCup.rewards.place.ToString(), m_totalTokens);
+						TokenSourceType trueSource = cup.type == "DAILY" ? TokenSourceType.DailyCupResult : TokenSourceType.WeeklyCupResult;
+						ManagerAnalytics.LogTokensReceived(trueSource, cup.rewards.place.ToString(), m_totalTokens);
 						PlayerProfile.gameData.pocket.tokens += m_totalTokens;
 					},
 					delegate(string errorCode)
@@ -219,10 +228,11 @@ public class ScreenSeasonRewards : ScreenRaceRewardsBase
 			{
 				PlayerProfile.gameData.season.endedSeasons.Remove(m_endedSeason);
 
-				ManagerNetwork.instance.EndedSeasonDone(m_endedSeason.id.ToString(),
+				EndedSeason season = m_endedSeason;
+				ManagerNetwork.instance.EndedSeasonDone(season.id.ToString(),
 					delegate(MsgReturnEndedSeasonDone result)
 					{
-						ManagerAnalytics.LogTokensReceived(TokenSourceType.SeasonEnd, m_endedSeason.name, m_totalTokens);
+						ManagerAnalytics.LogTokensReceived(TokenSourceType.SeasonEnd, season.name, m_totalTokens);
 						PlayerProfile.gameData.pocket.tokens += m_totalTokens;
 					},
 					delegate(string errorCode)

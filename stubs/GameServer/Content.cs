@@ -55,9 +55,11 @@ namespace GameServer
 		public ContentSeason season = new ContentSeason();
 		// The story stages that have a rival: the stage (1 the first) and the rival's kart (a KartName).
 		public List<StoryMode.StoryNPC> storyNPCs = new List<StoryMode.StoryNPC>();
-		// The game's latest version (the start asks to download it when it is above the game's own), the XP a race
-		// gives, and the tokens a refill of story lives or cup tickets costs.
+		// The game's latest version (the start asks to download it when it is above the game's own), the story level
+		// (0 the first stage) whose unlock asks the player for a review, the XP a race gives, and the tokens a refill of
+		// story lives or cup tickets costs.
 		public string latestGameVersion = "1.0";
+		public int askForReviewLevel = 3;
 		public int raceXp = 100;
 		public Products.LivesSystem livesSystem = new Products.LivesSystem { refillLivesStory = 10, refillLivesOnlineCups = 10 };
 

@@ -261,7 +261,7 @@ namespace GameServer
 				["ghostErrorMax"] = 1.0,
 				["numChestSlots"] = ChestSlots,
 				["levelsPerWorld"] = LevelsPerWorld,
-				["askForReviewLevel"] = -1,
+				["askForReviewLevel"] = m_store.content.askForReviewLevel,
 				["thumbDir"] = "",
 				["youTubeHelpEditorURL"] = ""
 			};

@@ -64,7 +64,7 @@ public class ChestServerTests : GameTest
 	}
 
 	[Fact]
-	public void OfferOfACarsThemeOpensIntoThatCarPaintedByItsPaintAndOnceItIsSelectedAFullSetAsksToEquip()
+	public void OfferOfACarsThemeOpensIntoThatCarPaintedByItsPaintAndOnceItIsSelectedAFullSetAsksToEquipAndIsSaved()
 	{
 		string data = Path.Combine(dataPath, "server.json");
 		GameServer.Server.Start(0, data).Stop();
@@ -99,6 +99,16 @@ public class ChestServerTests : GameTest
 			Assert.True(ServerTests.StepUntil(() => reward.m_uiWindow.IsInteractable));
 			reward.OnPressContinue();
 			Assert.Equal("CarReward_AskToEquip", DialogGeneric.instance.m_description.text);
+			// accepted, the set is saved: the garage a sign-in reads (gpd) holds it on the selected car
+			string before = garage.GetGarageString();
+			DialogGeneric.instance.OnClickConfirm();
+			string equipped = garage.GetGarageString();
+			Assert.NotEqual(before, equipped);
+			Assert.True(ServerTests.StepUntil(() =>
+			{
+				ManagerNetwork.instance.GetPlayerData();
+				return ServerTests.StepUntil(() => ManagerNetwork.m_isPlayerDataLoaded) && PlayerProfile.gameData.garage.GetGarageString() == equipped;
+			}));
 			Assert.Null(EngineLoop.lastException);
 		}
 		finally
@@ -268,7 +278,7 @@ public class ChestServerTests : GameTest
 	}
 
 	// A screen of the scene under the UI root, with blank widgets, whose window fades in and takes taps.
-	private static T Shown<T>(GameObject root) where T : ScreenBase
+	internal static T Shown<T>(GameObject root) where T : ScreenBase
 	{
 		T screen = TrackScene.Blank<T>();
 		screen.transform.SetParent(root.transform, false);

@@ -21,6 +21,7 @@ public class ServerTests : GameTest
 		ManagerNetwork.m_isPlayerDataError = false;
 		PlayerProfile.gameData = new GameData();
 		StorageManager.serverTracks.Clear();
+		ScreenSeasonRewards.m_endedCup = null;
 		new GameObject("MasterServer").AddComponent<GetMasterServerAddress>();
 		GameObject network = new GameObject("Network");
 		ClientPlayerProfile client = network.AddComponent<ClientPlayerProfile>();

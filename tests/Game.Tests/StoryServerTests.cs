@@ -19,7 +19,7 @@ public class StoryServerTests : GameTest
 	}
 
 	[Fact]
-	public void NewPlayerRacesTheFirstStageAgainstTheAuthorsKartItsStarsOpenTheNextWhereTheRivalWaits()
+	public void NewPlayerRacesTheFirstStageAgainstTheAuthorsKartItsStarsOpenTheNextWhereTheRivalWaitsAndTheReviewIsAsked()
 	{
 		WithServer(DataFile, () =>
 		{
@@ -30,8 +30,10 @@ public class StoryServerTests : GameTest
 			{
 				content["storyStages"] = new JArray(ids[0], ids[1]);
 				content["storyNPCs"] = JArray.Parse("[{ 'stage': 2, 'NPC': 'CarDragon' }]");
+				content["askForReviewLevel"] = 1;
 			});
 			StartGame(true);
+			Assert.False(AskForReview.TestIfMustShowDialogNow());
 
 			Assert.Equal(1, PlayerProfile.gameData.gameVars.lastStoryLevelNum);
 			Assert.Equal(ids.Take(2), StoryMap().Select(t => t.id));
@@ -51,6 +53,8 @@ public class StoryServerTests : GameTest
 			Reload();
 			Assert.True(PlayerProfile.gameData.storyMode.IsLevelUnlocked(1));
 			Assert.False(PlayerProfile.gameData.storyMode.IsLevelUnlocked(2));
+			// the second stage unlocked opens the review prompt's gate
+			Assert.True(AskForReview.TestIfMustShowDialogNow());
 			Assert.Null(PlayerProfile.gameData.storyMode.GetLevel(ids[2]));
 
 			// the map's second stage shows its rival's tag, with the portrait of its kart (CarDragon, the fifth)
@@ -155,16 +159,13 @@ public class StoryServerTests : GameTest
 			ScreenDialogEndOfCup.instance.SetupDialogEndOfCup();
 			Coat coat = ScreenDialogEndOfCup.instance.m_coat.m_coat;
 			Assert.Equal(new object[] { "Cup 1", Coat.Championship.Weekly, Coat.Metal.Bronze }, new object[] { coat.m_themeLabel.text, coat.championship, coat.metal });
-			List<string> rewards = new List<string>();
-			for (int i = 0; i < 3; i++)
-			{
-				ScreenSeasonRewards.instance.SetupSeasonRewards();
-				rewards.Add(ScreenSeasonRewards.instance.m_rewardName.text);
-			}
-			Assert.Equal(new[] { "10 Tokens", "Cup 1", "Chest_Type_T1" }, rewards);
-			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.EndedCupDone(ended.id.ToString(), r => ok(), error)));
+			Assert.Equal(new[] { "10 Tokens", "Cup 1", "Chest_Type_T1" }, RewardPages(3));
+			// the chest screens hand back to the rewards once the chest is open: the cup is collected with its tokens
+			ScreenSeasonRewards.instance.SetupSeasonRewardsFallback();
+			Assert.True(ServerTests.StepUntil(() => PlayerProfile.gameData.pocket.tokens == 20 + 10));
 			Assert.Equal("E08", Answer((ok, error) => ManagerNetwork.instance.EndedCupDone(ended.id.ToString(), r => ok(), error)));
 			Reload();
+			Assert.Equal(20 + 10, PlayerProfile.gameData.pocket.tokens);
 			Assert.Equal(1, PlayerProfile.gameData.season.LeagueUpAvail(0));
 			MsgReturnSeasonLeagueUp up = null;
 			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.LeagueUp(r => { up = r; ok(); }, error)));
@@ -182,9 +183,14 @@ public class StoryServerTests : GameTest
 			ScreenDialogEndOfSeason.instance.SetupDialogEndOfSeason();
 			coat = ScreenDialogEndOfSeason.instance.m_coat.m_coat;
 			Assert.Equal(new object[] { "Season 1", Coat.Championship.Flag }, new object[] { coat.m_themeLabel.text, coat.championship });
-			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.EndedSeasonDone(season.id.ToString(), r => ok(), error)));
-			Assert.Equal("E08", Answer((ok, error) => ManagerNetwork.instance.EndedSeasonDone(season.id.ToString(), r => ok(), error)));
+			// its tokens and trophy pages, continued past the last, collect it
+			Assert.Equal(new[] { "10 Tokens", "Season 1" }, RewardPages(2));
+			ScreenSeasonRewards.instance.OnPressContinue();
+			Assert.True(ServerTests.StepUntil(() => PlayerProfile.gameData.pocket.tokens == 40 + 10));
 			Assert.Null(EngineLoop.lastException);
+			Reload();
+			Assert.Equal(40 + 10, PlayerProfile.gameData.pocket.tokens);
+			Assert.Equal("E08", Answer((ok, error) => ManagerNetwork.instance.EndedSeasonDone(season.id.ToString(), r => ok(), error)));
 		});
 	}
 
@@ -334,16 +340,41 @@ public class StoryServerTests : GameTest
 		Screen<ScreenLevelUp>(root);
 		Screen<ScreenLoadingModal>(root);
 		Screen<DialogGeneric>(root);
-		foreach (ScreenBase screen in new ScreenBase[] { Screen<ScreenDialogEndOfCup>(root), Screen<ScreenDialogEndOfSeason>(root), Screen<ScreenSeasonRewards>(root) })
+		Screen<ScreenLeagueUp>(root);
+		Screen<ScreenGameModeBar>(root);
+		ScreenBackground background = RaceScene.Screen<ScreenBackground>(root);
+		background.m_blueBG = background.m_greenBG = background.m_whiteBG = new GameObject("Background").transform;
+		foreach (ScreenBase screen in new ScreenBase[] { Screen<ScreenDialogEndOfCup>(root), Screen<ScreenDialogEndOfSeason>(root), ChestServerTests.Shown<ScreenSeasonRewards>(root) })
 		{
 			BlankCoat(screen is ScreenSeasonRewards ? ((ScreenSeasonRewards)screen).m_trophy : ((ScreenDialogEndOfBase)screen).m_coat);
 		}
 		new GameObject("ManagerTutorial").AddComponent<ManagerTutorial>();
+		new GameObject("ManagerAnalytics").AddComponent<ManagerAnalytics>();
 		if (manager)
 		{
 			new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		}
 		ChestServerTests.ChestModel();
+	}
+
+	// The rewards screen opened as an end dialog's collect opens it, each page's reward read and continued to the next.
+	private static List<string> RewardPages(int count)
+	{
+		ScreenSeasonRewards screen = ScreenSeasonRewards.instance;
+		EngineLoop.Step(0.02f); // the screen manager started
+		ScreenManager.NextScreen(typeof(ScreenSeasonRewards));
+		List<string> pages = new List<string>();
+		for (int i = 0; i < count; i++)
+		{
+			Assert.True(ServerTests.StepUntil(() => screen.m_uiWindow.IsInteractable));
+			pages.Add(screen.m_rewardName.text);
+			if (i < count - 1)
+			{
+				screen.OnPressContinue();
+				Assert.True(ServerTests.StepUntil(() => !screen.m_uiWindow.IsInteractable));
+			}
+		}
+		return pages;
 	}
 
 	private static T Screen<T>(GameObject root) where T : ScreenBase
