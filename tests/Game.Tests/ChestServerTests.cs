@@ -106,8 +106,8 @@ public class ChestServerTests : GameTest
 			Assert.NotEqual(before, equipped);
 			Assert.True(ServerTests.StepUntil(() =>
 			{
-				ManagerNetwork.instance.GetPlayerData();
-				return ServerTests.StepUntil(() => ManagerNetwork.m_isPlayerDataLoaded) && PlayerProfile.gameData.garage.GetGarageString() == equipped;
+				StoryServerTests.Reload();
+				return PlayerProfile.gameData.garage.GetGarageString() == equipped;
 			}));
 			Assert.Null(EngineLoop.lastException);
 		}
@@ -236,8 +236,7 @@ public class ChestServerTests : GameTest
 	{
 		GameObject root = new GameObject("UI Root");
 		root.AddComponent<UIRoot>();
-		ScreenBackground background = RaceScene.Screen<ScreenBackground>(root);
-		background.m_blueBG = background.m_greenBG = background.m_whiteBG = Widget<Transform>(background);
+		Background(root);
 		ScreenLoadingModal loading = RaceScene.Screen<ScreenLoadingModal>(root);
 		loading.m_trackContainer = Widget<Transform>(loading);
 		loading.m_background = Widget<UISprite>(loading);
@@ -265,6 +264,13 @@ public class ChestServerTests : GameTest
 		item.m_itemElement.m_rarityWidgetsMaterial = new UIWidget[0];
 		prefabs.itemChestGridElement = item.gameObject;
 		PrefabManager.PrefabEntity = prefabs;
+	}
+
+	// The background screen the menu screens show, its colour backgrounds a plain child.
+	internal static void Background(GameObject root)
+	{
+		ScreenBackground background = RaceScene.Screen<ScreenBackground>(root);
+		background.m_blueBG = background.m_greenBG = background.m_whiteBG = Widget<Transform>(background);
 	}
 
 	// The model of a T1 chest, as the chest screens load it, with the cap a theme paints.

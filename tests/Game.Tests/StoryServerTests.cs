@@ -253,7 +253,7 @@ public class StoryServerTests : GameTest
 		server = GameServer.Server.Start(0, DataFile);
 	}
 
-	private static void Reload()
+	internal static void Reload()
 	{
 		ManagerNetwork.instance.GetPlayerData();
 		Assert.True(ServerTests.StepUntil(() => ManagerNetwork.m_isPlayerDataLoaded));
@@ -342,8 +342,7 @@ public class StoryServerTests : GameTest
 		Screen<DialogGeneric>(root);
 		Screen<ScreenLeagueUp>(root);
 		Screen<ScreenGameModeBar>(root);
-		ScreenBackground background = RaceScene.Screen<ScreenBackground>(root);
-		background.m_blueBG = background.m_greenBG = background.m_whiteBG = new GameObject("Background").transform;
+		ChestServerTests.Background(root);
 		foreach (ScreenBase screen in new ScreenBase[] { Screen<ScreenDialogEndOfCup>(root), Screen<ScreenDialogEndOfSeason>(root), ChestServerTests.Shown<ScreenSeasonRewards>(root) })
 		{
 			BlankCoat(screen is ScreenSeasonRewards ? ((ScreenSeasonRewards)screen).m_trophy : ((ScreenDialogEndOfBase)screen).m_coat);
