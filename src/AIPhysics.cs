@@ -216,7 +216,7 @@ public class AIPhysics : KartPhysics
         var turnDir = Vector3.Dot(transform.right, steeringForce.normalized);
 
         if (Mathf.Abs(turnDir) >= m_statsFueltMin)
-            SetTurn(Mathf.Sign(turnDir) * Mathf.Min(Mathf.Pow(turnDir, 3f), 0.9f));
+            SetTurn(Mathf.Sign(turnDir) * Mathf.Min(Mathf.Pow(Mathf.Abs(turnDir), 3f), 0.9f));
         else SetTurn(0f);
         if (Mathf.Abs(turnDir) > 0.1f)
         {
