@@ -46,6 +46,11 @@ public class AdjustHeight : MonoBehaviour
 
     public bool m_readjustNow = false;
 
+    /* Texture uvRect and height as they were before the first Adjust */
+    private Rect m_baseUVRect;
+    private float m_baseTextureHeight;
+    private bool m_hasBaseTexture = false;
+
 
 
 
@@ -116,18 +121,25 @@ public class AdjustHeight : MonoBehaviour
         UITexture myTexture = GetComponent<UITexture>();
         if (myTexture != null)
         {
-            // Taken before the height is overwritten. For example, 1536 plus an offset of 0 over a
-            // 768-tall texture gives 2.
-            float scale = (m_UIHeight + m_screenOffsetH) / (float)myTexture.height;
+            if (!m_hasBaseTexture)
+            {
+                m_baseUVRect = myTexture.uvRect;
+                m_baseTextureHeight = myTexture.height;
+                m_hasBaseTexture = true;
+            }
+
+            // Taken from the height before the first adjust. For example, 1536 plus an offset of 0
+            // over a 768-tall texture gives 2.
+            float scale = (m_UIHeight + m_screenOffsetH) / m_baseTextureHeight;
 
             // set new height
             myTexture.height = height;
 
             if (m_defaultTextureHeight > 0)
             {
-                // Builds on the texture's current uvRect rather than a stored default, so every
-                // call shifts x by half of (1 - scale) and multiplies the height by scale again.
-                myTexture.uvRect = new Rect(myTexture.uvRect.x + (1 - scale) / 2, myTexture.uvRect.y, myTexture.uvRect.width, myTexture.uvRect.height * (scale));
+                // Builds on the uvRect stored before the first adjust, so repeated calls give the
+                // same result.
+                myTexture.uvRect = new Rect(m_baseUVRect.x + (1 - scale) / 2, m_baseUVRect.y, m_baseUVRect.width, m_baseUVRect.height * (scale));
                 Console.Log((scale));
             }
 
