@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Coat : MonoBehaviour {
@@ -156,6 +157,8 @@ public class Coat : MonoBehaviour {
 			NGUITools.SetActive(gos[i], index == i);
 	}
 
+	static readonly HashSet<int> s_materialInstances = new HashSet<int>();
+
 	static Color GetColorFromMaterial(Material m) {
 		if (m.HasProperty("_ColorMedium"))
 			return m.GetColor("_ColorMedium");
@@ -175,9 +178,13 @@ public class Coat : MonoBehaviour {
 		if (widget == null || widget.material == null)
 			return false;
 
-		// Use a new material instance
-		Material instanceMaterial = new Material(widget.material);
-		widget.material = instanceMaterial;
+		// Use a new material instance, unless the widget already has its own
+		Material instanceMaterial = widget.material;
+		if (!s_materialInstances.Contains(instanceMaterial.GetInstanceID())) {
+			instanceMaterial = new Material(instanceMaterial);
+			s_materialInstances.Add(instanceMaterial.GetInstanceID());
+			widget.material = instanceMaterial;
+		}
 
 		if (instanceMaterial.HasProperty("_ColorMedium")) {
 			instanceMaterial.SetColor("_ColorMedium", color);
@@ -212,14 +219,19 @@ public class Coat : MonoBehaviour {
 		if (widget == null || widget.material == null)
 			return false;
 
-		// Use a new material instance
-		Material instanceMaterial = new Material(widget.material);
-		widget.material = instanceMaterial;
-
-		if (!instanceMaterial.HasProperty("_ColorDark")
-		    || !instanceMaterial.HasProperty("_ColorMedium")
-		    || !instanceMaterial.HasProperty("_ColorLight"))
+		Material current = widget.material;
+		if (!current.HasProperty("_ColorDark")
+		    || !current.HasProperty("_ColorMedium")
+		    || !current.HasProperty("_ColorLight"))
 			return false;
+
+		// Use a new material instance, unless the widget already has its own
+		Material instanceMaterial = current;
+		if (!s_materialInstances.Contains(current.GetInstanceID())) {
+			instanceMaterial = new Material(current);
+			s_materialInstances.Add(instanceMaterial.GetInstanceID());
+			widget.material = instanceMaterial;
+		}
 
 		instanceMaterial.SetColor("_ColorDark", dark);
 		instanceMaterial.SetColor("_ColorMedium", medium);
