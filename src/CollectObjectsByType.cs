@@ -65,7 +65,7 @@ public class CollectObjectsByType : MonoBehaviour
 		List<Object> list = new List<Object>();
 		foreach (Object item2 in m_list)
 		{
-			// Both flags start true, so objects that are neither GameObject nor MonoBehaviour,
+			// Both flags start true, so objects that are neither GameObject nor Component,
 			// such as a Material, always pass both filters.
 			bool flag = true;
 			bool flag2 = true;
@@ -76,10 +76,10 @@ public class CollectObjectsByType : MonoBehaviour
 				flag = (item2 as GameObject).transform.IsChildOf(base.transform);
 				flag2 = (item2 as GameObject).activeInHierarchy;
 			}
-			if (item2 is MonoBehaviour)
+			if (item2 is Component)
 			{
-				flag = (item2 as MonoBehaviour).transform.IsChildOf(base.transform);
-				flag2 = (item2 as MonoBehaviour).gameObject.activeInHierarchy;
+				flag = (item2 as Component).transform.IsChildOf(base.transform);
+				flag2 = (item2 as Component).gameObject.activeInHierarchy;
 			}
 			// Keep the item if it is a child or the child test is off, and it is active or the
 			// active test is off.
