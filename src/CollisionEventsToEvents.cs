@@ -29,6 +29,9 @@ public class CollisionEventsToEvents : MonoBehaviour {
 		OnTriggerEnterEvent = null;
 		OnTriggerStayEvent = null;
 		OnTriggerExitEvent = null;
+		OnCollisionEnterEvent = null;
+		OnCollisionStayEvent = null;
+		OnCollisionExitEvent = null;
 	}
 
 	private void OnTriggerEnter(Collider other) {
