@@ -14,8 +14,10 @@ public class CycleTritoneMaterial : MonoBehaviour {
 			}
 
 			// Use a new material instance
-			m_material = new Material(this.m_widget.material);
-			this.m_widget.material = m_material;
+			if (m_material == null || this.m_widget.material != m_material) {
+				m_material = new Material(this.m_widget.material);
+				this.m_widget.material = m_material;
+			}
 
 			return m_material;
 		}
