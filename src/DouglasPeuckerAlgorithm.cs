@@ -16,7 +16,7 @@ static class DouglasPeuckerAlgorithm
         pointIndexsToKeep.Add(firstPoint);
         pointIndexsToKeep.Add(lastPoint);
 
-        while (Points[firstPoint].Equals(Points[lastPoint]))
+        while (lastPoint > firstPoint && Points[firstPoint].Equals(Points[lastPoint]))
         {
             lastPoint--;
         }
