@@ -323,9 +323,9 @@ public class EnemyMoveLinearDir : EnemyBaseBehavior {
         if (m_movementAxis == MovementAxis.FollowTrack) return;
 
         if (m_obstacleHitReaction == ObstacleHitReaction.Reflect) {
-            if (m_lastCollision != null) {
+            if (collision != null) {
                 m_lastRotation = transform.localRotation;
-                Vector3 hitNormal = Vector3.ProjectOnPlane(m_lastCollision.contacts[0].normal, transform.up);
+                Vector3 hitNormal = Vector3.ProjectOnPlane(collision.contacts[0].normal, transform.up);
                 m_tgtRotation = GetTargetRotation(hitNormal, out angle, forceAngle);
                 // debug variables
                 if (m_showDebug)
@@ -463,7 +463,7 @@ public class EnemyMoveLinearDir : EnemyBaseBehavior {
         base.SetSelectedEffect(show);
         if (!show) return;
 
-        if (m_movementAxis == MovementAxis.Z) return;
+        if (m_movementAxis == MovementAxis.FollowTrack) return;
 
         if (!m_movementPreview) {
             m_movementPreview = GameObject.CreatePrimitive(PrimitiveType.Quad);
@@ -486,6 +486,7 @@ public class EnemyMoveLinearDir : EnemyBaseBehavior {
         
         // Remove movement preview
         if (m_movementPreview) {
+            Destroy(m_movementPreview.GetComponent<Renderer>().sharedMaterial);
             Destroy(m_movementPreview.gameObject);
             m_movementPreview = null;
         }
