@@ -312,7 +312,7 @@ public class EnemyMoveLinearDir : EnemyBaseBehavior {
             m_hitEffect.transform.localPosition = Vector3.zero;
             m_hitEffect.transform.position = (transform.position - kartToObjectVector) + other.transform.up * 0.5f;
             m_hitEffect.transform.rotation = Quaternion.LookRotation(kartToObjectVector);
-            Hit(kb.behaviourType == KartBehaviourType.Player, hitDone);
+            Hit(kb != null && kb.behaviourType == KartBehaviourType.Player, hitDone);
         }
     }
 

@@ -257,7 +257,7 @@ public class EnemyVerticalWall : EnemyBaseBehavior
 			m_hitEffect.transform.localPosition = Vector3.zero;
 			m_hitEffect.transform.position = (m_visual.transform.position - kartToObjectVector) + other.transform.up * 0.5f;
 			m_hitEffect.transform.rotation = Quaternion.LookRotation(kartToObjectVector);
-            Hit(kb.behaviourType == KartBehaviourType.Player, hitDone);
+            Hit(kb != null && kb.behaviourType == KartBehaviourType.Player, hitDone);
         }
     }
 }

@@ -51,7 +51,7 @@ public class ObstacleBall : EnemyBaseBehavior {
             m_hitEffect.transform.rotation = Quaternion.LookRotation(vDiff);
 
             // callback
-            Hit(character.behaviourType == KartBehaviourType.Player, killedEnemy);
+            Hit(character != null && character.behaviourType == KartBehaviourType.Player, killedEnemy);
         }
     }
     
