@@ -342,7 +342,7 @@ using UnityEngine;
 			// Clone the vignette's material instance:
             if (m_vignette != null)
             {
-                m_vignette.material = new Material(m_vignette.material);
+                m_vignette.material = new Material(m_vignette.sharedMaterial);
             }
 
 
@@ -356,7 +356,7 @@ using UnityEngine;
             // Clone this MeshRenderer's material instance:
             if (meshRenderer != null)
             {
-                meshRenderer.material = new Material(meshRenderer.material);
+                meshRenderer.material = new Material(meshRenderer.sharedMaterial);
             }
         }
 
@@ -499,7 +499,7 @@ using UnityEngine;
 			m_currentColors.SetColorToVignette(m_vignette);
             m_currentColors.SetColorToVignette(m_widget);
 
-            if (m_widget != null)
+            if (m_widget != null && m_widget.panel != null)
             {
                 m_widget.panel.RebuildAllDrawCalls();
             }

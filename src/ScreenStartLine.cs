@@ -33,7 +33,7 @@ public class ScreenStartLine : ScreenBase
 		m_signalMaterials = new Material[m_signalTransform.Length];
 		for(int i = 0; i < m_signalTransform.Length; i++)
 		{
-			m_signalMaterials[i]									= new Material(m_signalTransform[i].GetComponent<Renderer>().material);
+			m_signalMaterials[i]									= new Material(m_signalTransform[i].GetComponent<Renderer>().sharedMaterial);
 			m_signalTransform[i].GetComponent<Renderer>().material	= m_signalMaterials[i];
 		}
 	}
