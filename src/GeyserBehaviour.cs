@@ -66,10 +66,11 @@ class GeyserBehaviour : RaceableObject
 
 		m_krav.GetComponent<CollisionEventsToEvents>().OnTriggerEnterEvent += KravOnTriggerEnter;
 
-		// reset the krav animation and behaviour
-		ResetKrav();
-
 		m_kravCollider = m_krav.GetComponent<Collider>();
+
+		// reset the krav animation and behaviour (the state starts as Waiting, so enter it for real)
+		m_currState = GeyserState.Attacking;
+		ResetKrav();
 	}
 
 	protected override void FixedUpdate()
@@ -216,7 +217,7 @@ class GeyserBehaviour : RaceableObject
             m_hitEffect.Play();
             
             // callback
-            Hit(character.behaviourType == KartBehaviourType.Player, killedEnemy);
+            Hit(character != null && character.behaviourType == KartBehaviourType.Player, killedEnemy);
         }
     }
 
