@@ -75,7 +75,7 @@ public class HelpPageElement : MonoBehaviour
 			m_dragScrollContent.scrollView = ScreenHelp.instance.m_scrollPages;
 			m_dragScrollContent.OnPress(true);
 		}
-		if(dragY > 0)
+		else if(dragY > 0)
 		{
 			//drag vertical
 			m_dragScrollContent.scrollView = m_scrollContent;	
