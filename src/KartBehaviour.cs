@@ -197,8 +197,11 @@ public class KartBehaviour : Teleportable
         else
         {
             // Disable kart Sounds
-            sounds.muted = true;
-            sounds.enabled = false;
+            if (sounds != null)
+            {
+                sounds.muted = true;
+                sounds.enabled = false;
+            }
         }
         
         kartPhysics.OnKartTouchGround += replacement.OnKartTouchGround;
@@ -512,10 +515,10 @@ public class KartBehaviour : Teleportable
 
     public void SetPlace(int newPlace)
     {
-        entity.SetPlace(newPlace);
         
         if (behaviourType != KartBehaviourType.Player)
         {
+            entity.SetPlace(newPlace);
             return;
         }
         
@@ -523,7 +526,7 @@ public class KartBehaviour : Teleportable
         {
             placeTimer += Time.fixedDeltaTime;
         }
-        else
+        else if (voices != null)
         {
             if (newPlace < entity.place)
             {
@@ -547,6 +550,8 @@ public class KartBehaviour : Teleportable
         
             placeTimer = 0.0f;
         }
+
+        entity.SetPlace(newPlace);
     }
 
     private float placeTimer;
