@@ -150,7 +150,8 @@ public class KartBuild
         result.Add(wheelRearL);
         result.Add(wheelFrontR);
         result.Add(wheelFrontL);
-        result.Add(spoiler);
+        if (spoiler)
+            result.Add(spoiler);
 
         return result;
     }
@@ -170,7 +171,8 @@ public class KartBuild
         wheelRearL.InitAsset();
         wheelFrontR.InitAsset();
         wheelFrontL.InitAsset();
-        spoiler.InitAsset();
+        if (spoiler)
+            spoiler.InitAsset();
 
         wheelFrontR.name = "wheelFrontR";
         wheelFrontL.name = "wheelFrontL";
@@ -444,7 +446,8 @@ public class KartBuild
         kartBounds.Encapsulate(wheelFrontR.GetBounds());
         kartBounds.Encapsulate(wheelRearL.GetBounds());
         kartBounds.Encapsulate(wheelRearR.GetBounds());
-        kartBounds.Encapsulate(spoiler.GetBounds());
+        if (spoiler)
+            kartBounds.Encapsulate(spoiler.GetBounds());
 
         return kartBounds;
     }
@@ -570,7 +573,7 @@ public class KartBuild
         {
             foreach (Transform child in rearMeshFilter.transform)
             {
-                if (child.gameObject == rear.spoilerHelper)
+                if (child == rear.spoilerHelper)
                     continue;
 
                 MeshFilter tempMeshFilter = child.GetComponent<MeshFilter>();
@@ -581,11 +584,11 @@ public class KartBuild
             }
         }
 
-        if (spoiler.animControl == null)
+        if (spoiler && spoiler.animControl == null)
         {
             mf.AddRange(spoiler.gameObject.GetComponentsInChildren<MeshFilter>());
         }
-        else
+        else if (spoiler)
         {
             mf.Add(spoiler.gameObject.GetComponentInChildren<MeshFilter>());
         }

@@ -40,7 +40,7 @@ internal static class KartLod
 	
 	static void LoadKartPartLod(KartPart part, int lodLevel, Transform parent)
 	{
-		if (part.lods == null || part.lods.Length == 0)
+		if (part == null || part.lods == null || part.lods.Length == 0)
 		{
 			return;
 		}
