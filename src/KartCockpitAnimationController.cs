@@ -20,6 +20,7 @@ public class KartCockpitAnimationController : KartPartAnimationController
 
     private float m_animDelay;
     private KartPartAnimation m_nextAnim;
+    private float m_nextAnimSpeed = 1;
 
     public override void Init(Animator animator, KartBehaviour kart)
     {
@@ -52,14 +53,14 @@ public class KartCockpitAnimationController : KartPartAnimationController
         if (m_animDelay > 0) {
             m_animDelay -= Time.deltaTime;
             if (m_animDelay <= 0) {
-                PlayAnimation (m_nextAnim);
+                PlayAnimation (m_nextAnim, 0, m_nextAnimSpeed);
             }
         }
 
         if (m_startRace && m_beforeRaceLayerAmount > 0)
         {
-            m_animControl.SetLayerWeight(m_layerBeforeRace, Mathf.Max(0, m_beforeRaceLayerAmount));
             m_beforeRaceLayerAmount -= Time.deltaTime;
+            m_animControl.SetLayerWeight(m_layerBeforeRace, Mathf.Max(0, m_beforeRaceLayerAmount));
         }
 
         if(m_animMode == KartPartAnimationMode.Garage)
@@ -87,6 +88,7 @@ public class KartCockpitAnimationController : KartPartAnimationController
         if (delay > 0) {
             m_animDelay = delay;
             m_nextAnim = anim;
+            m_nextAnimSpeed = speed;
             return;
         }
 
