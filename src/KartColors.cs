@@ -62,10 +62,11 @@ public class KartColor {
         
         bool success = true;
 
-        success &= ColorUtility.TryParseHtmlString(strColor, out col);
-        success &= ColorUtility.TryParseHtmlString(strSpecColor, out colSpec);
-        success &= ColorUtility.TryParseHtmlString(strRimColor, out colRim);
-        success &= ColorUtility.TryParseHtmlString(strReflectColor, out colReflect);
+        Color parsed;
+        if (ColorUtility.TryParseHtmlString(strColor, out parsed)) col = parsed; else success = false;
+        if (ColorUtility.TryParseHtmlString(strSpecColor, out parsed)) colSpec = parsed; else success = false;
+        if (ColorUtility.TryParseHtmlString(strRimColor, out parsed)) colRim = parsed; else success = false;
+        if (ColorUtility.TryParseHtmlString(strReflectColor, out parsed)) colReflect = parsed; else success = false;
 
         if (!success) {
             Debug.Log("problem parsing color value!");
