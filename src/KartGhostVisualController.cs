@@ -7,12 +7,14 @@ public class KartGhostVisualController : KartVisualController
 	bool isUsingGhostShaders = false;
 
     List<ShaderChangeObj> visualRenderers;
+    List<Material> instancedMaterials;
 	
 	public override void Init(KartBehaviour kart, Transform kartVisual, KartPhysics myKartInput, ShadowController kartShadow, KartEffectController kartEffects)
 	{
 		base.Init(kart, kartVisual, myKartInput, kartShadow, kartEffects);
 
         visualRenderers = new List<ShaderChangeObj>();
+        instancedMaterials = new List<Material>();
 
         Renderer[] visualRenderer = kartVisual.GetChild(0).GetComponentsInChildren<Renderer>(false);
         for (int i = 0; i < visualRenderer.Length; ++i)
@@ -43,6 +45,7 @@ public class KartGhostVisualController : KartVisualController
 
                 originalMat[j] = new Material(visualRenderer[i].materials[j]);
             }
+            instancedMaterials.AddRange(visualRenderer[i].sharedMaterials);
 
             ShaderChangeObj obj = new ShaderChangeObj();
             obj.originalMaterials = originalMat;
@@ -139,5 +142,25 @@ public class KartGhostVisualController : KartVisualController
 	protected override void UpdateShadow()
 	{
 		kartShadow.SetShadowDistance(myKartInput.m_currentKartDistanceToTrack, alpha);
+	}
+
+	private void OnDestroy()
+	{
+		if (visualRenderers == null)
+		{
+			return;
+		}
+		for (int i = 0; i < visualRenderers.Count; ++i)
+		{
+			for (int j = 0; j < visualRenderers[i].ghostMaterials.Length; ++j)
+			{
+				Destroy(visualRenderers[i].ghostMaterials[j]);
+				Destroy(visualRenderers[i].originalMaterials[j]);
+			}
+		}
+		for (int i = 0; i < instancedMaterials.Count; ++i)
+		{
+			Destroy(instancedMaterials[i]);
+		}
 	}
 }
