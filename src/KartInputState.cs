@@ -186,6 +186,7 @@ public class KartInputState
         // The force vectors are compared with Unity's approximate Vector3 equality.
         return (
             this._buttons == other._buttons &&
+            this._extraButtons == other._extraButtons &&
             this._axis == other._axis && 
             this.m_currInnerExternalForce == other.m_currInnerExternalForce &&
             this.m_currOuterExternalForce == other.m_currOuterExternalForce);
