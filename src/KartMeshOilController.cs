@@ -47,6 +47,6 @@ public class KartMeshOilController : KartMonoBehaviour
 		float randomX = UnityEngine.Random.Range(-40f, 40f);
 		float randomY = UnityEngine.Random.Range(-40f, 40f);
 		float randomZ = UnityEngine.Random.Range(-40f, 40f);
-		LeanTween.rotateLocal(myYAdjustment, myYAdjustment.transform.rotation.eulerAngles + new Vector3(randomX, randomY, randomZ), 4f);
+		LeanTween.rotateLocal(myYAdjustment, myYAdjustment.transform.localRotation.eulerAngles + new Vector3(randomX, randomY, randomZ), 4f);
 	}
 }
