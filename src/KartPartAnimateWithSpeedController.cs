@@ -7,7 +7,7 @@ public class KartPartAnimateWithSpeedController : KartPartAnimationController
 
     public override void Init(Animator animator, KartBehaviour input)
     {
-        base.Init(animator, m_kart);
+        base.Init(animator, input);
 
         m_kart = input;
     }
