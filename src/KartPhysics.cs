@@ -560,7 +560,7 @@ public class KartPhysics : KartMonoBehaviour
 				if (boostValue > 0) {
 					if (!this.m_isBoosted)
 						raceableObj.BoostApplied(this.m_kart);
-					m_currMaxAccelBoostFactor += boostValue;
+					m_currMaxAccelBoostFactor = boostValue;
 					this.m_isBoosted = true;
 					m_itemBoostTimer = 0.5f;
 				}
@@ -1110,6 +1110,7 @@ public class KartPhysics : KartMonoBehaviour
 			if (newStats != this.m_currConfigStatus) {
 				this.m_config = new KartInputConfig(newStats);
 				this.m_currentMaxSpeed = m_config.maxSpeed;
+				this.m_currConfigStatus = newStats;
 			}
 		}
 		
