@@ -82,6 +82,7 @@ internal class KartReplacement : KartMonoBehaviour
             {
                 progressStoppedTimer = 0;
             }
+            lastProgress = progress;
         }
 
         // The checks run in priority order and only the first that matches triggers; the bounds
