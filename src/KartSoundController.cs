@@ -102,7 +102,10 @@ public class SoundBlender
         SetupPitch(amountPitch);
         SetupVolume(amountVolume, generalVolume);
         audioSource.loop = false;
-        audioSource.Play();
+        if (!muted)
+        {
+            audioSource.Play();
+        }
     }
 
     /// <summary>
@@ -355,6 +358,26 @@ public class KartSoundController : KartMonoBehaviour
         if (dirftHear != null)
         {
             dirftHear.Mute(muted);
+        }
+
+        if (onWater != null)
+        {
+            onWater.Mute(muted);
+        }
+
+        if (onLava != null)
+        {
+            onLava.Mute(muted);
+        }
+
+        if (onIce != null)
+        {
+            onIce.Mute(muted);
+        }
+
+        if (onMud != null)
+        {
+            onMud.Mute(muted);
         }
 
         float kartSpeed = 0;
