@@ -28,6 +28,7 @@ public class KartStateRecorder
  				
  				inputStates = new List<KartInputState>();
  				paramsStates = new List<KartParamsState>();
+ 				lapIndexes = new List<int>(other.lapIndexes);
  				for (int i = 0; i < other.inputStates.Count; i++)
  				{
  						inputStates.Add(new KartInputState(other.inputStates[i]));
