@@ -28,6 +28,7 @@ public class KartWheelsController : KartMonoBehaviour
   public void Init(Rigidbody kartRigidBody, KartPhysics kartInput, KartWheel[] steeringWheels, KartWheel[] tractionWheels)
   {
     m_myKartRigidbody = kartRigidBody;
+    m_lastKartPosition = kartRigidBody.transform.position;
     m_myKartInput = kartInput;
     m_steeringWheels = steeringWheels;
     m_tractionWheels = tractionWheels;
@@ -147,6 +148,7 @@ public class KartWheelsController : KartMonoBehaviour
 
     foreach (AnimMaterial animMaterial in wheel.animMaterials)
     {
+      if (animMaterial.m_object == null) continue;
       foreach (Material material in animMaterial.m_object.materials)
       {
         if ((animMaterial.m_object != null && animMaterial.m_filterMaterialName.Length == 0) || material.name.Contains(animMaterial.m_filterMaterialName))
