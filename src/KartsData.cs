@@ -9,7 +9,7 @@ public class KartsData : MonoBehaviour
         get {
             if (instance == null)//If no instance was found
             {
-                instance = new KartsData ();//Set the instance to the new instance we are creating here.
+                instance = new GameObject ("KartsData").AddComponent<KartsData> ();//Set the instance to the new instance we are creating here.
             }
 
             return instance;//Return the instance whether we created a new one or just used what already exists.
@@ -23,6 +23,10 @@ public class KartsData : MonoBehaviour
 
     //-- Constructor
     private KartsData ()
+    {
+    }
+
+    void Awake ()
     {
         LoadKartsData ();
     }
