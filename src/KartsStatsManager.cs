@@ -279,6 +279,7 @@ public class KartPartStats
 
     public KartPartStats (KartPartStats other)
     {
+        id = other.id;
         car = other.car;
         part = other.part;
         rarity = other.rarity;
