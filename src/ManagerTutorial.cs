@@ -362,13 +362,13 @@ public class ManagerTutorial : MonoBehaviour
 	private static int m_checkTutorialsCount = 0;
 	public static void CheckTutorials(EndOfCheatCode endOfCheatCode)
 	{
-		m_checkTutorialsCount = 0;
+		m_checkTutorialsCount = 1;
 		for(int i = 0; i < System.Enum.GetValues(typeof(TutorialSteps)).Length; i++)
 		{
-			m_checkTutorialsCount++;
 			TutorialItem tStep = PlayerProfile.gameData.tutorial.GetTutorialStep((TutorialSteps)i);
 			if(tStep != null && tStep.state == 0)
 			{
+				m_checkTutorialsCount++;
 				ManagerNetwork.instance.TutorialSetValue(tStep.key, 1, delegate()
 					{
 						m_checkTutorialsCount--;
@@ -389,10 +389,10 @@ public class ManagerTutorial : MonoBehaviour
 		}
 		for(int i = 0; i < System.Enum.GetValues(typeof(UnlockUI)).Length; i++)
 		{
-			m_checkTutorialsCount++;
 			TutorialItem tUI = PlayerProfile.gameData.tutorial.GetUnlockUI((UnlockUI)i);
 			if(tUI != null && tUI.state == 0)
 			{
+				m_checkTutorialsCount++;
 				ManagerNetwork.instance.TutorialSetValue(tUI.key, 1, delegate()
 					{
 						m_checkTutorialsCount--;
