@@ -63,6 +63,8 @@ public class MultiTweenMasterControl : MonoBehaviour
         } else {
             m_status = Mathf.Clamp01(m_status);
             if (m_time > 0 && m_status == 1 || m_time < 0 && m_status == 0) {
+                EvaluateCurve();
+                SetSpeed();
                 m_active = false;
             }
         }
