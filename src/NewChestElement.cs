@@ -29,7 +29,7 @@ public class NewChestElement : GridElementBase
 		m_onClickDelete = callbackDelete;
 
 		m_chest = chest;
-		m_nameLabel.text = chest.GetLocalizedName();
+		m_nameLabel.text = ((chest != null) ? chest.GetLocalizedName() : string.Empty);
 
 		NGUITools.SetActive(m_nameContainer.gameObject, true);
 
