@@ -216,7 +216,7 @@ public abstract partial class ObjectBase : KartMonoBehaviour
  				foreach (Collider col in occupationsCols)
  				{
  						Collider[] bugFix = Physics.OverlapBox(
- 								transform.position,
+ 								col.transform.position,
  								col.transform.localScale * 0.5f,
  								col.transform.rotation,
  								LayerManager.TrackObjectsCompleteMask,
@@ -359,10 +359,10 @@ public abstract partial class ObjectBase : KartMonoBehaviour
  								var outLineMat = new Material(PrefabManager.PrefabEntity.outlineShader);
  								outLineMat.SetColor("_Color", SelectedValidColor);
  								
- 								var materials = cloneRenderer.materials;
+ 								var materials = cloneRenderer.sharedMaterials;
  								for (int k = 0; k < materials.Length; k++)
  										materials[k] = selectedEffectMaterials[i] = outLineMat;
- 								cloneRenderer.materials = materials;
+ 								cloneRenderer.sharedMaterials = materials;
  								
  								cloneRenderer.enabled = true;
  								
@@ -381,6 +381,11 @@ public abstract partial class ObjectBase : KartMonoBehaviour
  		}
  		internal virtual void ClearOutLine()
  		{
+ 				if (selectedEffectMaterials != null)
+ 						foreach (Material mat in selectedEffectMaterials)
+ 								if (mat)
+ 										Destroy(mat);
+ 										
  				if (outLineContainer != null)
  				{
  						Destroy(outLineContainer);
