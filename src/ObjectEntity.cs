@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 [Serializable]
 public class ObjectEntity
@@ -21,7 +22,7 @@ public class ObjectEntity
 				for (var i = 0; i < pos.Length; i++)
 				{
 					var parsedFloat = 0f;
-					if (float.TryParse(rawData[i], out parsedFloat))
+					if (float.TryParse(rawData[i], NumberStyles.Float, CultureInfo.InvariantCulture, out parsedFloat))
 						pos[i] = parsedFloat;
 				}
 			}
@@ -51,7 +52,7 @@ public class ObjectEntity
 			for (var i = 0; i < rot.Length; i++)
 			{
 				var parsedFloat = 0f;
-				if (float.TryParse(rawData[i], out parsedFloat))
+				if (float.TryParse(rawData[i], NumberStyles.Float, CultureInfo.InvariantCulture, out parsedFloat))
 					rot[i] = parsedFloat;
 			}
 			return UnityEngine.Quaternion.Euler(rot.FloatArrayToVector3());
