@@ -412,12 +412,12 @@ public class OurAutoCam : OurPivotBasedCameraRig
             tgtFOV *= orbitAroundFovAdjust;
         }
 
-        // Moves 2 * deltaTime of the way each frame; the orbit offset is added after the blend, so
-        // it is not smoothed.
-        m_CamInfo.transform.localPosition = Vector3.Lerp(m_CamInfo.transform.localPosition, tgtLocalPos, deltaTime * 2f);
+        // Moves 2 * deltaTime of the way each frame; the orbit offset is part of the target, so
+        // it is smoothed with the rest.
         if (orbitAroundPlayer) {
-            m_CamInfo.transform.localPosition += orbitAroundPosOffset;
+            tgtLocalPos += orbitAroundPosOffset;
         }
+        m_CamInfo.transform.localPosition = Vector3.Lerp(m_CamInfo.transform.localPosition, tgtLocalPos, deltaTime * 2f);
 
         // FOV moves at 3 per second during a dash, 3.5 when returning to default and 2 otherwise.
         var fovSpeed = targetKartPhysics.IsBoostDash() ? deltaTime * 3f : (tgtFOV == defaultFOV ? deltaTime * 3.5f : deltaTime * 2f);
