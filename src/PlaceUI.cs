@@ -79,8 +79,8 @@ class PlaceUI
 			pos.y < 0.0f || pos.y > 1.0f)
 			return false;
 
-		if(KartBehaviour.instance.entity.place == 1 && kart.entity.place != 2)
-			return false;
+		if(KartBehaviour.instance.entity.place == 1)
+			return kart.entity.place == 2;
 		if(kart.entity.place + 1 != KartBehaviour.instance.entity.place)
 			return false;
 
