@@ -112,12 +112,12 @@ public static class PlayerProfile
 		{
 			case LocalNotificationType.Lives:
 			{
-				seconds = gameData.storyMode.GetLivesBarCountdownSeconds() + Mathf.Max(0, gameData.gameVars.livesStoryMax - gameData.storyMode.livesCount - 1) * gameData.gameVars.livesStoryRegenSeconds;
+				seconds = gameData.storyMode.livesCount >= gameData.gameVars.livesStoryMax ? 0 : gameData.storyMode.GetLivesBarCountdownSeconds() + Mathf.Max(0, gameData.gameVars.livesStoryMax - gameData.storyMode.livesCount - 1) * gameData.gameVars.livesStoryRegenSeconds;
 				break;
 			}
 			case LocalNotificationType.Tickets:
 			{
-				seconds = gameData.season.GetLivesBarCountdownSeconds() + Mathf.Max(0, gameData.gameVars.livesCupsMax - gameData.season.livesCount - 1) * gameData.gameVars.livesCupsRegenSeconds;
+				seconds = gameData.season.livesCount >= gameData.gameVars.livesCupsMax ? 0 : gameData.season.GetLivesBarCountdownSeconds() + Mathf.Max(0, gameData.gameVars.livesCupsMax - gameData.season.livesCount - 1) * gameData.gameVars.livesCupsRegenSeconds;
 				break;
 			}
 		}
