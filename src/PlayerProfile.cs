@@ -506,7 +506,7 @@ public class StoryMode
 	public bool IsLevelPlayed(int levelIndex)
 	{
 		int nextIndex = levelIndex + 1;
-		return IsLevelUnlocked(nextIndex);
+		return levels.Count > 0 && levels[levels.Count - 1].index + 1 >= nextIndex;
 	}
 }
 
