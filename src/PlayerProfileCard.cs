@@ -22,11 +22,11 @@ public class PlayerProfileCard : GridElementBase
 		int b = PlayerProfile.gameData.info.ConvertPlayerLevelToXP(info.level + 1);
 
 		m_xpAmountLabel.text = string.Format("{0} / {1}", g_Misc.PointsToString(Math.Max(0, info.xp - a)), g_Misc.PointsToString(b - a));
-		m_xpBarFill.fillAmount = PlayerProfile.gameData.info.GetAmountToNextPlayerLevelUp();
+		m_xpBarFill.fillAmount = info.GetAmountToNextPlayerLevelUp();
 
-		m_seasonTierLabel.text = "[b]" + Localization.Get("Season_Tier_" + (PlayerProfile.gameData.info.league + 1).ToString("D2"));
-		m_seasonBarFill.fillAmount = PlayerProfile.gameData.season.GetAmountToNextPlayerLeagueUp(PlayerProfile.gameData.info.league);
+		m_seasonTierLabel.text = "[b]" + Localization.Get("Season_Tier_" + (info.league + 1).ToString("D2"));
+		m_seasonBarFill.fillAmount = PlayerProfile.gameData.season.GetAmountToNextPlayerLeagueUp(info.league);
 
-		m_uiPortrait.SetupUIPortrait(PlayerProfile.gameData.info);
+		m_uiPortrait.SetupUIPortrait(info);
 	}
 }
