@@ -75,8 +75,8 @@ internal class PortalStarlit : Portal
 			placeHolder.enabled = false;
 			renderer.enabled = true;
 		}
-		// The hide requested by DesactiveMeshes is only applied when Camera.current is set.
-		if (Camera.current == null)
+		// The hide requested by DesactiveMeshes is applied whether or not Camera.current is set.
+		if (Camera.current == null && !isDesactivedForCamera)
 		{
 			return;
 		}
