@@ -23,7 +23,7 @@ public class RacePlayerTag : MonoBehaviour
 		}
 		else
 		{
-			m_tagSprite.material 		= m_materials[Random.Range(2, m_materials.Length - 1)];
+			m_tagSprite.material 		= m_materials[Random.Range(2, m_materials.Length)];
 		}
 		SetTagDepth(m_isPlayer ? 12 : 2);
 		this.transform.localScale	= Vector3.one * (m_isPlayer ? 0.75f : 0.65f);
@@ -44,7 +44,7 @@ public class RacePlayerTag : MonoBehaviour
 		}
 		else
 		{
-			m_tagSprite.material 	= m_materials[Random.Range(2, m_materials.Length - 1)];
+			m_tagSprite.material 	= m_materials[Random.Range(2, m_materials.Length)];
 			KartName karthName 		= (KartName)System.Enum.Parse(typeof(KartName), theme);
 
 			const int tableCols 	= 8;
