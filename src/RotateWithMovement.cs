@@ -13,7 +13,7 @@ public class RotateWithMovement : MonoBehaviour
 	{
 		float rps = ((m_rigidBody.velocity.magnitude * 360.0f) / (m_radius * 2 * Mathf.PI));
 
-		transform.Rotate(rps, 0, 0, Space.Self);
+		transform.Rotate(rps * Time.fixedDeltaTime, 0, 0, Space.Self);
 	}
 
 	void Update()
