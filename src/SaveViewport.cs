@@ -134,7 +134,7 @@ public class SaveViewport : MonoBehaviour
 
         cam.backgroundColor = c;
         Texture2D output = new Texture2D((int)textureSize.width, (int)textureSize.height, hdr ? EXT.texture : TextureFormat.RGBA32, false);
-        RenderTexture rt = new RenderTexture((int)screenSize.width, (int)screenSize.height, 32, hdr ? EXT.render : RenderTextureFormat.ARGB32);
+        RenderTexture rt = new RenderTexture((int)textureSize.width, (int)textureSize.height, 32, hdr ? EXT.render : RenderTextureFormat.ARGB32);
 
         RenderTexture.active = rt;
         cam.targetTexture = rt;
@@ -146,6 +146,8 @@ public class SaveViewport : MonoBehaviour
 
         RenderTexture.active = null;
         cam.targetTexture = prevRenderTexture;
+        rt.Release();
+        DestroyImmediate(rt);
         cam.backgroundColor = prevCamColor;
 
         return output;
@@ -229,6 +231,7 @@ public class SaveViewport : MonoBehaviour
         if (bytes != null)
         {
             string filename = TextureFilename(basePath, fileName, f);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filename));
             System.IO.File.WriteAllBytes(filename, bytes);
             Debug.Log("(" + Time.time.ToString("0.000") + ") " + filename);
         }
@@ -254,7 +257,7 @@ public class SaveViewport : MonoBehaviour
         m_hdriTexture = CaptureFrame(new Color(0f, 0f, 0f, 1f), m_cam, m_screenSize, m_textureSize, true);
         m_mainTexture = CaptureFrame(new Color(0f, 0f, 0f, 1f), m_cam, m_screenSize, m_textureSize, false);
         m_proofTexture = CaptureFrame(new Color(1f, 1f, 1f, 1f), m_cam, m_screenSize, m_textureSize, false);
-        m_alphaTexture = CalculateAlpha(m_mainTexture, m_proofTexture, m_hdriTexture, false, 0.00390625f, 1f);
+        m_alphaTexture = CalculateAlpha(m_mainTexture, m_proofTexture, m_hdriTexture, m_sampleAdditiveContent, m_alphaThreshold, m_colorScale);
         WriteTexture(m_alphaTexture, m_basePath, fileName, frameNum);
 
         m_frameNum++;
