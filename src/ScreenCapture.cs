@@ -66,10 +66,15 @@ public class ScreenCapture : MonoBehaviour
     private void ScaleTexture(Texture2D tex, int width, int height, FilterMode mode)
     {
         Rect texR = new Rect(0,0,width,height);
+        RenderTexture previous = RenderTexture.active;
         _gpu_scale(tex,width,height,mode);
+        RenderTexture rtt = RenderTexture.active;
 
         tex.Resize(width, height);
         tex.ReadPixels(texR,0,0,true);
+        RenderTexture.active = previous;
+        rtt.Release();
+        Destroy(rtt);
         tex.Apply(true);
     }
 }
