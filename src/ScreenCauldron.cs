@@ -139,6 +139,9 @@ public class ScreenCauldron : MonoBehaviour
 	{
 		List<KartPartStats> lPart = new List<KartPartStats>();
 		List<KartColor> lColor = new List<KartColor>();
+		bool prevFull = PlayerProfile.gameData.garage.cauldron.IsTargetFull();
+		var prevType = PlayerProfile.gameData.garage.cauldron.targetItemType;
+		var prevId = PlayerProfile.gameData.garage.cauldron.targetItemId;
 
 		if (part != null)
 		{
@@ -183,6 +186,23 @@ public class ScreenCauldron : MonoBehaviour
 				delegate (string error)
 				{
 					ScreenLoadingModal.instance.HideLoadingModal(false);
+					if (prevFull)
+					{
+						if (prevType == "Color")
+						{
+							SetTargetItem(null, PlayerProfile.gameData.garage.GetColorById(prevId), false);
+						}
+						else
+						{
+							SetTargetItem(PlayerProfile.gameData.garage.GetPartById(prevId), null, false);
+						}
+					}
+					else
+					{
+						PlayerProfile.gameData.garage.ResetCauldronTarget();
+						m_curItem.SetupItemCauldronGridElement();
+						UpdateMagicBar();
+					}
 				}
 			);
 		}
@@ -319,6 +339,7 @@ public class ScreenCauldron : MonoBehaviour
 				ScreenLoadingModal.instance.HideLoadingModal(false);
 
 				if (resultActivate.ItemType == "Part") ManagerAnalytics.LogPieceUpgradedFromCauldron(resultActivate.NewPart.GetRarity(), resultActivate.NewPart, lPart.Count);
+				if (resultActivate.NewPart != null)
 				foreach (var newItemData in lPart)
 				{
 					ManagerAnalytics.LogPieceUsedAtCauldron(newItemData.GetRarity(), resultActivate.NewPart.GetRarity().ToString(), resultActivate.NewPart.car, 1);		//last parameter, used amount is always 1
@@ -335,6 +356,8 @@ public class ScreenCauldron : MonoBehaviour
 
 	public void OnPressRemoveItem()
 	{
+		var prevType = PlayerProfile.gameData.garage.cauldron.targetItemType;
+		var prevId = PlayerProfile.gameData.garage.cauldron.targetItemId;
 		PlayerProfile.gameData.garage.ResetCauldronTarget();
 		m_curItem.SetupItemCauldronGridElement();
 
@@ -353,6 +376,14 @@ public class ScreenCauldron : MonoBehaviour
 			delegate (string error)
 			{
 				ScreenLoadingModal.instance.HideLoadingModal(false);
+				if (prevType == "Color")
+				{
+					SetTargetItem(null, PlayerProfile.gameData.garage.GetColorById(prevId), false);
+				}
+				else
+				{
+					SetTargetItem(PlayerProfile.gameData.garage.GetPartById(prevId), null, false);
+				}
 			}
 		);
 	}
