@@ -104,6 +104,8 @@ public class ScreenChampionship : ScreenRaceHUBBase
 				delegate(string error)
 				{
 					ScreenLoadingModal.instance.HideLoadingModal();
+					NGUITools.SetActive(m_scrollCoats.gameObject, true);
+					NGUITools.SetActive(m_buttonChampionshipDetails.gameObject, true);
 					m_litCoroutine = null;
 				});
 			}
@@ -146,7 +148,9 @@ public class ScreenChampionship : ScreenRaceHUBBase
 
 	void FillTracksList(int cupId)
 	{
-		List<TrackEntity> listTracks = m_cupsTracks[cupId];
+		List<TrackEntity> listTracks;
+		if (!m_cupsTracks.TryGetValue(cupId, out listTracks))
+			listTracks = new List<TrackEntity>();
 		List<Transform> cells = m_gridTracks.GetChildList();
 
 		for (int i = 0; i < cells.Count; i++)
