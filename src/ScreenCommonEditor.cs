@@ -76,7 +76,7 @@ class ScreenCommonEditor : ScreenBase
     public void OnUpdateTrackName()
     {
         if (TrackBehaviour.instance == null || TrackBehaviour.instance.entity == null) { return; }
-        if (string.IsNullOrEmpty(m_trackNameInput.value))
+        if (string.IsNullOrEmpty(m_trackNameInput.value) || m_trackNameInput.value.Trim().Length == 0)
         {
             DialogGeneric.instance.SetupDialogGeneric(DialogType.Information, string.Empty, Localization.Get("Editor_Empty_Name"));
             return;
