@@ -39,7 +39,7 @@ public class ScreenDialogLeagueUp : ScreenDialogEndOfBase
 		if (!m_uiWindow.IsInteractable) {
 			return;
 		}
-		if( ScreenLeagueRewards.m_leagueRewards.tokens > 0 && ScreenLeagueRewards.m_leagueRewards.instantChests.Count > 0 )
+		if( ScreenLeagueRewards.m_leagueRewards.tokens > 0 || ScreenLeagueRewards.m_leagueRewards.instantChests.Count > 0 )
 		{
 			ScreenManager.NextScreen(typeof(ScreenLeagueRewards));
 		}
