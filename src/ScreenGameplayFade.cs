@@ -37,7 +37,7 @@ internal class ScreenGameplayFade : ScreenBase
 	public void FadeOut(float fadeTime, FadeComplete callback, bool toInvisible = false)
 	{
 		EnterPhase(FadePhase.FadeOut);
-		this.fadeTime = fadeTime;
+		this.fadeTime = Mathf.Max(0.01f,fadeTime);
 		this.callback = callback;
 		this.tgtPhase = toInvisible ? FadePhase.Invisible : FadePhase.Visible;
 	}
@@ -45,7 +45,7 @@ internal class ScreenGameplayFade : ScreenBase
 	public void FadeIn(float fadeTime, FadeComplete callback = null)
 	{
 		EnterPhase(FadePhase.FadeIn);
-		this.fadeTime = fadeTime;
+		this.fadeTime = Mathf.Max(0.01f,fadeTime);
 		this.callback = callback;
 		this.tgtPhase = FadePhase.Invisible;
 	}
@@ -63,7 +63,7 @@ internal class ScreenGameplayFade : ScreenBase
 				if(fadeInTime >= 1.0f)
 				{
 					if(callback != null)	callback();
-					EnterPhase(tgtPhase);
+					if(currPhase == FadePhase.FadeIn)	EnterPhase(tgtPhase);
 				}
 				break;
 				
@@ -77,7 +77,7 @@ internal class ScreenGameplayFade : ScreenBase
 				if(fadeOutTime >= 1.0f)
 				{
 					if(callback != null)	callback();
-                    EnterPhase(tgtPhase);
+                    if(currPhase == FadePhase.FadeOut)	EnterPhase(tgtPhase);
 				}
 				break;
 		}
