@@ -370,7 +370,7 @@ public class ScreenGarage : ScreenMain
         if (PlayerProfile.gameData.garage.IsInCauldron(item.m_kartColor))
             return;
 
-        if (m_settableCarStats.IsPartEquiped(item.m_kartColor.id))
+        if (m_settableCarStats.IsColorEquiped(item.m_kartColor.id))
             return;
 
         KartStatsPlayer originalStats = PlayerProfile.gameData.garage.GetCarByIndex(m_curCarIndex);
@@ -546,6 +546,7 @@ public class ScreenGarage : ScreenMain
             delegate(string error)
             {
                 ScreenLoadingModal.instance.HideLoadingModal(false);
+                m_saveChangesServer = true;
 
                 if (callbackSave != null)
                 {
