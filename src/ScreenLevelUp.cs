@@ -220,6 +220,7 @@ public class ScreenLevelUp : ScreenLevelUpBase
         ScreenLoadingModal.instance.HideLoadingModal(false);
 
         PlayerProfile.gameData.info.LevelUp();
+        m_currLevelXp = PlayerProfile.gameData.info.ConvertPlayerLevelToXP(PlayerProfile.gameData.info.level);
         m_nextLevelXp = PlayerProfile.gameData.info.ConvertPlayerLevelToXP(PlayerProfile.gameData.info.level + 1);
 
         m_titleLabel.text = "[b]" + Localization.Get("GameOver_Congratulations");
