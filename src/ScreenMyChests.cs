@@ -472,6 +472,15 @@ public class ScreenMyChests : ScreenMain
 			}, (error) =>
 			{
 				ScreenLoadingModal.instance.HideLoadingModal(false);
+				m_newChestPending = true;
+				NGUITools.SetActive(m_newChestElement.gameObject, true);
+				m_newChestElement.SetupNewChest(m_newChest, true, DeleteNewChest);
+				EnterMyChestState(MyChestsState.FullSlots);
+				ScreenBlockInput.instance.SetupBlockInput(false);
+				DialogGeneric.SetupDialogGenericStatic(DialogType.Information, string.Empty, Localization.Get("ErrorDialog_Connection_Title") + " " + g_Misc.GetLastErrorMsg(), delegate(bool op)
+				{
+					return;
+				});
 			});
 
 		}
