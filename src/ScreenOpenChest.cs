@@ -86,7 +86,12 @@ public class ScreenOpenChest : ScreenMain
         m_chestInfo = chest;
         m_readyCycleCount = -1;
 
-        if (newItems == null || newItems.Count == 0)
+        if (newItems == null)
+        {
+            newItems = new List<NewItemData>();
+        }
+
+        if (newItems.Count == 0 && newTickets <= 0)
         {
             Debug.LogError("ERROR NEW ITEM CHEST: COLOR AND PART ARE NULL!");
 
