@@ -152,9 +152,11 @@ public class ScreenPlayerProfile : ScreenMain
     {
         if (!instance.m_uiWindow.IsInteractable) return;
 
-        if (!string.IsNullOrEmpty(m_inputName.value))
+        string trimmedName = (m_inputName.value ?? string.Empty).Trim();
+
+        if (!string.IsNullOrEmpty(trimmedName))
         {
-            if (m_inputName.value.Length < PlayerProfile.gameData.gameVars.playerNameMinLen)
+            if (trimmedName.Length < PlayerProfile.gameData.gameVars.playerNameMinLen)
             {
                 DialogGeneric.SetupDialogGenericStatic(DialogType.Information, string.Empty, Localization.Get("Profile_Error_MinName"), (bool op) =>
                 {
@@ -163,7 +165,7 @@ public class ScreenPlayerProfile : ScreenMain
                 }
                 );
             }
-            else if (m_inputName.value.Length > PlayerProfile.gameData.gameVars.playerNameMaxLen)
+            else if (trimmedName.Length > PlayerProfile.gameData.gameVars.playerNameMaxLen)
             {
                 DialogGeneric.SetupDialogGenericStatic(DialogType.Information, string.Empty, Localization.Get("Profile_Error_MaxName"), (bool op) =>
                 {
@@ -175,7 +177,8 @@ public class ScreenPlayerProfile : ScreenMain
             else
             {
                 //remove espaços desnecessários
-                PlayerProfile.gameData.info.gameName = m_inputName.value.Trim();
+                string previousName = PlayerProfile.gameData.info.gameName;
+                PlayerProfile.gameData.info.gameName = trimmedName;
 
                 ScreenLoadingModal.instance.SetupScreenLoadingModal(0.5f, false);
 
@@ -187,7 +190,13 @@ public class ScreenPlayerProfile : ScreenMain
               , delegate (string error)
               {
                   ScreenLoadingModal.instance.HideLoadingModal(false);
-                  EnableEditorNameInput(false);
+                  PlayerProfile.gameData.info.gameName = previousName;
+                  DialogGeneric.SetupDialogGenericStatic(DialogType.Information, string.Empty, error, (bool op) =>
+                  {
+                      //volta a editar
+                      EnableEditorNameInput(true);
+                  }
+                  );
               }
               );
             }
