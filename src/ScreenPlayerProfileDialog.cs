@@ -210,7 +210,7 @@ public class ScreenPlayerProfileDialog : ScreenBase
     {
         int trophieCount = PlayerProfile.gameData.trophyRoom.trophies.Count;
 
-        NGUITools.SetActive(m_trophiesContainer.gameObject, (trophieCount > 0));
+        NGUITools.SetActive(m_containerNoCups.gameObject, (trophieCount == 0));
 
         // Build scroll
         m_endlessCoats.BuildScroll(trophieCount);
