@@ -82,6 +82,7 @@ public class ScreenPreload : ScreenMain
         else
         {
             Debug.Log(">>> AndroidDownload #10");
+            m_nextBootState = BootState.ErrorAndroidPack;
         }        
     }
 
@@ -111,6 +112,10 @@ public class ScreenPreload : ScreenMain
                         {
                             EnterBootState(BootState.DownloadAndroidPack);
                         }
+                    }
+                    else
+                    {
+                        EnterBootState(BootState.ErrorAndroidPack);
                     }
                 }
                 break;
