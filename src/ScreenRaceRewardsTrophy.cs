@@ -22,7 +22,15 @@ public class ScreenRaceRewardsTrophy : ScreenRaceRewardsBase
 	{
 		base.ScreenEnable();
 
-		SetupRaceRewardsTrophies();
+		m_title.text = "[b]" + Localization.Get("GameOver_Congratulations");
+		NGUITools.SetActive(m_tapToContinueLabel.gameObject, !m_isModal);
+		NGUITools.SetActive(m_tapToContinueModalLabel.gameObject, m_isModal);
+
+		if (m_newTrophy != null)
+		{
+			m_trophy.SetupTrophyCoat(m_newTrophy, null, null);
+			m_nameLabel.text = m_newTrophy.name;
+		}
 
 		m_containerTween.enabled = true;
 		m_containerTween.PlayForward();
