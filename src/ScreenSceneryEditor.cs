@@ -21,6 +21,7 @@ public class ScreenSceneryEditor : ScreenTrackEditorBase
 	public override void InitScreen ()
 	{
 		base.InitScreen ();
+		instance = this;
 	}
 
 	protected void Start()
