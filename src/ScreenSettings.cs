@@ -232,6 +232,7 @@ public class ScreenSettings : ScreenBase
                            {
                                if (!string.IsNullOrEmpty(user.m_name))
                                {
+                                   string previousName = PlayerProfile.gameData.info.gameName;
                                    PlayerProfile.gameData.info.gameName = user.m_name;
 
                                    ScreenLoadingModal.instance.SetupScreenLoadingModal(0.5f, false);
@@ -243,6 +244,8 @@ public class ScreenSettings : ScreenBase
                                    , delegate (string error)
                                    {
                                        ScreenLoadingModal.instance.HideLoadingModal(false);
+                                       PlayerProfile.gameData.info.gameName = previousName;
+                                       DialogGeneric.SetupDialogGenericStatic(DialogType.Information, string.Empty, error, null);
                                    }
                                    );
                                }
