@@ -62,8 +62,6 @@ public class ScreenStart : ScreenMain
 
 	protected void OnDisable()
 	{
-		base.OnEnable();
-
 		if (m_state == StartState.ReadyAuto)
 		{
 			ScreenLoadingModal.instance.HideLoadingModal(false);
