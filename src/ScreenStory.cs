@@ -96,7 +96,14 @@ public class ScreenStory : ScreenRaceHUBBase {
             {
                 CreateTracks(TabTrackFilter.Story);
                 ScreenLoadingModal.instance.HideLoadingModal(false);
-            }, delegate(string error) { ScreenLoadingModal.instance.HideLoadingModal(false); });
+            }, delegate(string error)
+            {
+                ScreenLoadingModal.instance.HideLoadingModal(false);
+                DialogGeneric.SetupDialogGenericStatic(DialogType.Information, string.Empty, "Conection Error! " + error, delegate(bool option)
+                {
+                    CreateTracks(TabTrackFilter.Story);
+                });
+            });
         }
         else
 		{
@@ -184,7 +191,7 @@ public class ScreenStory : ScreenRaceHUBBase {
     private void Update()
     {
         if(!m_animEnabled 
-            && Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.WindowsEditor
+            && (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.WindowsEditor)
             )
 		{
 			if(Input.GetKeyDown(KeyCode.Escape)) 
