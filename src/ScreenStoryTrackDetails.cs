@@ -71,6 +71,19 @@ public class ScreenStoryTrackDetails : TrackDetailsBase
             },
             (string error) =>
             {
+                DialogGeneric.SetupDialogGenericStatic(DialogType.Information,
+                    string.Empty,
+                    "Conection Error! " + g_Misc.GetLastErrorMsg(),
+                    (bool op) =>
+                    {
+                        if (ScreenStory.SelectedLevelIndex == 0 && !ManagerTutorial.instance.IsTutorialStepChecked(TutorialSteps.StoryMap))
+                        {
+                            ManagerTutorial.instance.ShowTutorialHighlight();
+                        }
+
+                        ManagerTrack.m_lastSelectedTrack = null;
+                        ScreenManager.CloseScreen(typeof(ScreenStoryTrackDetails), true);
+                    });
             });
     }
 
@@ -183,6 +196,6 @@ public class ScreenStoryTrackDetails : TrackDetailsBase
         }
 
         ManagerTrack.m_lastSelectedTrack = null;
-        ScreenManager.CloseScreen(typeof(ScreenStoryTrackDetails));
+        ScreenManager.CloseScreen(typeof(ScreenStoryTrackDetails), true);
     }
 }
