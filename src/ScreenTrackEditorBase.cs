@@ -189,7 +189,7 @@ public class ScreenTrackEditorBase : ScreenMain 																							//Screen 
 
 		Update2TouchMode(Time.deltaTime);
 		touch1LastValidDelta = (touch1LastValidDelta - touch1.totalDelta).sqrMagnitude >= MIN_DELTA_SQR ? touch1.totalDelta : touch1LastValidDelta; 
-		touch2LastValidDelta = (touch2LastValidDelta - touch2.totalDelta).sqrMagnitude < MIN_DELTA_SQR ? touch2.totalDelta : touch2LastValidDelta; 
+		touch2LastValidDelta = (touch2LastValidDelta - touch2.totalDelta).sqrMagnitude >= MIN_DELTA_SQR ? touch2.totalDelta : touch2LastValidDelta; 
 	}
 
 	private void Update2TouchMode(float dt)
@@ -283,8 +283,8 @@ public class ScreenTrackEditorBase : ScreenMain 																							//Screen 
 		if ((newCameraPos-editCamera.tgtPosition).magnitude > MAX_MOVE_DISTANCE) {
 			newCameraPos = editCamera.tgtPosition + (newCameraPos-editCamera.tgtPosition).normalized * MAX_MOVE_DISTANCE;
 		}
-		editCamera.MoveTo(newCameraPos);
 		newCameraPos.y = Mathf.Clamp(newCameraPos.y, 0f, 125f);
+		editCamera.MoveTo(newCameraPos);
 
 		editCamera.transform.position =	oldPosition;
 	}
