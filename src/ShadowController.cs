@@ -46,6 +46,11 @@ public class ShadowController : MonoBehaviour {
     private int intensityId;
     private int projectorDirId;
 
+    /// <summary>
+    /// Material copy made by Init for this kart's projector.
+    /// </summary>
+    private Material projectorMaterialCopy;
+
     #endregion
 
     internal Camera shadowCamera {
@@ -62,6 +67,17 @@ public class ShadowController : MonoBehaviour {
     {
         intensityId = Shader.PropertyToID("_Intensity");
         projectorDirId = Shader.PropertyToID("_ProjectorDir");
+    }
+
+    private void OnDestroy()
+    {
+        if (renderTex != null)
+        {
+            renderTex.Release();
+            Destroy(renderTex);
+        }
+        if (projectorMaterialCopy != null)
+            Destroy(projectorMaterialCopy);
     }
 
     #region Start & Update
@@ -170,15 +186,20 @@ public class ShadowController : MonoBehaviour {
     public void Init(float kartBoundsMagnitude)
     {
         //create the render texture and cam
+        if (renderTex != null)
+        {
+            renderTex.Release();
+            Destroy(renderTex);
+        }
         renderTex = new RenderTexture(256, 256, 16, RenderTextureFormat.ARGB32);
         renderTex.Create();
         size = kartBoundsMagnitude * SHADOW_KART_SIZE_DIMENSION * 1.3f;
         SetCamera();
         if (shadowTarget != null)
         {
-            // If a target was set before Init, the camera renders only the target's current layer
-            // instead of the shadow layer mask.
-            shadowCamera.cullingMask = 1 << shadowTarget.gameObject.layer;
+            // If a target was set before Init, the camera still renders the shadow layer mask,
+            // where OnPreCull places the target.
+            shadowCamera.cullingMask = LayerManager.ShadowLayerMask;
         }
 
         shadowProjector = gameObject.GetComponent<Projector>();
@@ -193,7 +214,10 @@ public class ShadowController : MonoBehaviour {
 
         // The material is copied, so assigning this kart's _ShadowTex leaves the shared asset and
         // other karts' shadows unchanged.
+        if (projectorMaterialCopy != null)
+            Destroy(projectorMaterialCopy);
         Material tempMaterial = new Material(projectorMaterial);
+        projectorMaterialCopy = tempMaterial;
         shadowProjector.material = tempMaterial;
         shadowProjector.material.SetTexture("_ShadowTex", renderTex);
         shadowProjector.orthographic = shadowCamera.orthographic;
