@@ -20,12 +20,11 @@ public class Slots
 		{
 			if(this.IsSlotEmpty(i))
 			{
-				this.AddChestToSlot(chest, i, refreshTimers);
-				break;
+				return this.AddChestToSlot(chest, i, refreshTimers);
 			}
 		}
 		
-		return true;
+		return false;
 	}
 	
 	public bool AddChestToSlot(Chest chest, int slot, bool refreshTimers=true)
