@@ -34,6 +34,10 @@ public class StoryModeGroundTile : MonoBehaviour
 			else
 			{
 				m_material01 = 0;
+				if (m_materials.Length > 0)
+				{
+					r.material = m_materials[m_material01];
+				}
 			}
 		}
 
@@ -46,6 +50,10 @@ public class StoryModeGroundTile : MonoBehaviour
 			else
 			{
 				m_material02 = 0;
+				if (m_materials.Length > 0)
+				{
+					r.material = m_materials[m_material02];
+				}
 			}
 		}
 	}
