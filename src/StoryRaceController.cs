@@ -143,7 +143,7 @@ class StoryRaceController : GameModeBase
 
         string characterNoLevelTwoOnly = PlayerProfile.gameData.storyMode.GetStageNPC(ScreenStory.SelectedLevelIndex+1);
 
-        information.Add("SpecialCharacter", "None");
+        information.Add("SpecialCharacter", characterNoLevelTwoOnly != null ? characterNoLevelTwoOnly : "None");
         information.Add("AIDifficulty", 2);
 
         return information;
