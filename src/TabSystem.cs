@@ -52,6 +52,7 @@ public class TabSystem : MonoBehaviour {
 		foreach (Transform child in m_tabsGrid.transform) {
 			GameObject.Destroy(child.gameObject);
 		}
+		m_tabs.Clear();
 
 		for(int i=0; i<tabs.Count; i++){
 			TabFilterSide side = i == 0 ? TabFilterSide.Left : i == tabs.Count - 1 ? TabFilterSide.Right : TabFilterSide.Center;
