@@ -73,7 +73,7 @@ public class TrackBuilderBehaviour : KartMonoBehaviour
 		trackEntity = track.entity;
 
 		if (track.entity.contents.segments.Count == 0 
-			&& track.entity.contents.segments[0].end == null
+			|| track.entity.contents.segments[0].end == null
 			&& !track.entity.contents.segments[0].isCyclic)
 		{
 			current = track.trackParts[0];
@@ -682,7 +682,7 @@ public class TrackBuilderBehaviour : KartMonoBehaviour
 
 				isInverted = true;
 
-				bool widthChanged = width != current.Entity.endWidth;
+				bool widthChanged = width != current.Entity.width;
 
 				width = current.Entity.width;
 
@@ -798,7 +798,7 @@ public class TrackBuilderBehaviour : KartMonoBehaviour
 
 	void RemoveTrackPart()
 	{
-		if (current.Entity.isStartline)
+		if (current == null || current.Entity.isStartline)
 		{
 			return;
 		}
@@ -819,9 +819,13 @@ public class TrackBuilderBehaviour : KartMonoBehaviour
 
 			nextSelected = part;
 
-			var prev = part.previous.ToList();
-
-			prev.Remove(current);
+			for (int i = 0; i < part.previous.Length; i++)
+			{
+				if (part.previous[i] == current)
+				{
+					part.previous[i] = null;
+				}
+			}
 		}
 
 		foreach (TrackPart part in current.previous)
@@ -833,9 +837,13 @@ public class TrackBuilderBehaviour : KartMonoBehaviour
 
 			nextSelected = part;
 			
-			var nexts = part.nexts.ToList();
-
-			nexts.Remove(current);
+			for (int i = 0; i < part.nexts.Length; i++)
+			{
+				if (part.nexts[i] == current)
+				{
+					part.nexts[i] = null;
+				}
+			}
 		}
 
 		track.trackParts.Remove(current);
