@@ -156,6 +156,7 @@ class TrackBuilderCursor : KartMonoBehaviour {
         cursor.position = cursor.position + closestPivot.up * 0.3f;
         isBlocked = cursor.localPosition.sqrMagnitude > builderDistLimitSqr;
         TrackBuilderBehaviour.Instance.ClearPreview();
+        currentTile = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
     }
 
     void UpdateCursorAsStandardBulder(Vector3 hitPoint) {
@@ -166,8 +167,10 @@ class TrackBuilderCursor : KartMonoBehaviour {
 
         isBlocked = cursor.localPosition.sqrMagnitude > builderDistLimitSqr;
 
-        if (isBlocked)
+        if (isBlocked) {
             TrackBuilderBehaviour.Instance.ClearPreview();
+            currentTile = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
+        }
         else if ((tile - currentTile).sqrMagnitude > .2f) {
             TrackBuilderBehaviour.Instance
                 .SetPreviewForPosition(cursor.position, pivot.transform.forward,
