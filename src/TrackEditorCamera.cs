@@ -396,7 +396,7 @@ public class TrackEditorCamera : KartMonoBehaviour
 			// is selected or, failing that, the part hit by a downward ray. The rig turns back to
 			// the defaults only when neither is found.
 			TrackPartInCullingClear();
-			if (trackable.m_currWaypointSegment != null)
+			if (trackable.m_currWaypointSegment != null && trackable.m_currWaypointSegment.previous != null && trackable.m_currWaypointSegment.previous.trackPart != null)
 			{
 				isResetRot = false;
 				TrackBuilderBehaviour.Instance.SelectTrackPart(trackable.m_currWaypointSegment.previous.trackPart, false);
