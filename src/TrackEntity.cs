@@ -99,6 +99,7 @@ public class TrackEntity {
 			texture.Apply();
 			return texture;
 		}
+		UnityEngine.Object.Destroy(texture);
 		return null;
 	}
 
