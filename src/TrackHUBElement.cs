@@ -29,7 +29,7 @@ public class TrackHUBElement : GridElementBase
 
 	internal void SetupTrackHUBElement(TrackEntity track, bool myTracks, OnPressTrack callback = null)
 	{
-		if (m_track != null && track != null && m_track.id == track.id)
+		if (m_track != null && track != null && m_track.id == track.id && m_loadedContent.gameObject.activeSelf)
 			return;
 		
 		NGUITools.SetActive(m_loadedContent.gameObject, true);
