@@ -179,6 +179,17 @@ public class TrackHUBSystem : MonoBehaviour {
                     }
                 }
             }, delegate (string error) {
+                int removed = 0;
+                for (int j = m_endlessScrollview.m_itemDatas.Count - 1; j >= 0 && removed < numTracks; j--) {
+                    TrackHUBData tData = m_endlessScrollview.m_itemDatas[j] as TrackHUBData;
+                    if (tData != null && tData.track == null) {
+                        m_endlessScrollview.m_itemDatas.RemoveAt(j);
+                        removed++;
+                    }
+                }
+                m_curPage--;
+                m_tracksLeft += numTracks;
+                m_endlessScrollview.RefreshLoopScrollView();
             }
         );
     }
