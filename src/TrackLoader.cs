@@ -78,6 +78,7 @@ class TrackLoader : KartMonoBehaviour {
 
     static void LoadOccFromTrackSerial(TrackBehaviour track) {
         Debug.Log("LoadOccFromTrackSerial");
+        IsLoaded = false;
         TrackOccupation.LoadOccSerials(track.entity.contents.occWorld,
                                        track.entity.contents.occDetBold);
         Instance.isWaitingOccupations = true;
