@@ -113,7 +113,7 @@ internal static class TrackOccupation
 					break;
 
 
-			UnityEngine.Vector3 trackCenter	= new UnityEngine.Vector3(minX + maxX, minY + maxY, minZ + maxZ) * 0.5f * TILE_SIZE;
+			trackCenter	= new UnityEngine.Vector3(minX + maxX, minY + maxY, minZ + maxZ) * 0.5f * TILE_SIZE;
 			UnityEngine.Vector3 boundSize	= new UnityEngine.Vector3(maxX - minX, maxY - minY, maxZ - minZ) * TILE_SIZE;
 
 			trackCenter			= trackCenter.SnapToGrid();
@@ -176,7 +176,7 @@ internal static class TrackOccupation
 				stopAllThereads = isBaseOccsDone && isSceneryOccDone && isWallOccDone == stop;
 		}
 
-		IsOccupationGenered = true;
+		IsOccupationGenered = isBaseOccsDone && isSceneryOccDone && isWallOccDone;
 	}
 
 	//////////////////////////////////////////////////////////////////////////
@@ -432,7 +432,7 @@ internal static class TrackOccupation
 				if (occupationDetailedBolded[i,j])
 					tilesOcc++;
 
-		offroadRatio		= (float)tilesOcc / (float)counter;
+		offroadRatio		= counter > 0 ? (float)tilesOcc / (float)counter : 0f;
 		tm.Dispose ();
 
 		isWallOccDone = true;
