@@ -288,7 +288,7 @@ internal static class TrackPartHelper
                 continue;
 
             for (int i = 0; i < tp.previous.Length; i++)
-                if (tp.previous[i] != null && ((object)tp).Equals(partConn1) == false && !partsAlreadyChecked.Contains(tp.previous[i]))
+                if (tp.previous[i] != null && ((object)tp).Equals(partConn1.part) == false && !partsAlreadyChecked.Contains(tp.previous[i]))
                     partsToCheck.Add(tp.previous[i]);
         }
 
@@ -317,7 +317,7 @@ internal static class TrackPartHelper
                 continue;
 
             for (int i = 0; i < tp.nexts.Length; i++)
-                if (tp.nexts[i] != null && ((object)tp).Equals(partConn1) == false && !partsAlreadyChecked.Contains(tp.nexts[i]))
+                if (tp.nexts[i] != null && ((object)tp).Equals(partConn1.part) == false && !partsAlreadyChecked.Contains(tp.nexts[i]))
                     partsToCheck.Add(tp.nexts[i]);
         }
 
