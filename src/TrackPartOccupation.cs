@@ -225,7 +225,7 @@ internal static class TrackPartOccupation
         sphere.transform.position = position;
         sphere.transform.localScale = new Vector3(2.5f, 2.5f, 2.5f);
         sphere.GetComponent<MeshRenderer>().material = PrefabManager.PrefabEntity.trackBlocked;
-        sphere.transform.SetParent(parent, false);
+        sphere.transform.SetParent(parent, true);
         GameObject.DestroyImmediate(sphere.GetComponent<Collider>());
 
     }
@@ -235,6 +235,6 @@ internal static class TrackPartOccupation
         sphere.transform.position = position;
         sphere.transform.localScale = 0.125f * Vector3.one * 5.0f;
         sphere.GetComponent<MeshRenderer>().material = PrefabManager.PrefabEntity.trackSelected;
-        sphere.transform.SetParent(parent, false);
+        sphere.transform.SetParent(parent, true);
     }
 }
