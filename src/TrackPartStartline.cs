@@ -52,7 +52,7 @@ public class TrackPartStartline : TrackPart
         else
         {
             Debug.LogError("Right wall not found!");
-            right = parent.InverseTransformPoint(check.right * 20f);
+            right = parent.InverseTransformPoint(pos + check.right * 20f);
         }
         
         if (OnWheelsPhysics.Raycast(pos, -check.right, out hit, 20f, LayerManager.WallsMask))
