@@ -89,6 +89,15 @@ internal static class TrackPartUtils
             {
                 m_trackGroundHit = m_hits[0];
             }
+            else if (m_isRaceableObjHit)
+            {
+                m_trackGroundHit = m_raceableObjHit;
+            }
+            else
+            {
+                result.NoResult();
+                return;
+            }
         }
 
         if (verifyRaceableObj && m_isTrackGroundHit && m_isRaceableObjHit && Vector3.Dot(m_raceableObjHit.normal, m_trackGroundHit.normal) > 0.5)
