@@ -54,7 +54,7 @@ internal static class TrackPartsFactory
                 if (trackPartsData.ContainsKey(item.id))
                 {
                     Debug.Log((string.Format("{0} has the same key({1}) as {2}", item.name, item.id,trackPartsData[item.id].data.name)));
-                    return;
+                    continue;
                 }
                 trackPartsData.Add(item.id, trackData);
             }
@@ -219,6 +219,11 @@ internal static class TrackPartsFactory
             TrackPart part = CreateTrackPart(segment.parts[i], target, false, isPivot);
             if (part == null)
             {
+                foreach (TrackPart created in createdParts)
+                {
+                    if (Application.isPlaying) UnityEngine.Object.Destroy(created.gameObject);
+                    else UnityEngine.Object.DestroyImmediate(created.gameObject);
+                }
                 return null;
             }
 
@@ -311,12 +316,14 @@ internal static class TrackPartsFactory
         if (!trackPartsData.ContainsKey(inverseId))
         {
             Debug.LogError("TrackPart data not found! for " + inverseId);
+            return null;
         }
 
         TrackPartDataXSkin inverseData = trackPartsData[inverseId];
         if (inverseData.prefab == null)
         {
             Debug.LogError("Prefab not found! for " + inverseId);
+            return null;
         }
 
         GameObject partObject = UnityEngine.Object.Instantiate(inverseData.prefab);
