@@ -38,7 +38,8 @@ internal static class TrackSaver {
         else
             Debug.LogError("Failed to save the track");
 
-        IsWallsDirty = IsObjectsDirty = IsSceneryDirty = IsRoadDirty = false;
+        if (ret)
+            IsWallsDirty = IsObjectsDirty = IsSceneryDirty = IsRoadDirty = false;
     }
 
     static void SaveObjects(TrackEntity trackEntity, List<ObjectBase> objects) {
