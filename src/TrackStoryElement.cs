@@ -471,10 +471,10 @@ public class TrackStoryElement : GridElementBase
             return true;
         }
 
-        float scale = Mathf.Min(m_scaleCurveIn.Evaluate(1.0f - s.time / s.totTime), 1.0f);
-        s.trans.localScale = new Vector3(scale, scale, scale);
         s.time -= dt;
         s.isAnimating = s.time > 0.01f;
+        float scale = s.isAnimating ? Mathf.Min(m_scaleCurveIn.Evaluate(1.0f - s.time / s.totTime), 1.0f) : 1.0f;
+        s.trans.localScale = new Vector3(scale, scale, scale);
         return true;
     }
 
@@ -494,6 +494,7 @@ public class TrackStoryElement : GridElementBase
             if (m_track.id != ManagerTrack.m_lastSelectedTrack.id)
             {
                 m_animStars = false;
+                m_level.starsAnim = false;
                 SetupStoryTrackElement(m_track, m_levelIndex, m_onPressTrack);
                 return;
             }
