@@ -95,13 +95,13 @@ internal static partial class TrackWallsManager {
     }
 
     private static void CheckOccupation(bool[,] occ, bool[,] wall, int x, int z) {
-        if (x - 1 > 0 && !occ[x - 1, z]) {
+        if (x - 1 >= 0 && !occ[x - 1, z]) {
             wall[x - 1, z] = true;
         }
         if (x + 1 < occ.GetLength(0) && !occ[x + 1, z]) {
             wall[x + 1, z] = true;
         }
-        if (z - 1 > 0 && !occ[x, z - 1]) {
+        if (z - 1 >= 0 && !occ[x, z - 1]) {
             wall[x, z - 1] = true;
         }
         if (z + 1 < occ.GetLength(1) && !occ[x, z + 1]) {
@@ -285,9 +285,9 @@ internal static partial class TrackWallsManager {
                 node.conn.Remove(conn);
 
                 foreach (WallNode innerConn in conn.conn) {
+                    innerConn.conn.Remove(conn);
                     if (innerConn != node && !node.conn.Contains(innerConn)) {
                         node.conn.Add(innerConn);
-                        innerConn.conn.Remove(conn);
                         innerConn.conn.Add(node);
                     }
                 }
@@ -459,7 +459,7 @@ internal static partial class TrackWallsManager {
     private static WallNode GetNextNode(WallNode node, List<WallNode> nodes, Vector2 tendence, List<WallNode> line, bool end) {
         WallNode closest = null;
         float min = float.PositiveInfinity;
-        bool unexplored = false;
+        bool unexplored = node.conn.Any(c => !c.isExplored);
         Vector2 tendencePoint = (Vector2)node.pos + tendence * 3.5f;
         foreach (WallNode conn in node.conn) {
             if (!conn.isExplored) {
