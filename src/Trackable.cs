@@ -151,7 +151,7 @@ class Trackable : KartMonoBehaviour
     {
         if (immidiate)
         {
-            UpdateWaypoint(movement.y, (int)Mathf.Sign(movement.x), immidiate, ref m_currWaypointDist, ref m_currWaypointSegment, ref m_waypointPos, ref m_currPosition, ref m_currPositionOffset);
+            UpdateWaypoint(movement.y, movement.x > 0 ? 1 : 0, immidiate, ref m_currWaypointDist, ref m_currWaypointSegment, ref m_waypointPos, ref m_currPosition, ref m_currPositionOffset);
         }
         else
         {
@@ -162,7 +162,7 @@ class Trackable : KartMonoBehaviour
 
     public void MoveWithPosition(Vector3 position)
     {
-        UpdateWaypoint((m_waypointPos - position).magnitude, (int)Mathf.Sign(m_currMoveDir.x), true, ref m_currWaypointDist, ref m_currWaypointSegment, ref m_waypointPos, ref m_currPosition, ref m_currPositionOffset);
+        UpdateWaypoint((m_waypointPos - position).magnitude, m_currMoveDir.x > 0 ? 1 : 0, true, ref m_currWaypointDist, ref m_currWaypointSegment, ref m_waypointPos, ref m_currPosition, ref m_currPositionOffset);
     }
 
     public Vector3 GetTrackablePosition(float delta)
@@ -206,7 +206,8 @@ class Trackable : KartMonoBehaviour
                     m_currTrackLength = wayPointSegment.next.trackPart.GetWidth();
                 }
                 float num = m_currTrackLength * 0.45f * m_centerOffset;
-                currPosOffset = (immidiate ? (RightVector * num) : Vector3.Lerp(currPosOffset, RightVector * num, Time.fixedDeltaTime));
+                Vector3 right = Vector3.Cross(wayPointSegment.Direction.normalized, wayPointSegment.GetUp(wayPointDist).normalized);
+                currPosOffset = (immidiate ? (right * num) : Vector3.Lerp(currPosOffset, right * num, Time.deltaTime));
                 currPos += currPosOffset;
                 return;
             }
