@@ -102,8 +102,8 @@ public class TransRegression : MonoBehaviour {
 				localScale = new Vector3(UnityEngine.Random.Range(m_scale.x, m_scale.y), UnityEngine.Random.Range(m_scale.x, m_scale.y), 1f),
 			};
 		}
-		GetError (t);
 		ApplyToTrans (t);
+		GetError (t);
 		return t;
 	}
 	[ContextMenu("Generate Randoms")]
@@ -145,8 +145,8 @@ public class TransRegression : MonoBehaviour {
 				localScale = Vector3.LerpUnclamped(t0.t [i].localScale, t1.t [i].localScale, k * x),
 			};
 		}
-		GetError (t);
 		ApplyToTrans (t);
+		GetError (t);
 		return t;
 	}
 	public void Mix(){
@@ -154,7 +154,10 @@ public class TransRegression : MonoBehaviour {
 		TSeq.m_maxError = m_collection [m_collection.Length - 1].error;
 		TSeq.m_minError = m_collection [0].error;
 		int index = Mathf.RoundToInt (m_substRate * m_collection.Length);
+		float maxError = TSeq.m_maxError, minError = TSeq.m_minError;
 		for (int i = index; i < m_collection.Length; i++) {
+			TSeq.m_maxError = maxError;
+			TSeq.m_minError = minError;
 			m_collection[i] = Mix(m_collection[0], m_collection[i], m_substRate, m_learningRate);
 		}
 	}
