@@ -356,6 +356,9 @@ public class TransSeeker : MonoBehaviour {
 		}
 	}
 	public void IterateEnd(){
+		if (m_collection.Length < 4) {
+			return;
+		}
 		Array.Sort (m_collection, (x, y) => x.error.CompareTo (y.error));
 
 		var p = FullAttrib(TransSeq.Lerp(m_collection[m_collection.Length -1], m_collection[m_collection.Length - 2], .5f));
@@ -374,7 +377,7 @@ public class TransSeeker : MonoBehaviour {
 	}
 	public Vector2 GetAnglesZ(float maxerror, int index = 0){
 		float min = 99999f;
-		float max = 0f;
+		float max = -99999f;
 		for (int i = 0; i < m_collection.Length; i++) {
 			if (m_collection [i].error <= maxerror) {
 				var v = (index == 0 ? m_collection [i].rotZ0: (index == 1 ? m_collection [i].rotZ1: m_collection [i].rotZ2));
