@@ -93,7 +93,7 @@ public class UIChest : MonoBehaviour
 			return;
 
 		//cap operation, visual theme
-		Material capMat = new Material(m_chestCap.material);
+		Material capMat = m_chestCap.material;
 
 		int thLength = 8;
 		float division = 1.0f / thLength;
