@@ -103,7 +103,7 @@ public class UIDPISettings : KartMonoBehaviour
     {
         Camera camera = UICamera.mainCamera;
         if (camera == null) camera = UICamera.currentCamera;
-        if (camera == null) camera = UICamera.current.cachedCamera;
+        if (camera == null && UICamera.current != null) camera = UICamera.current.cachedCamera;
         if (camera == null) camera = Camera.main;
 
         return camera;
@@ -118,7 +118,7 @@ public class UIDPISettings : KartMonoBehaviour
 
         m_lastScreenHeight = Screen.height;
         
-        m_lastScreenDPI = GetDPIAndroid();
+        m_lastScreenDPI = Application.platform == RuntimePlatform.Android ? GetDPIAndroid() : 0f;
 
 		if (m_lastScreenDPI <= 0f)
 			m_lastScreenDPI = 401f;
