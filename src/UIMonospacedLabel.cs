@@ -92,7 +92,7 @@ public class UIMonospacedLabel : MonoBehaviour
         }
 
         
-        str = string.Format(formattedStr, ts.Minutes, ts.Seconds, ts.Milliseconds);
+        str = string.Format(formattedStr, (int)ts.TotalMinutes, ts.Seconds, ts.Milliseconds);
         
         if (m_labels != null)
         {
