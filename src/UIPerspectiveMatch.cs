@@ -27,7 +27,10 @@ public class UIPerspectiveMatch : MonoBehaviour
 		{
 			m_camera = UICamera.mainCamera;
 		}
-		MatchCamera();
+		if (m_camera != null)
+		{
+			MatchCamera();
+		}
 	}
 
 	private void Update()
