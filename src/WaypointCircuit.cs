@@ -197,7 +197,7 @@ public class WaypointCircuit
             {
                 continue;
             }
-            Vector3 normalized = (up - point).normalized;
+            Vector3 normalized = ((Vector3)waypoints[i] + up - point).normalized;
             if (!OnWheelsPhysics.Raycast(point, normalized, Mathf.Sqrt(sqrMagnitude), LayerManager.TrackPartMeshMask))
             {
                 num = sqrMagnitude;
