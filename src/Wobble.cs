@@ -30,7 +30,11 @@ public class Wobble : MonoBehaviour
 			
 			// calculate our speed (used for wobble acceleration)
 			velocity = (lastPos - wobbleReference.position) / Time.deltaTime;
-			angularVelocity = wobbleReference.rotation.eulerAngles - lastRot.eulerAngles;
+			Vector3 curEuler = wobbleReference.rotation.eulerAngles;
+			Vector3 lastEuler = lastRot.eulerAngles;
+			angularVelocity = new Vector3(Mathf.DeltaAngle(lastEuler.x, curEuler.x),
+				Mathf.DeltaAngle(lastEuler.y, curEuler.y),
+				Mathf.DeltaAngle(lastEuler.z, curEuler.z));
 			
 			wobbleAmountToAddX += Mathf.Clamp( (velocity.x * 0.5f + angularVelocity.z) * MaxWobble, -MaxWobble, MaxWobble);
 			wobbleAmountToAddY += Mathf.Clamp( (velocity.y * 0.5f + angularVelocity.y) * MaxWobble, -MaxWobble, MaxWobble);
@@ -70,5 +74,7 @@ public class Wobble : MonoBehaviour
     void Start(){
 		// randomize the wobble a little bit based on when we started this shit
         refTime = Random.Range(0f, 10f);
+        lastPos = wobbleReference.position;
+        lastRot = wobbleReference.rotation;
     }
 }
