@@ -193,6 +193,7 @@ static class g_FacebookUserPictureCache
                 else
                 {
                     Debug.Log( "*** DEFAULT ERROR: LoadImage failed.");
+                    m_cachedTex2D[ defaultTex2DIndex ].m_url = "";
                 }
             }
         }
@@ -200,7 +201,15 @@ static class g_FacebookUserPictureCache
         // ATENCAO: TENTATIVA LOCAL ( evita ter que baixar da Internet varias vezes )
         if( ( loaded == false ) && File.Exists( localImageFilename ) )
         {
-            byte[] data = File.ReadAllBytes( localImageFilename );
+            byte[] data = null;
+            try
+            {
+                data = File.ReadAllBytes( localImageFilename );
+            }
+            catch( System.Exception e )
+            {
+                Debug.LogError( "*** LOCAL READ ERROR: " + e.Message );
+            }
             if( data != null )
             {
                 Debug.Log("*** LOCAL CACHED: " + url);
@@ -216,6 +225,7 @@ static class g_FacebookUserPictureCache
                 else
                 {
                     Debug.Log( "*** LOCAL ERROR: LoadImage failed.");
+                    m_cachedTex2D[ localTex2DIndex ].m_url = "";
                 }
             }
         }
@@ -230,8 +240,15 @@ static class g_FacebookUserPictureCache
             {
                 Debug.Log("*** REMOTE ARRIVED: " + url);
 
-                File.WriteAllBytes( localImageFilename, imageRequest.bytes );
-                Debug.Log("*** REMOTE SAVED: " + localImageFilename);
+                try
+                {
+                    File.WriteAllBytes( localImageFilename, imageRequest.bytes );
+                    Debug.Log("*** REMOTE SAVED: " + localImageFilename);
+                }
+                catch( System.Exception e )
+                {
+                    Debug.LogError( "*** REMOTE SAVE ERROR: " + e.Message );
+                }
 					
                 int remoteTex2DIndex = GetTexCacheIndex();
                 bool result = m_cachedTex2D[ remoteTex2DIndex ].m_tex2D.LoadImage( imageRequest.bytes );
@@ -243,6 +260,7 @@ static class g_FacebookUserPictureCache
                 else
                 {
                     Debug.Log( "*** REMOTE ERROR: LoadImage failed.");
+                    m_cachedTex2D[ remoteTex2DIndex ].m_url = "";
 
                     m_requestsError.Add( url );
                     m_requestsErrorResetTimer = 60.0f;
@@ -255,6 +273,8 @@ static class g_FacebookUserPictureCache
                 m_requestsError.Add( url );
                 m_requestsErrorResetTimer = 60.0f;
             }
+
+            imageRequest.Dispose();
         }
 
         m_requestsRunning.Remove( url );
