@@ -518,7 +518,7 @@ public static class g_Misc
                 if (denominator > 0)
                 {
                     float factorModif = denominator / middle_denominator;
-                    return new Vector2(factorModif * whole * middle_denominator + middle_numerator, denominator);
+                    return new Vector2(factorModif * (whole * middle_denominator + middle_numerator), denominator);
                 }
 
                 return new Vector2(whole * middle_denominator + middle_numerator, middle_denominator);
