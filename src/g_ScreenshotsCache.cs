@@ -155,6 +155,10 @@ internal static class g_ScreenshotsCache
 					
 					loaded = true;
 				}
+				else
+				{
+					m_cachedTex2D[texCacheIndex].m_url			= "";
+				}
 			}
 		}
 		
@@ -163,7 +167,14 @@ internal static class g_ScreenshotsCache
 		{
 			if(File.Exists(localImageFilename) == true)
 			{
-				byte[] fileData = File.ReadAllBytes(localImageFilename);
+				byte[] fileData = null;
+				try
+				{
+					fileData = File.ReadAllBytes(localImageFilename);
+				}
+				catch(System.Exception)
+				{
+				}
 				if(fileData != null)
 				{
 					int texCacheIndex = GetTexCacheIndex();
@@ -174,6 +185,10 @@ internal static class g_ScreenshotsCache
 						m_cachedTex2D[texCacheIndex].m_url			= url;
 						
 						loaded = true;
+					}
+					else
+					{
+						m_cachedTex2D[texCacheIndex].m_url			= "";
 					}
 				}
 			}	
@@ -188,7 +203,13 @@ internal static class g_ScreenshotsCache
 			
 			if (string.IsNullOrEmpty (imageRequest.error) == true && imageRequest.bytes.Length > 0) 
 			{
-				File.WriteAllBytes(localImageFilename, imageRequest.bytes);
+				try
+				{
+					File.WriteAllBytes(localImageFilename, imageRequest.bytes);
+				}
+				catch(System.Exception)
+				{
+				}
 				
 				int texCacheIndex = GetTexCacheIndex();
 				
@@ -199,6 +220,7 @@ internal static class g_ScreenshotsCache
 				}
 				else
 				{
+					m_cachedTex2D[texCacheIndex].m_url			= "";
 					m_requestsError.Add(url);
 					m_requestsErrorResetTimer = 60.0f;
 				}
@@ -208,6 +230,8 @@ internal static class g_ScreenshotsCache
 				m_requestsError.Add(url);
 				m_requestsErrorResetTimer = 60.0f;
 			}
+			
+			imageRequest.Dispose();
 		}
 		
 		m_requestsRunning.Remove(url);
