@@ -372,28 +372,28 @@ public class Garage
 
     public int GetTotalNewItemsCount()
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < this.managerNewItems.newItems.Count; i++)
         {
             if (!this.managerNewItems.newItems[i].seen)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public int GetNewItemCount(string itemType)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < this.managerNewItems.newItems.Count; i++)
         {
             if (this.managerNewItems.newItems[i].type == itemType && !this.managerNewItems.newItems[i].seen)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public bool IsItemNew(string itemId, string itemType)
@@ -654,61 +654,58 @@ public class Garage
 
     public string GetCarName(KartStatsPlayer stats)
     {
-        int num = 1;
-        int num2 = 1;
+        int sameCarCount = 1;
+        int carNumber = 1;
         for (int i = 0; i < PlayerProfile.gameData.garage.cars.Count; i++)
         {
             if (PlayerProfile.gameData.garage.cars[i].id == stats.id)
             {
-                num2 = num;
+                carNumber = sameCarCount;
             }
             else
             {
                 if (PlayerProfile.gameData.garage.cars[i].GetCockpit().car == stats.GetCockpit().car)
                 {
-                    num++;
+                    sameCarCount++;
                 }
             }
         }
-        return Localization.Get("Car_Name_" + stats.GetCarName(), true) + ((num <= 1) ? string.Empty : (" " + num2 + "/" + num));
+        return Localization.Get("Car_Name_" + stats.GetCarName(), true) + ((sameCarCount <= 1) ? string.Empty : (" " + carNumber + "/" + sameCarCount));
     }
 
     public string GetGarageString()
     {
-        string text = string.Empty;
+        string garageString = string.Empty;
         for (int i = 0; i < this.cars.Count; i++)
         {
             KartStatsPlayer kartStatsPlayer = this.cars[i];
-            string str = text;
-            text = str + kartStatsPlayer.id + "," + kartStatsPlayer.cockpit + "," + kartStatsPlayer.front + "," + kartStatsPlayer.rear + "," + kartStatsPlayer.frontwheel + "," + kartStatsPlayer.rearwheel + "," + kartStatsPlayer.spoiler + "," + kartStatsPlayer.color;
+            garageString += kartStatsPlayer.id + "," + kartStatsPlayer.cockpit + "," + kartStatsPlayer.front + "," + kartStatsPlayer.rear + "," + kartStatsPlayer.frontwheel + "," + kartStatsPlayer.rearwheel + "," + kartStatsPlayer.spoiler + "," + kartStatsPlayer.color;
             if (i < this.cars.Count - 1)
             {
-                text += ";";
+                garageString += ";";
             }
         }
-        return text;
+        return garageString;
     }
 
     public void SaveNewItems()
     {
-        string text = string.Empty;
-        string key = "PlayerNewItems" + PlayerProfile.gameData.login.id + text;
+        string key = "PlayerNewItems" + PlayerProfile.gameData.login.id;
         string value = JsonUtility.ToJson(this.managerNewItems);
         PlayerPrefs.SetString(key, value);
     }
 
     public void LoadNewItems()
     {
-        string text = string.Empty;
-        string key = "PlayerNewItems" + PlayerProfile.gameData.login.id + text;
-        string @string = PlayerPrefs.GetString(key, string.Empty);
-        if (string.IsNullOrEmpty(@string))
+        string key = "PlayerNewItems" + PlayerProfile.gameData.login.id;
+        string json = PlayerPrefs.GetString(key, string.Empty);
+        if (string.IsNullOrEmpty(json))
         {
             this.managerNewItems = new ManagerNewItems();
         }
         else
         {
-            this.managerNewItems = JsonUtility.FromJson<ManagerNewItems>(@string);
+            this.managerNewItems = JsonUtility.FromJson<ManagerNewItems>(json);
         }
         this.RefreshNewItemsList();
     }
