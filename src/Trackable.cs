@@ -124,8 +124,8 @@ class Trackable : KartMonoBehaviour
     private void Update()
     {
         float deltaTime = Time.deltaTime;
-        float num = m_currMoveAmount * deltaTime * m_moveSpeed;
-        m_currMoveAmount -= num;
+        float moveStep = m_currMoveAmount * deltaTime * m_moveSpeed;
+        m_currMoveAmount -= moveStep;
         if (m_currMoveAmount < 0f && m_currMoveAmount >= -0.05f)
         {
             m_currMoveAmount = 0f;
@@ -136,13 +136,13 @@ class Trackable : KartMonoBehaviour
         }
         if (m_currMoveAmount != 0f)
         {
-            UpdateWaypoint(num, m_currMoveDir.x > 0 ? 1 : 0, false, ref m_currWaypointDist, ref m_currWaypointSegment, ref m_waypointPos, ref m_currPosition, ref m_currPositionOffset);
+            UpdateWaypoint(moveStep, m_currMoveDir.x > 0 ? 1 : 0, false, ref m_currWaypointDist, ref m_currWaypointSegment, ref m_waypointPos, ref m_currPosition, ref m_currPositionOffset);
         }
         if (m_currWaypointSegment != null)
         {
             Vector3 to = m_currPosition - base.transform.position;
-            Vector3 vector = Vector3.Project(to, RightVector);
-            Debug.DrawLine(base.transform.position, base.transform.position + vector, Color.red);
+            Vector3 rightOffset = Vector3.Project(to, RightVector);
+            Debug.DrawLine(base.transform.position, base.transform.position + rightOffset, Color.red);
             Debug.DrawLine(base.transform.position, base.transform.position + (m_currPosition - base.transform.position), Color.green);
         }
     }
@@ -205,9 +205,9 @@ class Trackable : KartMonoBehaviour
                 {
                     m_currTrackLength = wayPointSegment.next.trackPart.GetWidth();
                 }
-                float num = m_currTrackLength * 0.45f * m_centerOffset;
+                float sideOffset = m_currTrackLength * 0.45f * m_centerOffset;
                 Vector3 right = Vector3.Cross(wayPointSegment.Direction.normalized, wayPointSegment.GetUp(wayPointDist).normalized);
-                currPosOffset = (immidiate ? (right * num) : Vector3.Lerp(currPosOffset, right * num, Time.deltaTime));
+                currPosOffset = (immidiate ? (right * sideOffset) : Vector3.Lerp(currPosOffset, right * sideOffset, Time.deltaTime));
                 currPos += currPosOffset;
                 return;
             }
@@ -225,11 +225,11 @@ class Trackable : KartMonoBehaviour
     {
         float width = m_currWaypointSegment.next.trackPart.GetWidth();
         Vector3 to = m_currPosition - base.transform.position;
-        Vector3 vector = Vector3.Project(to, RightVector);
-        Vector3 vector2 = base.transform.position - (base.transform.position + vector);
-        float magnitude = vector2.magnitude;
-        float num = Vector3.Dot(vector2.normalized, m_currWaypointSegment.next.Right);
-        if (num > 0f)
+        Vector3 rightOffset = Vector3.Project(to, RightVector);
+        Vector3 offsetToPath = base.transform.position - (base.transform.position + rightOffset);
+        float magnitude = offsetToPath.magnitude;
+        float side = Vector3.Dot(offsetToPath.normalized, m_currWaypointSegment.next.Right);
+        if (side > 0f)
         {
             return -(magnitude / (width * 0.5f));
         }

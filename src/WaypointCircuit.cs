@@ -187,20 +187,20 @@ public class WaypointCircuit
     internal WaypointEntity ClosestPoint(Vector3 point)
     {
         WaypointEntity result = null;
-        float num = float.PositiveInfinity;
+        float closestSqrDist = float.PositiveInfinity;
         float sqrMagnitude = 0f;
         Vector3 up = Vector3.up * 2.5f;
         for (int i = 0; i < waypoints.Count; i++)
         {
             sqrMagnitude = (point - (Vector3)waypoints[i]).sqrMagnitude;
-            if (!(sqrMagnitude < num))
+            if (!(sqrMagnitude < closestSqrDist))
             {
                 continue;
             }
             Vector3 normalized = ((Vector3)waypoints[i] + up - point).normalized;
             if (!OnWheelsPhysics.Raycast(point, normalized, Mathf.Sqrt(sqrMagnitude), LayerManager.TrackPartMeshMask))
             {
-                num = sqrMagnitude;
+                closestSqrDist = sqrMagnitude;
                 result = waypoints[i];
             }
         }
@@ -211,9 +211,9 @@ public class WaypointCircuit
         for (int j = 0; j < waypoints.Count; j++)
         {
             sqrMagnitude = (point - (Vector3)waypoints[j]).sqrMagnitude;
-            if (sqrMagnitude < num)
+            if (sqrMagnitude < closestSqrDist)
             {
-                num = sqrMagnitude;
+                closestSqrDist = sqrMagnitude;
                 result = waypoints[j];
             }
         }
@@ -230,15 +230,15 @@ public class WaypointCircuit
         {
             return waypoints[0];
         }
-        float num = float.PositiveInfinity;
+        float closestSqrDist = float.PositiveInfinity;
         WaypointEntity result = null;
         for (int i = 0; i < waypoints.Count; i++)
         {
             WaypointEntity waypointEntity = waypoints[i];
             float sqrMagnitude = ((Vector3)waypointEntity - point).sqrMagnitude;
-            if (sqrMagnitude < num)
+            if (sqrMagnitude < closestSqrDist)
             {
-                num = sqrMagnitude;
+                closestSqrDist = sqrMagnitude;
                 result = waypointEntity;
             }
         }
@@ -275,10 +275,10 @@ public class WaypointCircuit
 
     private static ulong CreateHashWaypoints(WaypointEntity previous, WaypointEntity next, WaypointEntity previous2, WaypointEntity next2)
     {
-        short num = (short)previous.id;
-        short num2 = (short)next.id;
-        short num3 = (short)((previous2 != null) ? ((short)previous2.id) : 0);
-        short num4 = (short)((next2 != null) ? ((short)next2.id) : 0);
-        return (ulong)num << 0 | (ulong)num2 << 16 | (ulong)num3 << 32 | (ulong)num4 << 48;
+        short previousId = (short)previous.id;
+        short nextId = (short)next.id;
+        short previous2Id = (short)((previous2 != null) ? ((short)previous2.id) : 0);
+        short next2Id = (short)((next2 != null) ? ((short)next2.id) : 0);
+        return (ulong)previousId << 0 | (ulong)nextId << 16 | (ulong)previous2Id << 32 | (ulong)next2Id << 48;
     }
 }

@@ -24,9 +24,7 @@ class WaypointFactory
         List<WaypointEntity> list = new List<WaypointEntity>();
         foreach (KeyValuePair<TrackPart, WaypointContainer> item in dictionary)
         {
-            WaypointGO[] componentsInChildren = item.Value.GetComponentsInChildren<WaypointGO>();
-            WaypointGO[] array = componentsInChildren;
-            foreach (WaypointGO waypointGO in array)
+            foreach (WaypointGO waypointGO in item.Value.GetComponentsInChildren<WaypointGO>())
             {
                 list.Add(waypointGO.entity);
             }
@@ -121,9 +119,7 @@ class WaypointFactory
                 item.transform.localRotation = Quaternion.Euler(eulerAngles.x, 0f - eulerAngles.y, eulerAngles.z);
             }
         }
-        WaypointGO[] componentsInChildren = transform.gameObject.GetComponentsInChildren<WaypointGO>();
-        WaypointGO[] array = componentsInChildren;
-        foreach (WaypointGO waypointGO in array)
+        foreach (WaypointGO waypointGO in transform.gameObject.GetComponentsInChildren<WaypointGO>())
         {
             waypointGO.entity.trackPart = part;
             waypointGO.entity.SetTransform(waypointGO.transform);

@@ -35,20 +35,18 @@ public class WaypointGO : KartMonoBehaviour
     private void Awake()
     {
         entity.isLap = isLap;
-        WaypointGO[] array = previous;
-        foreach (WaypointGO waypointGO in array)
+        foreach (WaypointGO previousWaypoint in previous)
         {
-            if (waypointGO != null)
+            if (previousWaypoint != null)
             {
-                entity.previous.Add(waypointGO.entity);
+                entity.previous.Add(previousWaypoint.entity);
             }
         }
-        WaypointGO[] array2 = next;
-        foreach (WaypointGO waypointGO2 in array2)
+        foreach (WaypointGO nextWaypoint in next)
         {
-            if (waypointGO2 != null)
+            if (nextWaypoint != null)
             {
-                entity.next.Add(waypointGO2.entity);
+                entity.next.Add(nextWaypoint.entity);
             }
         }
     }
