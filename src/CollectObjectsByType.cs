@@ -56,48 +56,47 @@ public class CollectObjectsByType : MonoBehaviour
 		// FindObjectsOfType returns only active loaded objects, while
 		// Resources.FindObjectsOfTypeAll also returns inactive objects and loaded assets such as
 		// prefabs.
-		Object[] array = (!m_includeInactive) ? UnityEngine.Object.FindObjectsOfType(m_object.GetType()) : Resources.FindObjectsOfTypeAll(m_object.GetType());
-		foreach (Object item in array)
+		Object[] found = (!m_includeInactive) ? UnityEngine.Object.FindObjectsOfType(m_object.GetType()) : Resources.FindObjectsOfTypeAll(m_object.GetType());
+		foreach (Object item in found)
 		{
 			m_list.Add(item);
 		}
 		string text = "CollectObjectsByType:: " + m_list.Count + "\n";
 		List<Object> list = new List<Object>();
-		foreach (Object item2 in m_list)
+		foreach (Object candidate in m_list)
 		{
 			// Both flags start true, so objects that are neither GameObject nor Component,
 			// such as a Material, always pass both filters.
-			bool flag = true;
-			bool flag2 = true;
-			if (item2 is GameObject)
+			bool isChild = true;
+			bool isActive = true;
+			if (candidate is GameObject)
 			{
 				// IsChildOf is also true for this transform itself, so the collector's own object
 				// counts as a child.
-				flag = (item2 as GameObject).transform.IsChildOf(base.transform);
-				flag2 = (item2 as GameObject).activeInHierarchy;
+				isChild = (candidate as GameObject).transform.IsChildOf(base.transform);
+				isActive = (candidate as GameObject).activeInHierarchy;
 			}
-			if (item2 is Component)
+			if (candidate is Component)
 			{
-				flag = (item2 as Component).transform.IsChildOf(base.transform);
-				flag2 = (item2 as Component).gameObject.activeInHierarchy;
+				isChild = (candidate as Component).transform.IsChildOf(base.transform);
+				isActive = (candidate as Component).gameObject.activeInHierarchy;
 			}
 			// Keep the item if it is a child or the child test is off, and it is active or the
 			// active test is off.
-			if ((flag || !m_childOnly) && (flag2 || !m_mustBeActiveInHierarchy))
+			if ((isChild || !m_childOnly) && (isActive || !m_mustBeActiveInHierarchy))
 			{
-				list.Add(item2);
+				list.Add(candidate);
 			}
-			string text2 = text;
 			// The log line is written for every candidate, rejected ones included, with both flag
 			// values.
-			text = text2 + "    " + item2.name + "\t: allow\t" + flag + ",\tactive\t" + flag2 + ",\t;\n";
+			text += "    " + candidate.name + "\t: allow\t" + isChild + ",\tactive\t" + isActive + ",\t;\n";
 		}
 		// Sorts by name with string.CompareTo, which compares by culture.
 		list.Sort((Object i1, Object i2) => i1.name.CompareTo(i2.name));
 		m_list.Clear();
-		foreach (Object item3 in list)
+		foreach (Object kept in list)
 		{
-			m_list.Add(item3);
+			m_list.Add(kept);
 		}
 		Console.Log(text);
 	}

@@ -31,20 +31,20 @@ public class GameConfig
 		this.inputOrientation = PlayerPrefs.GetInt("GameData_inputOrientation", 0);
 		if (this.language < 0)
 		{
-			bool flag = false;
-			int num = Mathf.Min(2, g_Globals.m_availableLanguages.Length);
-			for (int i = 0; i < num; i++)
+			bool languageFound = false;
+			int languageCount = Mathf.Min(2, g_Globals.m_availableLanguages.Length);
+			for (int i = 0; i < languageCount; i++)
 			{
-				string text = Application.systemLanguage.ToString().ToLower();
-				if (text.Contains(g_Globals.m_availableLanguages[i].ToLower()))
+				string systemLanguage = Application.systemLanguage.ToString().ToLower();
+				if (systemLanguage.Contains(g_Globals.m_availableLanguages[i].ToLower()))
 				{
 					Console.Log("Language set (system): " + g_Globals.m_availableLanguages[i]);
 					this.SetLanguageIndex(i);
-					flag = true;
+					languageFound = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!languageFound)
 			{
 				Console.Log("Language set (default): " + g_Globals.m_availableLanguages[0]);
 				this.SetLanguageIndex(0);

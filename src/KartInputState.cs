@@ -90,15 +90,15 @@ public class KartInputState
         }
         else
         {
-            int num = (int)button & 7;
+            int extraBit = (int)button & 7;
             if (status)
             {
                 this.SetButton(InputButtonType.ExtraByte, true);
-                this._extraButtons |= (byte)(1 << num);
+                this._extraButtons |= (byte)(1 << extraBit);
             }
             else
             {
-                this._extraButtons &= (byte)(~(1 << num));
+                this._extraButtons &= (byte)(~(1 << extraBit));
             }
         }
     }
@@ -109,8 +109,8 @@ public class KartInputState
         {
             return (this._buttons & (1 << (int)button)) != 0;
         }
-        int num = (int)button & 7;
-        return (this._extraButtons & (1 << num)) != 0;
+        int extraBit = (int)button & 7;
+        return (this._extraButtons & (1 << extraBit)) != 0;
     }
 
     public void SetAxis(float axis)

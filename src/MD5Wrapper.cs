@@ -7,8 +7,7 @@ public static class MD5Wrapper
 	{
 		byte[] bytes = new UTF8Encoding().GetBytes(strTest);
 		string text = string.Empty;
-		byte[] array = bytes;
-		foreach (byte b in array)
+		foreach (byte b in bytes)
 		{
 			if (text.Length > 0)
 			{

@@ -8,13 +8,13 @@ public class ManagerTime : MonoBehaviour
 
 	private void Update()
 	{
-		float num = 0f;
+		float realDelta = 0f;
 		if (m_lastRealtime > 0f)
 		{
-			num = Time.realtimeSinceStartup - m_lastRealtime;
+			realDelta = Time.realtimeSinceStartup - m_lastRealtime;
 		}
 		m_lastRealtime = Time.realtimeSinceStartup;
-		m_realtime = Mathf.Min(num, 0.05f);
+		m_realtime = Mathf.Min(realDelta, 0.05f);
 		PlayerProfile.gameData.RefreshTimers(Time.deltaTime);
 	}
 

@@ -26,8 +26,8 @@ public class PlaceElementGrid : GridElementBase {
 				return;
 			Vector3 a = m_masterContainer.panel.worldCorners[0];
 			Vector3 c = 0.25f * (m_masterContainer.panel.worldCorners[0] + m_masterContainer.panel.worldCorners[1] + m_masterContainer.panel.worldCorners[2] + m_masterContainer.panel.worldCorners[3]);
-			float num = Mathf.Abs (a.x - c.x);
-			if (num > 0f) {
+			float halfWidth = Mathf.Abs (a.x - c.x);
+			if (halfWidth > 0f) {
 				float min = 0.75f;
 				float max = 1f;
 				float slow = 0.75f;
@@ -38,16 +38,16 @@ public class PlaceElementGrid : GridElementBase {
 					onCenterPlace(m_rank);
 				}
 				m_onCenter = (!isInput && sqrMagnitude < 0.010000001f);
-				float num2 = Mathf.Clamp (Mathf.Abs (d.x - c.x) / Mathf.Abs (a.x - c.x), 0f, 1f);
-				float num3 = Mathf.Pow (1f - num2, slow);
-				m_masterContainer.transform.localScale = Vector3.Lerp (new Vector3 (min, min, 1), new Vector3 (max, max, 1), (num3 > 0.899999976f)?((num3 - 0.899999976f) * 10f) : 0f);
+				float centerDist = Mathf.Clamp (Mathf.Abs (d.x - c.x) / Mathf.Abs (a.x - c.x), 0f, 1f);
+				float closeness = Mathf.Pow (1f - centerDist, slow);
+				m_masterContainer.transform.localScale = Vector3.Lerp (new Vector3 (min, min, 1), new Vector3 (max, max, 1), (closeness > 0.899999976f)?((closeness - 0.899999976f) * 10f) : 0f);
 
-				if (num2 < 0.3f && (m_lastDist >= 0.3f) && Mathf.Abs (transform.position.y) < 0.3f) {
+				if (centerDist < 0.3f && (m_lastDist >= 0.3f) && Mathf.Abs (transform.position.y) < 0.3f) {
 					g_Misc.HapticFeedback (HapticFeedbackType.Tiny);
 					ManagerSounds.Play("Selected change");
 				}
 				
-				m_lastDist = num2;
+				m_lastDist = centerDist;
 			}
 		}
 	}
