@@ -66,7 +66,7 @@ public class ChestTests : GameTest
 		Assert.True(slots.IsSlotsFull());
 		Assert.Equal(-1, slots.GetFirstEmptySlot());
 
-		slots.AddChestToSlot(JsonUtility.FromJson<Chest>(ChestJson("e", "T1", 60)));
+		Assert.False(slots.AddChestToSlot(JsonUtility.FromJson<Chest>(ChestJson("e", "T1", 60))));
 		Assert.False(slots.AddChestToSlot(new Chest(), 4));
 		Assert.Equal(new[] { "a", "b", "c", "d" }, new[] { slots.chests[0].id, slots.chests[1].id, slots.chests[2].id, slots.chests[3].id });
 		Assert.Equal(4, slots.GetTotalSlotChests());

@@ -15,5 +15,8 @@ public class DouglasPeuckerTests
 		List<Vector2> reduced = DouglasPeuckerAlgorithm.DouglasPeuckerReduction(points, 0.1);
 
 		Assert.Equal(new[] { points[0], points[2], points[3], points[4] }, reduced);
+
+		var tap = new List<Vector2> { new Vector2(5, 5), new Vector2(5, 5), new Vector2(5, 5) };
+		Assert.Equal(new[] { tap[0], tap[2] }, DouglasPeuckerAlgorithm.DouglasPeuckerReduction(tap, 0.1));
 	}
 }
