@@ -26,7 +26,7 @@ public class AdjustFOV : MonoBehaviour {
     private float GetFOVDegrees()
     {
         float aspectRatio = (float)Screen.width / (float)Screen.height;
-        float hFOV = 2f * Mathf.Atan(Mathf.Tan(m_defaultVerticalFOV * 0.5f * 0.0174532924f) * m_defaultAspectRatio);
+        float hFOV = 2f * Mathf.Atan(Mathf.Tan(m_defaultVerticalFOV * 0.5f * Mathf.Deg2Rad) * m_defaultAspectRatio);
         float vFOV = 2f * Mathf.Atan(Mathf.Tan(hFOV * 0.5f) / aspectRatio);
 
         return vFOV * Mathf.Rad2Deg;

@@ -40,7 +40,7 @@ public class PlaceElementGrid : GridElementBase {
 				m_onCenter = (!isInput && sqrMagnitude < 0.010000001f);
 				float centerDist = Mathf.Clamp (Mathf.Abs (d.x - c.x) / Mathf.Abs (a.x - c.x), 0f, 1f);
 				float closeness = Mathf.Pow (1f - centerDist, slow);
-				m_masterContainer.transform.localScale = Vector3.Lerp (new Vector3 (min, min, 1), new Vector3 (max, max, 1), (closeness > 0.899999976f)?((closeness - 0.899999976f) * 10f) : 0f);
+				m_masterContainer.transform.localScale = Vector3.Lerp (new Vector3 (min, min, 1), new Vector3 (max, max, 1), (closeness > 0.9f)?((closeness - 0.9f) * 10f) : 0f);
 
 				if (centerDist < 0.3f && (m_lastDist >= 0.3f) && Mathf.Abs (transform.position.y) < 0.3f) {
 					g_Misc.HapticFeedback (HapticFeedbackType.Tiny);
