@@ -117,6 +117,40 @@ public class ChestServerTests : GameTest
 		}
 	}
 
+	// An offer of no parts and no paint: its chest holds only tickets, shown on the chest screen.
+	[Fact]
+	public void OfferOfNoPartsOpensOnTheChestScreenIntoItsTickets()
+	{
+		string data = Path.Combine(dataPath, "server.json");
+		GameServer.Server.Start(0, data).Stop();
+		JObject store = JObject.Parse(File.ReadAllText(data));
+		store["content"]["chestOffers"] = JArray.FromObject(new[] { new { id = "tickets", type = "T1", theme = "*", tokens = 5, carParts = 0 } });
+		store["content"]["chestPaints"] = new JArray();
+		File.WriteAllText(data, store.ToString());
+		GameServer.Server server = GameServer.Server.Start(0, data);
+		try
+		{
+			Assert.True(ServerTests.StartGame(server));
+			ChestScreens();
+			MsgReturnBuyChestOffer bought = null;
+			ManagerNetwork.instance.BuyChestOffer("tickets", r => bought = r, e => { });
+			Assert.True(ServerTests.StepUntil(() => bought != null));
+			ScreenMyChests.OpenInstantChest(bought.InstantChests[0]);
+			ScreenOpenChest open = ScreenOpenChest.instance;
+			Assert.True(ServerTests.StepUntil(() => open.m_state == OpenChestState.TapToOpen && open.m_uiWindow.IsInteractable));
+			Assert.True(open.IsVisible());
+			open.OnPressContinue();
+			Assert.True(ServerTests.StepUntil(() => open.m_state == OpenChestState.TapToContinue));
+			Assert.Equal("Race Tickets\n5", open.m_gridItems.GetComponentInChildren<ItemChestGridElement>().m_ticketsElement.m_nameLabel.text);
+			Assert.Equal(5, PlayerProfile.gameData.pocket.tickets);
+			Assert.Null(EngineLoop.lastException);
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
 	[Fact]
 	public void OfferBoughtWithTokensOpensIntoSparePartsThatLevelTheCauldronsTarget()
 	{
@@ -160,6 +194,46 @@ public class ChestServerTests : GameTest
 			cauldron.OnPressButtonForge();
 			Assert.True(ServerTests.StepUntil(() => garage.parts.Count == 6));
 			Assert.Equal(new[] { 2, 0 }, new[] { garage.GetPartById(target.id).level, garage.cauldron.magicLeft });
+			Assert.Null(EngineLoop.lastException);
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
+	// A paint as the target: the forge's answer holds the paint and no part.
+	[Fact]
+	public void PaintAsTheCauldronsTargetIsForgedWithSpareParts()
+	{
+		string data = Path.Combine(dataPath, "server.json");
+		GameServer.Server.Start(0, data).Stop();
+		JObject store = JObject.Parse(File.ReadAllText(data));
+		store["content"]["chestPaints"] = new JArray(store["content"]["chestPaints"][1]); // the normal paint
+		File.WriteAllText(data, store.ToString());
+		GameServer.Server server = GameServer.Server.Start(0, data);
+		try
+		{
+			Assert.True(ServerTests.StartGame(server));
+			ChestScreens();
+			MsgReturnBuyChestOffer bought = null;
+			ManagerNetwork.instance.BuyChestOffer("offer1", r => bought = r, e => { });
+			Assert.True(ServerTests.StepUntil(() => bought != null));
+			ScreenMyChests.OpenInstantChest(bought.InstantChests[0]);
+			Garage garage = PlayerProfile.gameData.garage;
+			Assert.True(ServerTests.StepUntil(() => garage.parts.Count == 8));
+			KartColor paint = garage.colors.Last();
+			ScreenCauldron cauldron = CauldronScreen();
+			Assert.True(cauldron.SetTargetItem(null, paint));
+			Assert.True(ServerTests.StepUntil(() => !ScreenLoadingModal.instance.IsVisible()));
+			cauldron.AddToCauldron(garage.parts[6], null);
+			cauldron.AddToCauldron(garage.parts[7], null);
+			EngineLoop.Step(0.02f);
+			Assert.True(cauldron.m_improveButton.isEnabled);
+			cauldron.OnPressButtonForge();
+			Assert.True(ServerTests.StepUntil(() => garage.parts.Count == 6));
+			Assert.Equal(new object[] { paint.id, 0 }, new object[] { garage.GetColorById(paint.id)?.id, garage.cauldron.magicLeft });
+			Assert.True(ScreenOpenChest.instance.IsVisible());
 			Assert.Null(EngineLoop.lastException);
 		}
 		finally
@@ -304,6 +378,10 @@ public class ChestServerTests : GameTest
 		cauldron.m_magicBar_container = Widget<Transform>(cauldron);
 		cauldron.m_magicBar_label = Widget<UILabel>(cauldron);
 		cauldron.m_magicBar_fill = Widget<UISprite>(cauldron);
+		cauldron.m_curItem = TrackScene.Blank(Widget<ItemCauldronGridElement>(cauldron));
+		cauldron.m_curItem.m_rarityWidgetsMaterial = new UIWidget[0];
+		ColorIconTextures paint = TrackScene.Blank(cauldron.m_curItem.m_colorIconTextures);
+		paint.m_slots = new[] { Widget<UISprite>(paint), Widget<UISprite>(paint), Widget<UISprite>(paint) };
 		go.SetActive(true);
 		return cauldron;
 	}
