@@ -68,6 +68,30 @@ public class StoryServerTests : GameTest
 	}
 
 	[Fact]
+	public void StageDetailsOfATrackTheServerDoesNotHaveShowAnErrorThatClosesThemOnConfirm()
+	{
+		WithServer(DataFile, () =>
+		{
+			GameObject root = new GameObject("UI Root");
+			root.AddComponent<UIRoot>();
+			ChestServerTests.Background(root);
+			ScreenStoryTrackDetails details = ChestServerTests.Shown<ScreenStoryTrackDetails>(root);
+			details.m_stars = new Transform[0];
+			ChestServerTests.Shown<DialogGeneric>(root);
+			new GameObject("ScreenManager").AddComponent<ScreenManager>();
+			new GameObject("ManagerTutorial").AddComponent<ManagerTutorial>();
+			// the story map opens the stage's details as a modal; the server answers its track data with an error
+			ManagerTrack.m_lastSelectedTrack = new TrackEntity { id = 999, status = (int)TrackStatus.Story };
+			ScreenManager.OpenScreen(typeof(ScreenStoryTrackDetails), true);
+			Assert.True(ServerTests.StepUntil(() => DialogGeneric.instance.m_uiWindow.IsInteractable));
+			DialogGeneric.instance.OnClickConfirm();
+			Assert.True(ServerTests.StepUntil(() => !details.gameObject.activeSelf));
+			Assert.False(ScreenManager.IsModalOpen());
+			Assert.Null(EngineLoop.lastException);
+		});
+	}
+
+	[Fact]
 	public void LastStageOfAWorldIsItsBossFightLostWithNoStarsAndWonForTheWorldsTrophy()
 	{
 		WithServer(DataFile, () =>
@@ -150,6 +174,7 @@ public class StoryServerTests : GameTest
 				content["season"]["cups"][0]["endsAt"] = 0;
 				content["season"]["cups"][0]["ranks"][0]["chestType"] = "T1";
 				content["season"]["cups"][0]["ranks"][0]["chestCount"] = 1;
+				content["season"]["leagues"][1]["chestCount"] = 0;
 			});
 			StartGame(false);
 			EndedCup ended = PlayerProfile.gameData.season.GetFirstValidEndedCup();
@@ -167,9 +192,12 @@ public class StoryServerTests : GameTest
 			Reload();
 			Assert.Equal(20 + 10, PlayerProfile.gameData.pocket.tokens);
 			Assert.Equal(1, PlayerProfile.gameData.season.LeagueUpAvail(0));
-			MsgReturnSeasonLeagueUp up = null;
-			Assert.Null(Answer((ok, error) => ManagerNetwork.instance.LeagueUp(r => { up = r; ok(); }, error)));
-			Assert.Equal(new[] { 1, 10, 1 }, new[] { up.LeagueRewards.league, up.LeagueRewards.tokens, up.LeagueRewards.instantChests.Count });
+			// the league up's dialog, for a league of tokens and no chest, collects them on the rewards screen
+			ScreenLeagueUp.instance.SendLevelToServer();
+			Assert.True(ServerTests.StepUntil(() => ScreenDialogLeagueUp.instance.m_uiWindow.IsInteractable));
+			ScreenDialogLeagueUp.instance.OnPressCollect();
+			Assert.True(ServerTests.StepUntil(() => ScreenLeagueRewards.instance.m_uiWindow.IsInteractable));
+			Assert.Equal(new object[] { "10 Tokens", 1, 30 + 10 }, new object[] { ScreenLeagueRewards.instance.m_rewardName.text, PlayerProfile.gameData.info.league, PlayerProfile.gameData.pocket.tokens });
 			Assert.Equal("E10", Answer((ok, error) => ManagerNetwork.instance.LeagueUp(r => ok(), error)));
 
 			Restart(content => content["season"]["endsAt"] = 0);
@@ -342,8 +370,11 @@ public class StoryServerTests : GameTest
 		Screen<DialogGeneric>(root);
 		Screen<ScreenLeagueUp>(root);
 		Screen<ScreenGameModeBar>(root);
+		ChestServerTests.Shown<ScreenLeagueRewards>(root);
+		ScreenDialogLeagueUp leagueUp = ChestServerTests.Shown<ScreenDialogLeagueUp>(root);
+		TrackScene.Blank(leagueUp.m_uiPortrait);
 		ChestServerTests.Background(root);
-		foreach (ScreenBase screen in new ScreenBase[] { Screen<ScreenDialogEndOfCup>(root), Screen<ScreenDialogEndOfSeason>(root), ChestServerTests.Shown<ScreenSeasonRewards>(root) })
+		foreach (ScreenBase screen in new ScreenBase[] { Screen<ScreenDialogEndOfCup>(root), Screen<ScreenDialogEndOfSeason>(root), leagueUp, ChestServerTests.Shown<ScreenSeasonRewards>(root) })
 		{
 			BlankCoat(screen is ScreenSeasonRewards ? ((ScreenSeasonRewards)screen).m_trophy : ((ScreenDialogEndOfBase)screen).m_coat);
 		}
