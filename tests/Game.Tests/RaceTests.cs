@@ -107,6 +107,20 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
+	public void AiKartSteersLeftIntoALeftHandCorner()
+	{
+		RaceScene race = new RaceScene(1, 1, true);
+		Assert.True(race.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
+		KartBehaviourAI ai = race.Ai(0);
+
+		// Coming up to the first corner, a left one, the AI kart turns its steering to the left.
+		Assert.True(race.RunUntil(() => ai.kartPhysics.m_turning < 0f, 15f));
+		Assert.True(ai.kartPhysics.m_isTurningLeft);
+		Assert.InRange(ai.transform.position.z, RaceScene.SIDE - 10f, RaceScene.SIDE);
+		Assert.Null(EngineLoop.lastException);
+	}
+
+	[Fact]
 	public void TimeTrialRunComesBackAsAGhostOnTheTracksPathInTheNextTimeTrial()
 	{
 		RaceScene first = new RaceScene(1, new List<RaceResults>(), GameModesEnum.TimeTrial);
@@ -143,13 +157,13 @@ internal class RaceScene
 	internal readonly TrackBehaviour track;
 	internal readonly GameModeBase mode;
 
-	internal RaceScene(int laps, int aiKarts) : this(laps, AiCars(aiKarts), GameModesEnum.StoryRace)
+	internal RaceScene(int laps, int aiKarts, bool leftTurns = false) : this(laps, AiCars(aiKarts), GameModesEnum.StoryRace, null, leftTurns)
 	{
 	}
 
 	// The level picked: a story race against the AI karts of the level's results, with them the boss fight of
-	// world 1, or a time trial (on the given track entity when there is one).
-	internal RaceScene(int laps, List<RaceResults> aiCars, GameModesEnum type, TrackEntity entity = null)
+	// world 1, or a time trial (on the given track entity when there is one); the circuit turning left if asked.
+	internal RaceScene(int laps, List<RaceResults> aiCars, GameModesEnum type, TrackEntity entity = null, bool leftTurns = false)
 	{
 		Prefabs();
 		Screens();
@@ -159,7 +173,9 @@ internal class RaceScene
 		camera.AddComponent<Camera>();
 		rig.AddComponent<OurAutoCam>();
 		new GameObject("Analytics").AddComponent<ManagerAnalytics>();
-		track = Track(laps, entity);
+		// the bounds of an earlier race's track are gone, as the track loader clears them when its scene is left
+		TrackOccupation.ClearGeneration();
+		track = Track(laps, entity, leftTurns ? -1f : 1f);
 
 		// The player's selected car.
 		Garage garage = PlayerProfile.gameData.garage;
@@ -368,7 +384,7 @@ internal class RaceScene
 		return screen;
 	}
 
-	static TrackBehaviour Track(int laps, TrackEntity entity)
+	static TrackBehaviour Track(int laps, TrackEntity entity, float turn)
 	{
 		GameObject go = new GameObject("Track");
 		foreach (string child in new[] { "Segments", "Scenery", "Paths", "Karts" })
@@ -386,7 +402,7 @@ internal class RaceScene
 		GameObject ground = track.ground = Child(track.segmentsContainer.gameObject, "Ground");
 		ground.layer = LayerManager.Track;
 		BoxCollider box = ground.AddComponent<BoxCollider>();
-		box.center = new Vector3(SIDE / 2f, -0.5f, SIDE / 2f);
+		box.center = new Vector3(turn * SIDE / 2f, -0.5f, SIDE / 2f);
 		box.size = new Vector3(SIDE * 2f, 1f, SIDE * 2f);
 		foreach (float x in new[] { -4f, 4f })
 		{
@@ -396,7 +412,7 @@ internal class RaceScene
 			wall.AddComponent<BoxCollider>().size = new Vector3(0.5f, 2f, 20f);
 		}
 
-		Vector3[] corners = { Vector3.zero, new Vector3(0f, 0f, SIDE), new Vector3(SIDE, 0f, SIDE), new Vector3(SIDE, 0f, 0f) };
+		Vector3[] corners = { Vector3.zero, new Vector3(0f, 0f, SIDE), new Vector3(turn * SIDE, 0f, SIDE), new Vector3(turn * SIDE, 0f, 0f) };
 		GameObject waypoints = Waypoints(2f, SIDE - 2f);
 		for (int i = 0; i < 4; i++)
 		{
@@ -404,7 +420,7 @@ internal class RaceScene
 			Child(partGo, "Mesh").AddComponent<MeshRenderer>();
 			Child(partGo, "Colliders");
 			partGo.transform.position = corners[i];
-			partGo.transform.rotation = Quaternion.Euler(0f, i * 90f, 0f);
+			partGo.transform.rotation = Quaternion.Euler(0f, turn * i * 90f, 0f);
 			TrackPartInfoEntity info = ScriptableObject.CreateInstance<TrackPartInfoEntity>();
 			info.pivots = new TrackPartConnector[0];
 			info.targets = new TrackPartConnector[0];
