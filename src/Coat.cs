@@ -159,6 +159,17 @@ public class Coat : MonoBehaviour {
 
 	static readonly HashSet<int> s_materialInstances = new HashSet<int>();
 
+	// The widget's own material instance: made on the first call, then reused
+	static Material OwnMaterialInstance(UIWidget widget) {
+		Material instanceMaterial = widget.material;
+		if (!s_materialInstances.Contains(instanceMaterial.GetInstanceID())) {
+			instanceMaterial = new Material(instanceMaterial);
+			s_materialInstances.Add(instanceMaterial.GetInstanceID());
+			widget.material = instanceMaterial;
+		}
+		return instanceMaterial;
+	}
+
 	static Color GetColorFromMaterial(Material m) {
 		if (m.HasProperty("_ColorMedium"))
 			return m.GetColor("_ColorMedium");
@@ -178,13 +189,7 @@ public class Coat : MonoBehaviour {
 		if (widget == null || widget.material == null)
 			return false;
 
-		// Use a new material instance, unless the widget already has its own
-		Material instanceMaterial = widget.material;
-		if (!s_materialInstances.Contains(instanceMaterial.GetInstanceID())) {
-			instanceMaterial = new Material(instanceMaterial);
-			s_materialInstances.Add(instanceMaterial.GetInstanceID());
-			widget.material = instanceMaterial;
-		}
+		Material instanceMaterial = OwnMaterialInstance(widget);
 
 		if (instanceMaterial.HasProperty("_ColorMedium")) {
 			instanceMaterial.SetColor("_ColorMedium", color);
@@ -225,13 +230,7 @@ public class Coat : MonoBehaviour {
 		    || !current.HasProperty("_ColorLight"))
 			return false;
 
-		// Use a new material instance, unless the widget already has its own
-		Material instanceMaterial = current;
-		if (!s_materialInstances.Contains(current.GetInstanceID())) {
-			instanceMaterial = new Material(current);
-			s_materialInstances.Add(instanceMaterial.GetInstanceID());
-			widget.material = instanceMaterial;
-		}
+		Material instanceMaterial = OwnMaterialInstance(widget);
 
 		instanceMaterial.SetColor("_ColorDark", dark);
 		instanceMaterial.SetColor("_ColorMedium", medium);
