@@ -188,14 +188,7 @@ public class ScreenCauldron : MonoBehaviour
 					ScreenLoadingModal.instance.HideLoadingModal(false);
 					if (prevFull)
 					{
-						if (prevType == "Color")
-						{
-							SetTargetItem(null, PlayerProfile.gameData.garage.GetColorById(prevId), false);
-						}
-						else
-						{
-							SetTargetItem(PlayerProfile.gameData.garage.GetPartById(prevId), null, false);
-						}
+						RestoreTargetItem(prevType, prevId);
 					}
 					else
 					{
@@ -210,6 +203,19 @@ public class ScreenCauldron : MonoBehaviour
         return true;
     }
 
+
+	// Puts back, locally only, the target the server still holds after a refused change
+	void RestoreTargetItem(string itemType, string itemId)
+	{
+		if (itemType == "Color")
+		{
+			SetTargetItem(null, PlayerProfile.gameData.garage.GetColorById(itemId), false);
+		}
+		else
+		{
+			SetTargetItem(PlayerProfile.gameData.garage.GetPartById(itemId), null, false);
+		}
+	}
 
 	public bool AddToCauldron(KartPartStats part, KartColor color)
 	{
@@ -376,14 +382,7 @@ public class ScreenCauldron : MonoBehaviour
 			delegate (string error)
 			{
 				ScreenLoadingModal.instance.HideLoadingModal(false);
-				if (prevType == "Color")
-				{
-					SetTargetItem(null, PlayerProfile.gameData.garage.GetColorById(prevId), false);
-				}
-				else
-				{
-					SetTargetItem(PlayerProfile.gameData.garage.GetPartById(prevId), null, false);
-				}
+				RestoreTargetItem(prevType, prevId);
 			}
 		);
 	}
