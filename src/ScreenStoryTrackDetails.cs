@@ -74,16 +74,7 @@ public class ScreenStoryTrackDetails : TrackDetailsBase
                 DialogGeneric.SetupDialogGenericStatic(DialogType.Information,
                     string.Empty,
                     "Conection Error! " + g_Misc.GetLastErrorMsg(),
-                    (bool op) =>
-                    {
-                        if (ScreenStory.SelectedLevelIndex == 0 && !ManagerTutorial.instance.IsTutorialStepChecked(TutorialSteps.StoryMap))
-                        {
-                            ManagerTutorial.instance.ShowTutorialHighlight();
-                        }
-
-                        ManagerTrack.m_lastSelectedTrack = null;
-                        ScreenManager.CloseScreen(typeof(ScreenStoryTrackDetails), true);
-                    });
+                    (bool op) => CloseDetails());
             });
     }
 
@@ -190,6 +181,11 @@ public class ScreenStoryTrackDetails : TrackDetailsBase
         if (!instance.m_uiWindow.IsInteractable)
             return;
 
+        CloseDetails();
+    }
+
+    void CloseDetails()
+    {
         if (ScreenStory.SelectedLevelIndex == 0 && !ManagerTutorial.instance.IsTutorialStepChecked(TutorialSteps.StoryMap))
         {
             ManagerTutorial.instance.ShowTutorialHighlight();
