@@ -22,15 +22,7 @@ public class ScreenRaceRewardsTrophy : ScreenRaceRewardsBase
 	{
 		base.ScreenEnable();
 
-		m_title.text = "[b]" + Localization.Get("GameOver_Congratulations");
-		NGUITools.SetActive(m_tapToContinueLabel.gameObject, !m_isModal);
-		NGUITools.SetActive(m_tapToContinueModalLabel.gameObject, m_isModal);
-
-		if (m_newTrophy != null)
-		{
-			m_trophy.SetupTrophyCoat(m_newTrophy, null, null);
-			m_nameLabel.text = m_newTrophy.name;
-		}
+		ShowTrophy();
 
 		m_containerTween.enabled = true;
 		m_containerTween.PlayForward();
@@ -47,15 +39,7 @@ public class ScreenRaceRewardsTrophy : ScreenRaceRewardsBase
 	public void SetupRaceRewardsTrophies(bool isModal = false)
 	{
 		m_isModal = isModal;
-		m_title.text = "[b]" + Localization.Get("GameOver_Congratulations");
-		NGUITools.SetActive(m_tapToContinueLabel.gameObject, !m_isModal);
-		NGUITools.SetActive(m_tapToContinueModalLabel.gameObject, m_isModal);
-
-		if (m_newTrophy != null)
-		{
-			m_trophy.SetupTrophyCoat(m_newTrophy, null, null);
-			m_nameLabel.text = m_newTrophy.name;
-		}
+		ShowTrophy();
 
 		if (m_isModal)
 		{
@@ -64,6 +48,19 @@ public class ScreenRaceRewardsTrophy : ScreenRaceRewardsBase
 		else
 		{
 			ScreenManager.NextScreen(typeof(ScreenRaceRewardsTrophy));
+		}
+	}
+
+	void ShowTrophy()
+	{
+		m_title.text = "[b]" + Localization.Get("GameOver_Congratulations");
+		NGUITools.SetActive(m_tapToContinueLabel.gameObject, !m_isModal);
+		NGUITools.SetActive(m_tapToContinueModalLabel.gameObject, m_isModal);
+
+		if (m_newTrophy != null)
+		{
+			m_trophy.SetupTrophyCoat(m_newTrophy, null, null);
+			m_nameLabel.text = m_newTrophy.name;
 		}
 	}
 
