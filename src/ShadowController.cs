@@ -71,6 +71,12 @@ public class ShadowController : MonoBehaviour {
 
     private void OnDestroy()
     {
+        ReleaseCopies();
+    }
+
+    // Frees this kart's render texture and projector material copy
+    private void ReleaseCopies()
+    {
         if (renderTex != null)
         {
             renderTex.Release();
@@ -186,11 +192,7 @@ public class ShadowController : MonoBehaviour {
     public void Init(float kartBoundsMagnitude)
     {
         //create the render texture and cam
-        if (renderTex != null)
-        {
-            renderTex.Release();
-            Destroy(renderTex);
-        }
+        ReleaseCopies();
         renderTex = new RenderTexture(256, 256, 16, RenderTextureFormat.ARGB32);
         renderTex.Create();
         size = kartBoundsMagnitude * SHADOW_KART_SIZE_DIMENSION * 1.3f;
@@ -214,8 +216,6 @@ public class ShadowController : MonoBehaviour {
 
         // The material is copied, so assigning this kart's _ShadowTex leaves the shared asset and
         // other karts' shadows unchanged.
-        if (projectorMaterialCopy != null)
-            Destroy(projectorMaterialCopy);
         Material tempMaterial = new Material(projectorMaterial);
         projectorMaterialCopy = tempMaterial;
         shadowProjector.material = tempMaterial;
