@@ -155,6 +155,11 @@ class TrackBuilderCursor : KartMonoBehaviour {
         cursor.SnapToGrid();
         cursor.position = cursor.position + closestPivot.up * 0.3f;
         isBlocked = cursor.localPosition.sqrMagnitude > builderDistLimitSqr;
+        ClearPreview();
+    }
+
+    // Clears the preview and forgets its tile, so the next tile is previewed again
+    void ClearPreview() {
         TrackBuilderBehaviour.Instance.ClearPreview();
         currentTile = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
     }
@@ -167,10 +172,8 @@ class TrackBuilderCursor : KartMonoBehaviour {
 
         isBlocked = cursor.localPosition.sqrMagnitude > builderDistLimitSqr;
 
-        if (isBlocked) {
-            TrackBuilderBehaviour.Instance.ClearPreview();
-            currentTile = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-        }
+        if (isBlocked)
+            ClearPreview();
         else if ((tile - currentTile).sqrMagnitude > .2f) {
             TrackBuilderBehaviour.Instance
                 .SetPreviewForPosition(cursor.position, pivot.transform.forward,
