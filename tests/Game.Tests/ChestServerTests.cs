@@ -66,12 +66,7 @@ public class ChestServerTests : GameTest
 	[Fact]
 	public void OfferOfACarsThemeOpensIntoThatCarPaintedByItsPaintAndOnceItIsSelectedAFullSetAsksToEquipAndIsSaved()
 	{
-		string data = Path.Combine(dataPath, "server.json");
-		GameServer.Server.Start(0, data).Stop();
-		JObject store = JObject.Parse(File.ReadAllText(data));
-		store["content"]["chestOffers"] = JArray.FromObject(new[] { new { id = "archer", type = "T1", theme = "CarArcher", tokens = 5, carParts = 7, rareMin = 2, epicMin = 1, undeadMin = 1 } });
-		File.WriteAllText(data, store.ToString());
-		GameServer.Server server = GameServer.Server.Start(0, data);
+		GameServer.Server server = ServerWith(content => content["chestOffers"] = JArray.FromObject(new[] { new { id = "archer", type = "T1", theme = "CarArcher", tokens = 5, carParts = 7, rareMin = 2, epicMin = 1, undeadMin = 1 } }));
 		try
 		{
 			Assert.True(ServerTests.StartGame(server));
@@ -121,23 +116,16 @@ public class ChestServerTests : GameTest
 	[Fact]
 	public void OfferOfNoPartsOpensOnTheChestScreenIntoItsTickets()
 	{
-		string data = Path.Combine(dataPath, "server.json");
-		GameServer.Server.Start(0, data).Stop();
-		JObject store = JObject.Parse(File.ReadAllText(data));
-		store["content"]["chestOffers"] = JArray.FromObject(new[] { new { id = "tickets", type = "T1", theme = "*", tokens = 5, carParts = 0 } });
-		store["content"]["chestPaints"] = new JArray();
-		File.WriteAllText(data, store.ToString());
-		GameServer.Server server = GameServer.Server.Start(0, data);
+		GameServer.Server server = ServerWith(content =>
+		{
+			content["chestOffers"] = JArray.FromObject(new[] { new { id = "tickets", type = "T1", theme = "*", tokens = 5, carParts = 0 } });
+			content["chestPaints"] = new JArray();
+		});
 		try
 		{
 			Assert.True(ServerTests.StartGame(server));
 			ChestScreens();
-			MsgReturnBuyChestOffer bought = null;
-			ManagerNetwork.instance.BuyChestOffer("tickets", r => bought = r, e => { });
-			Assert.True(ServerTests.StepUntil(() => bought != null));
-			ScreenMyChests.OpenInstantChest(bought.InstantChests[0]);
-			ScreenOpenChest open = ScreenOpenChest.instance;
-			Assert.True(ServerTests.StepUntil(() => open.m_state == OpenChestState.TapToOpen && open.m_uiWindow.IsInteractable));
+			ScreenOpenChest open = BuyAndShowOffer("tickets");
 			Assert.True(open.IsVisible());
 			open.OnPressContinue();
 			Assert.True(ServerTests.StepUntil(() => open.m_state == OpenChestState.TapToContinue));
@@ -206,20 +194,12 @@ public class ChestServerTests : GameTest
 	[Fact]
 	public void PaintAsTheCauldronsTargetIsForgedWithSpareParts()
 	{
-		string data = Path.Combine(dataPath, "server.json");
-		GameServer.Server.Start(0, data).Stop();
-		JObject store = JObject.Parse(File.ReadAllText(data));
-		store["content"]["chestPaints"] = new JArray(store["content"]["chestPaints"][1]); // the normal paint
-		File.WriteAllText(data, store.ToString());
-		GameServer.Server server = GameServer.Server.Start(0, data);
+		GameServer.Server server = ServerWith(content => content["chestPaints"] = new JArray(content["chestPaints"][1])); // the normal paint
 		try
 		{
 			Assert.True(ServerTests.StartGame(server));
 			ChestScreens();
-			MsgReturnBuyChestOffer bought = null;
-			ManagerNetwork.instance.BuyChestOffer("offer1", r => bought = r, e => { });
-			Assert.True(ServerTests.StepUntil(() => bought != null));
-			ScreenMyChests.OpenInstantChest(bought.InstantChests[0]);
+			BuyAndShowOffer("offer1");
 			Garage garage = PlayerProfile.gameData.garage;
 			Assert.True(ServerTests.StepUntil(() => garage.parts.Count == 8));
 			KartColor paint = garage.colors.Last();
@@ -292,16 +272,34 @@ public class ChestServerTests : GameTest
 	// Offer C bought with tokens, its instant chest opened as the home screen opens it and tapped through.
 	private static void OpenOffer(string offer)
 	{
+		ScreenOpenChest open = BuyAndShowOffer(offer);
+		open.OnPressContinue();
+		open.OnPressContinue();
+		open.OnPressContinue();
+		EngineLoop.Step(0.02f);
+	}
+
+	// The offer bought and its chest opened on the chest screen, up to its first tap.
+	private static ScreenOpenChest BuyAndShowOffer(string offer)
+	{
 		MsgReturnBuyChestOffer bought = null;
 		ManagerNetwork.instance.BuyChestOffer(offer, r => bought = r, e => { });
 		Assert.True(ServerTests.StepUntil(() => bought != null));
 		ScreenMyChests.OpenInstantChest(bought.InstantChests[0]);
 		ScreenOpenChest open = ScreenOpenChest.instance;
 		Assert.True(ServerTests.StepUntil(() => open.m_state == OpenChestState.TapToOpen && open.m_uiWindow.IsInteractable));
-		open.OnPressContinue();
-		open.OnPressContinue();
-		open.OnPressContinue();
-		EngineLoop.Step(0.02f);
+		return open;
+	}
+
+	// The server stand-in started on a data file whose content is edited first.
+	private GameServer.Server ServerWith(Action<JToken> edit)
+	{
+		string data = Path.Combine(dataPath, "server.json");
+		GameServer.Server.Start(0, data).Stop();
+		JObject store = JObject.Parse(File.ReadAllText(data));
+		edit(store["content"]);
+		File.WriteAllText(data, store.ToString());
+		return GameServer.Server.Start(0, data);
 	}
 
 	// The screens these jobs open, with blank widgets in their fields, under the UI root with the screen manager;
