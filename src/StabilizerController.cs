@@ -238,7 +238,7 @@ public class StabilizerController : KartMonoBehaviour
     {
         if (wheel.type == KartPartType.RearWheel)
         {
-            if (wheel.wheelPosition == WheelPosition.Left)
+            if (wheel.wheelPosition == WheelPosition.Right)
             {
                 return m_casts[0];
             }
@@ -249,7 +249,7 @@ public class StabilizerController : KartMonoBehaviour
         }
         else
         {
-            if (wheel.wheelPosition == WheelPosition.Left)
+            if (wheel.wheelPosition == WheelPosition.Right)
             {
                 return m_casts[2];
             }
