@@ -69,6 +69,16 @@ internal class KartReplacement : KartMonoBehaviour
             timeStopped = 0;
         }
 
+        // Counts while the kart's up points away from the track's normal during play.
+        if (trackable != null && Vector3.Dot(this.transform.up, trackable.Normal) < 0 && GameModeBase.GameModeStatus == GameModeState.Playing)
+        {
+            timeInverted += Time.fixedDeltaTime;
+        }
+        else
+        {
+            timeInverted = 0;
+        }
+
         // Only AI karts count stalled progress: a total within 0.001 of lastProgress adds to the
         // timer that feeds the 4 s check below.
         if (kart.behaviourType == KartBehaviourType.AI && GameModeBase.GameModeStatus == GameModeState.Playing)

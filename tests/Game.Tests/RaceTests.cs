@@ -35,6 +35,10 @@ public class RaceTests : GameTest
 		Assert.InRange(race.Player.entity.totalProgress, 0f, 0.05f);
 		Assert.Equal(1, race.Player.entity.place);
 		Assert.Equal(2, ai.entity.place);
+		// Each wheel is given the ground cast under its own side of the kart.
+		KartBuild build = race.Player.entity.build;
+		Assert.True(race.Player.transform.InverseTransformPoint(build.wheelRearL.racePhysicCast.hit.point).x < 0f);
+		Assert.True(race.Player.transform.InverseTransformPoint(build.wheelFrontR.racePhysicCast.hit.point).x > 0f);
 
 		Assert.True(race.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Over, 30f));
 		float finished = Time.time;
@@ -51,6 +55,26 @@ public class RaceTests : GameTest
 		Assert.InRange(frames * Time.fixedDeltaTime, finished - started - 0.1f, finished - started + 0.1f);
 		race.RunUntil(() => false, 1f);
 		Assert.Equal(frames, race.Player.kartPhysics.m_recorder.GetTotalFrames());
+		Assert.Null(EngineLoop.lastException);
+	}
+
+	[Fact]
+	public void KartTurnedUpsideDownIsPutBackUprightOnTheTrack()
+	{
+		RaceScene race = new RaceScene(2, 0);
+		Assert.True(race.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
+		KartBehaviour kart = race.Player;
+		Assert.True(race.RunUntil(() => kart.entity.lap == 1, 5f));
+		race.RunUntil(() => false, 0.5f);
+
+		// Turned over on the straight after the line, it drives on upside down until the respawn puts it back.
+		kart.transform.rotation = Quaternion.AngleAxis(180f, kart.transform.forward) * kart.transform.rotation;
+		race.RunUntil(() => false, 0.5f);
+		Assert.False(kart.replacement.isRespawning);
+		Assert.True(race.RunUntil(() => kart.replacement.isRespawning, 1f));
+		Assert.True(race.RunUntil(() => !kart.replacement.isRespawning, 2f));
+		Assert.True(kart.transform.up.y > 0.9f);
+		Assert.InRange(kart.transform.position.y, 0f, 2f);
 		Assert.Null(EngineLoop.lastException);
 	}
 
@@ -303,6 +327,7 @@ internal class RaceScene
 		prefabs.inputConfigGlobal.minTurnSpeed = prefabs.inputConfigGlobal.maxTurnSpeed = 2f;
 		prefabs.Kart = KartPrefab();
 		prefabs.trackMaterial = new Material(Shader.Find("Standard"));
+		prefabs.kartDustParticles = new GameObject("Dust").transform;
 		PrefabManager.PrefabEntity = prefabs;
 		// the world's skin, as the engine's project holds it, with its background model
 		SkinData skin = new GameObject("Skin").AddComponent<SkinData>();
@@ -370,6 +395,17 @@ internal class RaceScene
 		after.finishMsgAnim2 = Widget<TweenScale>("FinishScale2");
 		after.finishMsgAlphaAnim = Widget<TweenAlpha>("FinishAlpha");
 		Screen<ScreenLoadingModal>(root);
+		// the fade shows its panel, a child, as it fades
+		GameObject fadeObject = Child(root, "ScreenGameplayFade");
+		fadeObject.SetActive(false);
+		ScreenGameplayFade fade = fadeObject.AddComponent<ScreenGameplayFade>();
+		fade.m_uiWindow = fadeObject.AddComponent<UIWindow>();
+		fade.m_uiWindow.m_fadeIn = new UIWindow.FadeIn();
+		fade.m_uiWindow.m_fadeOut = new UIWindow.FadeOut();
+		fade.m_panel = Child(fadeObject, "Panel").AddComponent<UIPanel>();
+		fade.m_background = Widget<UISprite>("Fade");
+		fade.fadeInCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+		fade.fadeOutCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		new GameObject("ScreenManager").AddComponent<ScreenManager>();
 	}
 
