@@ -254,6 +254,10 @@ public class SaveViewport : MonoBehaviour
     {
         FixParams();
 
+        // The last capture's textures are freed before they are replaced.
+        foreach (Texture2D previous in new Texture2D[] { m_hdriTexture, m_mainTexture, m_proofTexture, m_alphaTexture })
+            if (previous != null) DestroyImmediate(previous);
+
         m_hdriTexture = CaptureFrame(new Color(0f, 0f, 0f, 1f), m_cam, m_screenSize, m_textureSize, true);
         m_mainTexture = CaptureFrame(new Color(0f, 0f, 0f, 1f), m_cam, m_screenSize, m_textureSize, false);
         m_proofTexture = CaptureFrame(new Color(1f, 1f, 1f, 1f), m_cam, m_screenSize, m_textureSize, false);

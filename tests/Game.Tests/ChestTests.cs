@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // The chest slots: a chest from the server becomes ready when its readyOn seconds have passed since its timer
-// started; the chests button counts the ready ones every frame.
+// started; the chests button counts the ready ones every frame. The chest spawner saves each chest's picture.
 public class ChestTests : GameTest
 {
 	public ChestTests()
@@ -90,5 +90,26 @@ public class ChestTests : GameTest
 		Assert.Equal(3, slots.GetTotalInstantChests());
 		Assert.Same(b, slots.GetInstantChestById("i2"));
 		Assert.Same(a, slots.GetFirstInstantChest());
+	}
+
+	[Fact]
+	public void ChestPicturesAreSavedOneAfterTheOtherAndEachCaptureFreesTheLastOnesTextures()
+	{
+		SpawnChest spawner = new GameObject("ChestSpawner").AddComponent<SpawnChest>();
+		spawner.m_saveViewport = new GameObject("Viewport").AddComponent<SaveViewport>();
+		spawner.m_saveViewport.m_cam = new GameObject("Camera").AddComponent<Camera>();
+		spawner.m_saveViewport.m_textureSize = new Rect(0f, 0f, 4f, 4f);
+		spawner.m_saveViewport.m_basePath = System.IO.Path.GetRelativePath(Application.dataPath, dataPath);
+		spawner.m_type = 1;
+
+		spawner.SaveToTexture();
+		Texture2D first = spawner.m_saveViewport.m_alphaTexture;
+		spawner.m_type = 2;
+		spawner.SaveToTexture();
+
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, "New_FX_frame_CarAdventure_1.png")));
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, "New_FX_frame_CarAdventure_2.png")));
+		Assert.True(first == null);
+		Assert.True(spawner.m_saveViewport.m_alphaTexture != null);
 	}
 }
