@@ -21,7 +21,7 @@ public class ObjectTutorialTrigger : ObjectBase {
 			if (Time.fixedTime < kart.collectLockedUntil) return;
 			kart.collectLockedUntil = Time.fixedTime + .25f;
 			ScreenTutorialControls.instance.SetupTutorialControls();
+			Destroy(thisGo);
 		}
-		Destroy(thisGo);
 	}
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // A story race on the game's own classes: karts spawned on the grid, the countdown, placements by lap and track
-// progress, laps counted at the start line's checkpoints, and the race over when the player finishes.
+// progress, laps counted at the start line's checkpoints, and the race over when the player finishes; a kart turned
+// over is put back on the track, and the tutorial track's trigger shows the kart the controls.
 public class RaceTests : GameTest
 {
 	public RaceTests()
@@ -75,6 +76,31 @@ public class RaceTests : GameTest
 		Assert.True(race.RunUntil(() => !kart.replacement.isRespawning, 2f));
 		Assert.True(kart.transform.up.y > 0.9f);
 		Assert.InRange(kart.transform.position.y, 0f, 2f);
+		Assert.Null(EngineLoop.lastException);
+	}
+
+	[Fact]
+	public void TutorialTriggerOnTheRoadWaitsForTheKartWhenAnotherObjectCrossesItFirst()
+	{
+		RaceScene race = new RaceScene(1, 0);
+		Assert.True(race.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
+		Assert.Equal(0, race.track.entity.id);
+		// The tutorial track's trigger on the road ahead, made as the loader makes the track's objects.
+		RaceScene.ProvideTutorialTrigger(90);
+		ObjectBase placed = ObjectFactory.CreateObject(new ObjectEntity { id = 90, p = "0,0.2,30" });
+		CollisionEventsToEvents placedArea = placed.GetComponentInChildren<CollisionEventsToEvents>();
+		race.RunUntil(() => false, 0.1f);
+
+		// A ball rolls through it first: the trigger stays, and no tutorial shows.
+		placedArea.SendMessage("OnTriggerEnter", new GameObject("Ball").AddComponent<SphereCollider>());
+		race.RunUntil(() => false, 0.1f);
+		Assert.True(placedArea != null);
+		Assert.False(ScreenTutorialControls.instance.m_uiWindow.IsVisible());
+		// Then the kart: the controls tutorial shows and the trigger is spent.
+		Assert.True(race.RunUntil(() => ScreenTutorialControls.instance.m_uiWindow.IsVisible(), 6f));
+		race.RunUntil(() => false, 0.1f);
+		Assert.True(placedArea == null);
+		Time.timeScale = 1f; // the tutorial pauses the game
 		Assert.Null(EngineLoop.lastException);
 	}
 
@@ -190,13 +216,13 @@ internal class RaceScene
 	internal RaceScene(int laps, List<RaceResults> aiCars, GameModesEnum type, TrackEntity entity = null, bool leftTurns = false)
 	{
 		Prefabs();
+		new GameObject("Analytics").AddComponent<ManagerAnalytics>();
 		Screens();
 		GameObject rig = new GameObject("Camera Rig");
 		GameObject camera = Child(Child(rig, "Pivot"), "Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		rig.AddComponent<OurAutoCam>();
-		new GameObject("Analytics").AddComponent<ManagerAnalytics>();
 		// the bounds of an earlier race's track are gone, as the track loader clears them when its scene is left
 		TrackOccupation.ClearGeneration();
 		track = Track(laps, entity, leftTurns ? -1f : 1f);
@@ -395,6 +421,7 @@ internal class RaceScene
 		after.finishMsgAnim2 = Widget<TweenScale>("FinishScale2");
 		after.finishMsgAlphaAnim = Widget<TweenAlpha>("FinishAlpha");
 		Screen<ScreenLoadingModal>(root);
+		Screen<ScreenTutorialControls>(root).m_steerLabel = Widget<UILabel>("Steer");
 		// the fade shows its panel, a child, as it fades
 		GameObject fadeObject = Child(root, "ScreenGameplayFade");
 		fadeObject.SetActive(false);
@@ -407,6 +434,22 @@ internal class RaceScene
 		fade.fadeInCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
 		fade.fadeOutCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		new GameObject("ScreenManager").AddComponent<ScreenManager>();
+	}
+
+	// The tutorial track's trigger, as the engine's project holds it among the track objects: an area that reports
+	// what enters it.
+	internal static void ProvideTutorialTrigger(int id)
+	{
+		GameObject prefab = new GameObject("TutorialTrigger");
+		prefab.SetActive(false);
+		ObjectTutorialTrigger trigger = prefab.AddComponent<ObjectTutorialTrigger>();
+		trigger.id = id;
+		GameObject area = Child(prefab, "Area");
+		area.AddComponent<BoxCollider>().isTrigger = true;
+		trigger.collider = area.AddComponent<CollisionEventsToEvents>();
+		prefab.SetActive(true);
+		Resources.Provide("Data/Objects/TutorialTrigger", prefab);
+		ObjectFactory.ClearAll();
 	}
 
 	internal static T Screen<T>(GameObject root) where T : ScreenBase
