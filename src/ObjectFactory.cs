@@ -56,8 +56,8 @@ static class ObjectFactory
         else
         {
             GameObject go = Object.Instantiate(objectById.gameObject, position, Quaternion.identity, TrackBehaviour.instance.objectContainer) as GameObject;
-            objectById.isPreview = true;
             objectById = go.GetComponent<ObjectBase>();
+            objectById.isPreview = true;
             return objectById;
         }
     }

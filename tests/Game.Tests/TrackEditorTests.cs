@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The road editor: its auto-connect (a road of known parts found between two open ends of the track) and the laps
-// it gives the road built.
+// it gives the road built. The objects editor's preview of a track object.
 public class TrackEditorTests : GameTest
 {
 	public TrackEditorTests()
@@ -104,6 +104,20 @@ public class TrackEditorTests : GameTest
 	}
 
 	// The editor's track right after a new track is opened: the start line alone.
+	[Fact]
+	public void ObjectPickedInTheObjectsEditorIsItsPreviewAndTheSameObjectLoadedWithTheTrackIsNot()
+	{
+		TrackWithStartLine();
+		RaceScene.ProvideTutorialTrigger(90);
+
+		ObjectBase preview = ObjectFactory.CreateObjectPreview(new Vector3(0f, 0f, 5f), 90);
+		ObjectBase loaded = ObjectFactory.CreateObject(new ObjectEntity { id = 90, p = "0,0,5" });
+
+		Assert.True(preview.isPreview);
+		Assert.False(loaded.isPreview);
+		Assert.False(ObjectFactory.GetObjectById(90).isPreview);
+	}
+
 	static TrackBehaviour TrackWithStartLine()
 	{
 		TrackBehaviour track = TrackScene.CreateTrack();
