@@ -134,7 +134,7 @@ internal static class TrackPartsFactory
 
     internal static int GetCommonPartIdByOffset(Vector3 offset, TrackPartWidth? width = null, Vector3? direction = null)
     {
-        TrackPartInfoEntity[] commonParts = CommonPartsOfWidht(width.Value);
+        TrackPartInfoEntity[] commonParts = CommonPartsOfWidht(width.GetValueOrDefault());
         for (int i = 0; i < commonParts.Length; i++)
         {
             TrackPartConnector target = commonParts[i].mainTarget;
