@@ -187,6 +187,7 @@ public class EnemyMoveLinearDir : EnemyBaseBehavior {
                 }
                 if (!InTrack() && !m_isOfftrack && m_movementAxis != MovementAxis.FollowTrack) {
                     m_hitType = HitType.OutOfBoundHit;
+                    m_lastCollision = null;
                     EnterState(EnemyMoveState.ObstacleHitReaction);
                     m_isOfftrack = true;
                 } else if (InTrack() && m_isOfftrack) {
@@ -290,6 +291,7 @@ public class EnemyMoveLinearDir : EnemyBaseBehavior {
             // only change direction if the angle is negative
             if (angleOfCollision >= 0) return;
             m_lastCollision = collision;
+            m_hitType = HitType.WallHit;
 
             EnterState(EnemyMoveState.ObstacleHitReaction);
         }
