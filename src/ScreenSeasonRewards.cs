@@ -58,14 +58,16 @@ public class ScreenSeasonRewards : ScreenRaceRewardsBase
 		{
 			if (PlayerProfile.gameData.season.HaveSeasonPointsToCollect(ScreenSeasonRewards.m_endedCup))
 			{
-				PlayerProfile.gameData.season.endedCups.Remove(ScreenSeasonRewards.m_endedCup);
+				EndedCup cup = ScreenSeasonRewards.m_endedCup;
+				ScreenSeasonRewards.m_endedCup = null;
+				PlayerProfile.gameData.season.endedCups.Remove(cup);
 
-				ManagerNetwork.instance.EndedCupDone(ScreenSeasonRewards.m_endedCup.id.ToString(),
+				ManagerNetwork.instance.EndedCupDone(cup.id.ToString(),
 					delegate(MsgReturnEndedCupDone result)
 					{
 						
-						ScreenLeagueUp.instance.SetupEarnedXP(ScreenSeasonRewards.m_endedCup.rewards.seasonPoints);
-						ScreenSeasonRewards.m_endedCup.rewards.seasonPoints = 0;
+						ScreenLeagueUp.instance.SetupEarnedXP(cup.rewards.seasonPoints);
+						cup.rewards.seasonPoints = 0;
 						PlayerProfile.gameData.pocket.tokens += m_totalTokens;
 
 						ScreenManager.NextScreen(typeof(ScreenLeagueUp));
@@ -165,15 +167,17 @@ public class ScreenSeasonRewards : ScreenRaceRewardsBase
 				{
 					if (PlayerProfile.gameData.season.HaveSeasonPointsToCollect(m_endedCup))
 					{
-						PlayerProfile.gameData.season.endedCups.Remove(m_endedCup);
+						EndedCup cup = m_endedCup;
+						m_endedCup = null;
+						PlayerProfile.gameData.season.endedCups.Remove(cup);
 
-						ManagerNetwork.instance.EndedCupDone(m_endedCup.id.ToString(),
+						ManagerNetwork.instance.EndedCupDone(cup.id.ToString(),
 							delegate(MsgReturnEndedCupDone result)
 							{
-								TokenSourceType trueSource = m_endedCup.type == "DAILY" ? TokenSourceType.DailyCupResult : TokenSourceType.WeeklyCupResult;
-								ManagerAnalytics.LogTokensReceived(trueSource, ManagerAnalytics.ConvertCupPlacesToGroups(m_endedCup.rewards.place), m_totalTokens);
-								ScreenLeagueUp.instance.SetupEarnedXP(m_endedCup.rewards.seasonPoints);
-								m_endedCup.rewards.seasonPoints = 0;
+								TokenSourceType trueSource = cup.type == "DAILY" ? TokenSourceType.DailyCupResult : TokenSourceType.WeeklyCupResult;
+								ManagerAnalytics.LogTokensReceived(trueSource, ManagerAnalytics.ConvertCupPlacesToGroups(cup.rewards.place), m_totalTokens);
+								ScreenLeagueUp.instance.SetupEarnedXP(cup.rewards.seasonPoints);
+								cup.rewards.seasonPoints = 0;
 								PlayerProfile.gameData.pocket.tokens += m_totalTokens;
 
 								ScreenManager.NextScreen(typeof(ScreenLeagueUp));

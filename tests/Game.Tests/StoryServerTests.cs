@@ -188,6 +188,8 @@ public class StoryServerTests : GameTest
 			// the chest screens hand back to the rewards once the chest is open: the cup is collected with its tokens
 			ScreenSeasonRewards.instance.SetupSeasonRewardsFallback();
 			Assert.True(ServerTests.StepUntil(() => PlayerProfile.gameData.pocket.tokens == 20 + 10));
+			// and is no longer the cup the rewards screen shows
+			Assert.Null(ScreenSeasonRewards.m_endedCup);
 			Assert.Equal("E08", Answer((ok, error) => ManagerNetwork.instance.EndedCupDone(ended.id.ToString(), r => ok(), error)));
 			Reload();
 			Assert.Equal(20 + 10, PlayerProfile.gameData.pocket.tokens);
