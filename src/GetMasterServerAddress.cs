@@ -73,6 +73,12 @@ public class GetMasterServerAddress : MonoBehaviour
 		try
 		{
 			m_serverBaseURL = AES.Decrypt(data, m_masterServerAddressInfo, false);
+			// AES.Decrypt answers null or empty, not an exception, for a reply that isn't an address
+			if (string.IsNullOrEmpty(m_serverBaseURL))
+			{
+				m_serverBaseURL = string.Empty;
+				return false;
+			}
 			UnityEngine.PlayerPrefs.SetString("sba", data);
 			return true;
 		}

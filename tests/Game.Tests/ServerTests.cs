@@ -10,11 +10,11 @@ using Xunit;
 public class ServerTests : GameTest
 {
 	// The boot objects of the first scene, pointed at the server; true once the player's data is loaded.
-	internal static bool StartGame(GameServer.Server server)
+	internal static bool StartGame(GameServer.Server server, string masterServerUrl = null)
 	{
 		GetMasterServerAddress.m_instance = null;
 		GetMasterServerAddress.m_serverBaseURL = string.Empty;
-		GetMasterServerAddress.m_masterServerURL = server.EncryptedMasterUrl;
+		GetMasterServerAddress.m_masterServerURL = masterServerUrl ?? server.EncryptedMasterUrl;
 		PlayerPrefs.SetString("sba", server.EncryptedBaseUrl);
 		ManagerNetwork.instance = null;
 		ManagerNetwork.m_isPlayerDataLoaded = false;
@@ -59,6 +59,23 @@ public class ServerTests : GameTest
 			Assert.True(PlayerProfile.gameData.login.IsEqual(first));
 			Assert.Single(PlayerProfile.gameData.garage.cars);
 			Assert.False(ManagerNetwork.m_isPlayerDataError);
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
+	[Fact]
+	public void MasterServerPageThatIsNoAddressLeavesTheSavedAddressToSignInThrough()
+	{
+		GameServer.Server server = GameServer.Server.Start(0, null);
+		try
+		{
+			// the master server's address leads to a page of the game server, an error reply
+			Assert.True(StartGame(server, Common.Cryptography.AES.Encrypt(server.BaseUrl + "v1.0/", GameServer.Server.AddressPassword, false)));
+			Assert.True(PlayerProfile.gameData.login.IsValid());
+			Assert.Equal(server.BaseUrl, GetMasterServerAddress.m_serverBaseURL);
 		}
 		finally
 		{
