@@ -6,7 +6,8 @@ using Xunit;
 
 // A story race on the game's own classes: karts spawned on the grid, the countdown, placements by lap and track
 // progress, laps counted at the start line's checkpoints, and the race over when the player finishes; a kart turned
-// over is put back on the track, and the tutorial track's trigger shows the kart the controls.
+// over is put back on the track, the tutorial track's trigger shows the kart the controls, and an enemy walking
+// along an axis turns back at walls and at the track's edge.
 public class RaceTests : GameTest
 {
 	public RaceTests()
@@ -101,6 +102,31 @@ public class RaceTests : GameTest
 		race.RunUntil(() => false, 0.1f);
 		Assert.True(placedArea == null);
 		Time.timeScale = 1f; // the tutorial pauses the game
+		Assert.Null(EngineLoop.lastException);
+	}
+
+	[Fact]
+	public void WallHitAfterTheEnemyHasLeftTheTrackOnceShowsAsACollision()
+	{
+		RaceScene race = new RaceScene(3, 0);
+		Assert.True(race.RunUntil(() => GameModeBase.GameModeStatus == GameModeState.Playing, 6f));
+		// Beside the start line, made as the loader makes the track's objects: it walks across towards the line's wall.
+		RaceScene.ProvideWalkingEnemy(91);
+		EnemyMoveLinearDir enemy = (EnemyMoveLinearDir)ObjectFactory.CreateObject(new ObjectEntity { id = 91, p = "-12,0.2,20" });
+		Animator animator = enemy.m_animator;
+
+		// It turns back at the wall, then walks off the track's edge and turns back again.
+		Assert.True(race.RunUntil(() => animator.GetBool("OutOfBounds"), 15f));
+		Assert.True(animator.GetBool("Collide"));
+		Assert.True(enemy.transform.position.x < -19f);
+		animator.ResetTrigger("Collide"); // the triggers as the animator takes them
+		animator.ResetTrigger("OutOfBounds");
+
+		// Back at the wall head-on, the hit shows as a collision, not as going off the track.
+		Assert.True(race.RunUntil(() => animator.GetBool("Collide") || animator.GetBool("OutOfBounds"), 15f));
+		Assert.True(enemy.transform.position.x > -5f);
+		Assert.True(animator.GetBool("Collide"));
+		Assert.False(animator.GetBool("OutOfBounds"));
 		Assert.Null(EngineLoop.lastException);
 	}
 
@@ -440,15 +466,42 @@ internal class RaceScene
 	// what enters it.
 	internal static void ProvideTutorialTrigger(int id)
 	{
-		GameObject prefab = new GameObject("TutorialTrigger");
+		ProvideObject<ObjectTutorialTrigger>("TutorialTrigger", id, trigger =>
+		{
+			GameObject area = Child(trigger.gameObject, "Area");
+			area.AddComponent<BoxCollider>().isTrigger = true;
+			trigger.collider = area.AddComponent<CollisionEventsToEvents>();
+		});
+	}
+
+	// A walking enemy, as the engine's project holds it among the track objects: moving along the x axis, with its
+	// body, collider and animator.
+	internal static void ProvideWalkingEnemy(int id)
+	{
+		ProvideObject<EnemyMoveLinearDir>("Enemy", id, enemy =>
+		{
+			enemy.gameObject.layer = LayerManager.TrackObjects;
+			enemy.m_movementAxis = MovementAxis.X;
+			enemy.m_visual = Child(enemy.gameObject, "Visual");
+			BoxCollider box = enemy.gameObject.AddComponent<BoxCollider>();
+			box.center = new Vector3(0f, 0.5f, 0f);
+			enemy.m_collider = box;
+			enemy.m_rigidBody = enemy.gameObject.AddComponent<Rigidbody>();
+			enemy.m_rigidBody.useGravity = false;
+			enemy.m_animator = enemy.gameObject.AddComponent<Animator>();
+		});
+	}
+
+	// A track object's prefab under Data/Objects, set up before it wakes, and the factory's list read again.
+	static void ProvideObject<T>(string name, int id, Action<T> setUp) where T : ObjectBase
+	{
+		GameObject prefab = new GameObject(name);
 		prefab.SetActive(false);
-		ObjectTutorialTrigger trigger = prefab.AddComponent<ObjectTutorialTrigger>();
-		trigger.id = id;
-		GameObject area = Child(prefab, "Area");
-		area.AddComponent<BoxCollider>().isTrigger = true;
-		trigger.collider = area.AddComponent<CollisionEventsToEvents>();
+		T trackObject = prefab.AddComponent<T>();
+		trackObject.id = id;
+		setUp(trackObject);
 		prefab.SetActive(true);
-		Resources.Provide("Data/Objects/TutorialTrigger", prefab);
+		Resources.Provide("Data/Objects/" + name, prefab);
 		ObjectFactory.ClearAll();
 	}
 

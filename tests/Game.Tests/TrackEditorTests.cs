@@ -103,7 +103,6 @@ public class TrackEditorTests : GameTest
 		return screen;
 	}
 
-	// The editor's track right after a new track is opened: the start line alone.
 	[Fact]
 	public void ObjectPickedInTheObjectsEditorIsItsPreviewAndTheSameObjectLoadedWithTheTrackIsNot()
 	{
@@ -118,6 +117,7 @@ public class TrackEditorTests : GameTest
 		Assert.False(ObjectFactory.GetObjectById(90).isPreview);
 	}
 
+	// The editor's track right after a new track is opened: the start line alone.
 	static TrackBehaviour TrackWithStartLine()
 	{
 		TrackBehaviour track = TrackScene.CreateTrack();
